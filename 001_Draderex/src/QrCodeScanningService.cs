@@ -1,0 +1,19 @@
+using System.Threading.Tasks;
+using App;
+using Xamarin.Forms;
+
+namespace Draderex
+{
+	public class QrCodeScanningService : IQrCodeScanningService
+	{
+		/// <summary>
+		/// Resolves the platform scanner on each call and returns its task without awaiting it.
+		/// </summary>
+		public Task<string> ScanAsync()
+		{
+
+			return DependencyService.Get<IQrCodeScanningService>().ScanAsync();
+
+		}
+	}
+}
