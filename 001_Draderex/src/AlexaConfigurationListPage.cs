@@ -1338,7 +1338,7 @@ namespace Draderex
         {
             try
             {
-                Uri baseAddress = new Uri("https://my.zerotier.com/");
+                Uri baseAddress = new Uri(App.Settings.ZeroTierApiAddress);
 
                 using (_client = new HttpClient())
                 {
@@ -1349,7 +1349,7 @@ namespace Draderex
 
                     _client.DefaultRequestHeaders.Accept.Clear();
                     _client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                    _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", "<ZEROTIER_API_TOKEN>");
+                    _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", App.Settings.ZeroTierApiToken);
 
                     ZeroTierAuthorization zeroTierAuthorization = new ZeroTierAuthorization();
 
@@ -1360,7 +1360,7 @@ namespace Draderex
 
                     // The member ID is appended to the member path of the network. The body is the
                     // JSON of a fresh ZeroTierAuthorization.
-                    HttpResponseMessage response = await _client.PostAsync("api/network/<ZEROTIER_NETWORK_ID>/member/" + strMemberRequestID, byteContent);
+                    HttpResponseMessage response = await _client.PostAsync("api/network/" + App.Settings.ZeroTierNetworkId + "/member/" + strMemberRequestID, byteContent);
                     if (response.IsSuccessStatusCode)
                     {
                         string strJsonResult = response.Content.ReadAsStringAsync().Result;

@@ -1,4 +1,3 @@
-using Draderex.Controls;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using System;

@@ -107,7 +107,7 @@ namespace Draderex
                     else
                     {
                         //LOAD LAMPS ALREADY ADDED
-                        MyDevicesList = new AlexaDevicesSelectionViewModel(this.SelectedNetwork, isWIZDevices: false, isSelectedDevices: true);
+                        MyDevicesList = new AlexaDevicesSelectionViewModel(this.SelectedNetwork, IsDetail: false, IsUpdating: true);
                         this.BindingContext = MyDevicesList;
 
                         await Task.Delay(500);    //NECESSARY TO AVOID BLACK ROW IN THE DASHBOARD
@@ -206,7 +206,7 @@ namespace Draderex
                             //REFRESH IF YOU DIDN'T COMPLETE THE OPERATION YET
                             if (!IsOperationCompleted)
                             {
-                                MyDevicesList = new AlexaDevicesSelectionViewModel(this.SelectedNetwork, isWIZDevices: false, isSelectedDevices: true);
+                                MyDevicesList = new AlexaDevicesSelectionViewModel(this.SelectedNetwork, IsDetail: false, IsUpdating: true);
                                 this.BindingContext = MyDevicesList;
 
                                 await Task.Delay(500);    //NECESSARY TO AVOID BLACK ROW IN THE DASHBOARD
@@ -607,7 +607,7 @@ namespace Draderex
                 UpdateNetworkConfigurationSting();
 
                 //Aggiorno il modello della vista
-                MyDevicesList = new AlexaDevicesSelectionViewModel(this.SelectedNetwork, isWIZDevices: false, isSelectedDevices: false);
+                MyDevicesList = new AlexaDevicesSelectionViewModel(this.SelectedNetwork, IsDetail: false, IsUpdating: false);
                 this.BindingContext = MyDevicesList;
 
                 await Task.Delay(500);    //Necessario, altrimenti non mi crea la riga nera nella dashboard
@@ -754,7 +754,7 @@ namespace Draderex
                 FileConfigurazioneAlexa = CreateAlexaConfigurationFile();
 
                 //Salvo il file con le impostazioni Network in locale
-                await fManager.SaveTextAsync(FileConfigurazioneAlexa, FolderType.ApplicationData, SelectedNetwork.IDNetwork + ".txt");
+                await fManager.SaveTextAsync(FileConfigurazioneAlexa, FolderType.ApplicationData, SelectedNetwork.IDNetwork + ".txt", false);
 
                 if (fManager.FileExists(SelectedNetwork.IDNetwork + ".txt", FolderType.ApplicationData))
                 {

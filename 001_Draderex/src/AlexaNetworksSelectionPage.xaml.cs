@@ -8,8 +8,6 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
-using ZXing.Net.Mobile.Forms;
-using ZXing.Net.Mobile;
 using ZXing.Mobile;
 using ZXing.Common;
 using Rg.Plugins.Popup.Extensions;

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup;
 using UXDivers.Artina.Shared;
-using Draderex.Resx;
 
 namespace Draderex
 {

@@ -143,6 +143,7 @@ namespace Draderex
                 CurrentUser = new AppUser();
                 Settings = new GlobalSettings();
                 Ws = new WsCentral();
+                Compression = new CustomCompression(DependencyService.Get<ICustomCompression>());
                 lstItemsSelected = new List<object>();
 
                 // Replaces the AppUser created above with the stored credentials, so Settings must

@@ -1,5 +1,4 @@
 using System;
-using XUnits;
 namespace Draderex {
 /// <summary>
 /// App user account. Login state counts only inside its validity window and while Enabled.
@@ -69,7 +68,10 @@ public class AppUser : User {
         Owner,
         Master,
         Local,
-        Premium
+        Premium,
+        Demo,
+        Single,
+        Free
         }
 
 

@@ -1,12 +1,4 @@
-using static Draderex.CNF_TYPE;
-using static Draderex.CNF_TYPE.EXTENSION_TYPE;
-using static Draderex.CNF_TYPE.ATTACHMENT_TYPE;
-using static Draderex.CNF_TYPE.MANUAL_TYPE;
-using static Draderex.CNF_TYPE.DEVICE_TYPE;
 using System.Resources;
-using XUnits;
-using static Draderex.DataMan;
-using static Draderex.AuthEntry;
 namespace Draderex {
 /// <summary>
 /// A file linked to another record through IDRelatedTo.

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using System.IO;
-using App;
+using static Draderex.App;
 
 namespace Draderex
 {

@@ -6,13 +6,11 @@ using System.Linq;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;
-using Plugin.BLE.Abstractions.Exceptions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using FFImageLoading.Forms;
-using FFImageLoading.Work;
 using SkiaSharp.Views.Forms;
 
 namespace Draderex

@@ -8,7 +8,6 @@ using SkiaSharp;
 using System.Reflection;
 using Plugin.BLE.Abstractions.Contracts;
 using System.ServiceModel.Channels;
-using Plugin.BLE.Abstractions.Extensions;
 using Plugin.BLE;
 
 namespace Draderex

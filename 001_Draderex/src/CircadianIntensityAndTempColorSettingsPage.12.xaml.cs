@@ -16,9 +16,6 @@ namespace Draderex
 		{
 			public SKCanvasView canvasView;
 			#region Properties
-			public virtual bool isChanged { get; set; }
-			public bool IsLampOn { get; set; }
-			public Guid Id { get; set; }
 			#endregion      
 			public CurrentControlManagement cntrlDragging;
 			public CurrentControlManagement cntrTapped;
@@ -38,7 +35,6 @@ namespace Draderex
 			private float CntrlHeight;
 			public bool IsValidW = true;
 			private int percincreaseareaandcursor = 100;
-			public LampDriverDetails CurrentDriver { get; set; }
 			public SKRect rectBorder;
 			public SKRect rectExternal;
 			private SKSize szradiusrounded = new SKSize(10, 10);
@@ -340,7 +336,7 @@ namespace Draderex
 		/// A colour wheel drawn from an embedded palette bitmap, with a white-level bar under it.
 		/// The wheel sets RGB, and the radius IsInEllipse reports sets the white channel.
 		/// </summary>
-		private class RGBWSlideControl : BaseControl
+		private partial class RGBWSlideControl : BaseControl
 		{
 		
 			//for RGB

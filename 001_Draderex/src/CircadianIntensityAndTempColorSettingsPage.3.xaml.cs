@@ -4,10 +4,9 @@ using System.Timers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Draderex.Controls;
-using Draderex.GlobalFunctions;
 
 using Rg.Plugins.Popup.Services;
+using Rg.Plugins.Popup.Extensions;
 
 using SkiaSharp.Views.Forms;
 
@@ -68,7 +67,7 @@ namespace Draderex
                                         // case-insensitive.
                                         if (SelectedLamp.ListLampDrivers[0].BllSName.ToUpper() == "BLL DALI")
                                         {
-                                            if ((App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.Dim) || (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGBW))
+                                            if ((App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGB) || (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGBW))
                                             {
                                                 // Channel values go from 0..255 to 0..1000 with
                                                 // integer division. For example 255 gives 1000, 128
@@ -129,7 +128,7 @@ namespace Draderex
                                         }
                                         else
                                         {
-                                            if ((App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.Dim) || (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGBW))
+                                            if ((App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGB) || (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGBW))
                                             {
                                                 App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ListDriverScenes[j].BllWhiteSceneValue = SelectedLamp.ListLampDrivers[i].WhiteValue * 1000 / 255;
                                             }
@@ -205,7 +204,7 @@ namespace Draderex
                                 {
                                     if (SelectedLamp.ListLampDrivers[0].BllSName.ToUpper() == "BLL DALI")
                                     {
-                                        if ((App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.Dim) || (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGBW))
+                                        if ((App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGB) || (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGBW))
                                         {
                                             // If any channel is negative, all four stored values
                                             // become 0.
@@ -262,7 +261,7 @@ namespace Draderex
                                     }
                                     else
                                     {
-                                        if ((App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.Dim) || (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGBW))
+                                        if ((App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGB) || (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[x].ListLampDrivers[i].ControlType == ControlDriver.RGBW))
                                         {
                                             if (SelectedLamp.ListLampDrivers[i].WhiteValue < 0 || SelectedLamp.ListLampDrivers[i].RedValue < 0 || SelectedLamp.ListLampDrivers[i].GreenValue < 0 || SelectedLamp.ListLampDrivers[i].BlueValue < 0)
                                             {

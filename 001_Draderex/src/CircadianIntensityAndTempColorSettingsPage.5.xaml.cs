@@ -3,13 +3,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DraderexCore;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Plugin.Media;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Extensions;
-using ZXing.Mobile;
 using System.Net.NetworkInformation;
 using Plugin.Media.Abstractions;
 using Syncfusion.SfCalendar.XForms;
@@ -18,7 +16,6 @@ using System.Net.Http;
 
 namespace Draderex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CircadianIntensityAndTempColorSettingsPage : ContentPage
     {
         /// <summary>

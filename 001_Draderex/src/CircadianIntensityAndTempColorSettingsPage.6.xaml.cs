@@ -7,13 +7,9 @@ using Xamarin.Forms.Xaml;
 using System.Net.Http;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
-using HsvColorPicker;
 using TouchTracking;
-using Draderex.Helpers;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Events;
-using Plugin.BLE.Abstractions.Extensions;
 
 
 namespace Draderex

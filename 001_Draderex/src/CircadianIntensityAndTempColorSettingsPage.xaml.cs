@@ -10,7 +10,6 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using UXDivers.Artina.Shared;
 
-using ZXing.Net.Mobile.Forms;
 
 
 namespace Draderex
@@ -19,21 +18,6 @@ namespace Draderex
     public partial class CircadianIntensityAndTempColorSettingsPage : ContentPage
     {
          
-        /// <summary>
-        /// Contract for items drawn on the SkiaSharp canvas and driven by touch: two drawing
-        /// overloads, an update from a point, and a hit test. Implementations are kept in
-        /// lstCustomControls and lstControlsPendingData.
-        /// </summary>
-        interface ICUstomControl
-        {    
-            void DrawContent(SKCanvas canvasView);
-
-            void DrawContent(SKCanvas canvasView, int SliderLludTimer);
-
-            void UpdateValue(PointF PT);
-
-            bool IsInRect(PointF Point);
-        }
 
        
         private int RadiusDivisor = 5;

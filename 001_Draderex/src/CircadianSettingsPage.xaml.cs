@@ -1100,7 +1100,7 @@ namespace Draderex
             {
                 foreach (Group Group in App.CurrentConfiguration.GetAllGroup())
                 {
-                    if (Group.Type == Group.TypeEnum.Normal)
+                    if (Group.Type == Group.GroupType.homogeneous)
                     {
                         if (Group.cntrlDisplayed[0].BllDeviceType == "W" || Group.cntrlDisplayed[0].BllDeviceType == "TW")
                         {

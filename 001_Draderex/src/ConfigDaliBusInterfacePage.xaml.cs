@@ -5,14 +5,11 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Draderex.Effects;
-using Draderex.Datas;
 using Draderex;
 using SkiaSharp.Views.Forms;
 using SkiaSharp;
 using Syncfusion.SfCalendar.XForms;
 using Rg.Plugins.Popup.Extensions;
-using Draderex.Helpers;
 using System.Net.Http;
 
 namespace Draderex

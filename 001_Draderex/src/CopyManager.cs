@@ -1,4 +1,4 @@
-using App;
+using static Draderex.App;
 using Xamarin.Forms;
 
 namespace Draderex

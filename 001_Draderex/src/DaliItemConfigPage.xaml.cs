@@ -1419,7 +1419,7 @@ namespace Draderex
                     // it opens only when options were read from the driver.
                     if (Convert.ToInt32(SelectedLamp.ListLampDrivers[0].BllFwVersion) < 180)
                     {
-                        Popup = new TypeSettingsPopup();
+                        Popup = new TypeSettingsPopup(false);
                         await Navigation.PushPopupAsync(Popup);
                     }
                     else

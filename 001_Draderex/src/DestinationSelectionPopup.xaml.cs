@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;
 
 using Draderex.Animations;
-using Draderex.Resx;
 
 namespace Draderex
 {

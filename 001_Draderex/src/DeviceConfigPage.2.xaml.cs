@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Draderex.Custom;
-using Draderex.Viewer;
 using Plugin.BLE.Abstractions.Contracts;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
@@ -156,7 +154,7 @@ namespace Draderex
                                     // Alert is non-null only while its push is awaited. This stops
                                     // a second alert from stacking, but the field is cleared as
                                     // soon as the push returns, not when the popup closes.
-                                    await this.PushPopupAsync(Alert, true);
+                                    await Navigation.PushPopupAsync(Alert, true);
 
                                     this.Alert = null;
 
@@ -290,7 +288,7 @@ namespace Draderex
 
                                         LoadingWaitIndicatorPage = new LoadingPopupPage(true, AppResources.txtPleaseWait, AppResources.txtSendingParameterInProgress, false);
 
-                                        await this.PushPopupAsync(LoadingWaitIndicatorPage, true);
+                                        await Navigation.PushPopupAsync(LoadingWaitIndicatorPage, true);
 
                                     }
 
@@ -316,7 +314,7 @@ namespace Draderex
 
                                             MiniGwPopup = new MiniGwWaitingStatePopup(AppResources.txtAttention, AppResources.txtWaitingIpAddressMsg, FindAddrDevice(SelectedLamp.SName), false, false);
 
-                                            await this.PushPopupAsync(MiniGwPopup, true);
+                                            await Navigation.PushPopupAsync(MiniGwPopup, true);
 
                                             this.MiniGwPopup = null;
 
@@ -350,7 +348,7 @@ namespace Draderex
 
                                             MiniGwPopup = new MiniGwWaitingStatePopup(AppResources.txtAttention, AppResources.txtWaitingIpAddressMsg, FindAddrDevice(SelectedLamp.SName), false, false);
 
-                                            await this.PushPopupAsync(MiniGwPopup, true);
+                                            await Navigation.PushPopupAsync(MiniGwPopup, true);
 
                                             this.MiniGwPopup = null;
 
@@ -400,7 +398,7 @@ namespace Draderex
                                     {
 
                                         MiniGwPopup = new MiniGwWaitingStatePopup(AppResources.txtAttention, AppResources.txtWaitingIpAddressMsg, FindAddrDevice(SelectedLamp.SName), false, false);
-                                        await this.PushPopupAsync(MiniGwPopup, true);
+                                        await Navigation.PushPopupAsync(MiniGwPopup, true);
 
                                         this.MiniGwPopup = null;
 
@@ -475,7 +473,7 @@ namespace Draderex
 
                                     Alert = new AlertPopup(AppResources.txtOperationComplete, AppResources.txtLampDeleted, false, true, false);
 
-                                    await this.PushPopupAsync(Alert, true);
+                                    await Navigation.PushPopupAsync(Alert, true);
 
                                     this.Alert = null;
 
@@ -510,7 +508,7 @@ namespace Draderex
 
                                     AlertChoose = new AlertChoosePopup(AppResources.txtAttention, AppResources.txtConfirmDelete, AppResources.txtConfirm, AppResources.txtCancel.ToUpper());
 
-                                    await this.PushPopupAsync(AlertChoose, true);
+                                    await Navigation.PushPopupAsync(AlertChoose, true);
 
                                     this.AlertChoose = null;
 
@@ -551,7 +549,7 @@ namespace Draderex
 
                                 this.AlertChoose = new AlertChoosePopup(AppResources.txtAttention, string.Format(AppResources.txtConfirmDelete), AppResources.txtConfirm, AppResources.txtCancel.ToUpper());
 
-                                await this.PushPopupAsync(this.AlertChoose, true);
+                                await Navigation.PushPopupAsync(this.AlertChoose, true);
 
                             }
 
@@ -565,7 +563,7 @@ namespace Draderex
                             // prompt. The name is handled in the input-popup branch.
                             InputPopup p = new InputPopup(AppResources.txtNewLamp, AppResources.txtLampName, false);
 
-                            await this.PushPopupAsync(p, true);
+                            await Navigation.PushPopupAsync(p, true);
 
                         }
 
@@ -585,7 +583,7 @@ namespace Draderex
 
                         InputPopup p = new InputPopup(AppResources.txtNewDevice, AppResources.txtDeviceName, false);
 
-                        await this.PushPopupAsync(p, true);
+                        await Navigation.PushPopupAsync(p, true);
 
                     }
 
@@ -610,7 +608,7 @@ namespace Draderex
 
                         LoadingWaitIndicatorPage = new LoadingPopupPage(false, "", "", false);
 
-                        await this.PushPopupAsync(LoadingWaitIndicatorPage, true);
+                        await Navigation.PushPopupAsync(LoadingWaitIndicatorPage, true);
 
                         await TypeDeviceSelection((string)e.Data);
 
@@ -667,7 +665,7 @@ namespace Draderex
 
                                             this.LoadingWaitIndicatorPage = null;
 
-                                            await this.PopPopupAsync(true);
+                                            await Navigation.PopPopupAsync(true);
 
                                         }
 
@@ -677,7 +675,7 @@ namespace Draderex
 
                                             Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorSendCommandPowerOnLevel, false, false, false);
 
-                                            await this.PushPopupAsync(Alert, true);
+                                            await Navigation.PushPopupAsync(Alert, true);
 
                                             this.Alert = null;
 
@@ -733,7 +731,7 @@ namespace Draderex
 
                                             this.LoadingWaitIndicatorPage = null;
 
-                                            await this.PopPopupAsync(true);
+                                            await Navigation.PopPopupAsync(true);
 
                                         }
 
@@ -743,7 +741,7 @@ namespace Draderex
 
                                             Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorSendCommandPowerOnLevel, false, false, false);
 
-                                            await this.PushPopupAsync(Alert, true);
+                                            await Navigation.PushPopupAsync(Alert, true);
 
                                             this.Alert = null;
 
@@ -767,7 +765,7 @@ namespace Draderex
 
                                 this.LoadingWaitIndicatorPage = null;
 
-                                await this.PopPopupAsync(true);
+                                await Navigation.PopPopupAsync(true);
 
                             }
 
@@ -783,7 +781,7 @@ namespace Draderex
 
                                 this.LoadingWaitIndicatorPage = null;
 
-                                await this.PopPopupAsync(true);
+                                await Navigation.PopPopupAsync(true);
 
                             }
 
@@ -793,7 +791,7 @@ namespace Draderex
 
                                 Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorSendCommandType, false, false, false);
 
-                                await this.PushPopupAsync(Alert, true);
+                                await Navigation.PushPopupAsync(Alert, true);
 
                                 this.Alert = null;
 
@@ -835,7 +833,7 @@ namespace Draderex
 
                                     OptionsPopup = new OptionsMenuPopup(CreatePushModeOptionsListByFwVersion(), AppResources.txtPushMode, AppResources.txtClose);
 
-                                    await this.PushPopupAsync(OptionsPopup, true);
+                                    await Navigation.PushPopupAsync(OptionsPopup, true);
 
                                     OptionsPopup = null;
 
@@ -855,7 +853,7 @@ namespace Draderex
 
                                     OptionsPopup = new OptionsMenuPopup(CreatePushDestinationOptionsListByFwVersion(), AppResources.txtPushDestination, AppResources.txtClose);
 
-                                    await this.PushPopupAsync(OptionsPopup, true);
+                                    await Navigation.PushPopupAsync(OptionsPopup, true);
 
                                     OptionsPopup = null;
 
@@ -873,7 +871,7 @@ namespace Draderex
 
                                 LoadingWaitIndicatorPage = new LoadingPopupPage(false, "", "", false);
 
-                                await this.PushPopupAsync(LoadingWaitIndicatorPage, true);
+                                await Navigation.PushPopupAsync(LoadingWaitIndicatorPage, true);
 
                                 this.IsPowerOnLevelSetting = false;
 
@@ -899,7 +897,7 @@ namespace Draderex
 
                                             this.LoadingWaitIndicatorPage = null;
 
-                                            await this.PopPopupAsync(true);
+                                            await Navigation.PopPopupAsync(true);
 
                                         }
 
@@ -917,7 +915,7 @@ namespace Draderex
 
                                             this.LoadingWaitIndicatorPage = null;
 
-                                            await this.PopPopupAsync(true);
+                                            await Navigation.PopPopupAsync(true);
 
                                         }
 
@@ -927,7 +925,7 @@ namespace Draderex
 
                                             Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorSendCommandType, false, false, false);
 
-                                            await this.PushPopupAsync(Alert, true);
+                                            await Navigation.PushPopupAsync(Alert, true);
 
                                             this.Alert = null;
 
@@ -956,7 +954,7 @@ namespace Draderex
 
                                             this.LoadingWaitIndicatorPage = null;
 
-                                            await this.PopPopupAsync(true);
+                                            await Navigation.PopPopupAsync(true);
 
                                         }
 
@@ -974,7 +972,7 @@ namespace Draderex
 
                                             this.LoadingWaitIndicatorPage = null;
 
-                                            await this.PopPopupAsync(true);
+                                            await Navigation.PopPopupAsync(true);
 
                                         }
 
@@ -984,7 +982,7 @@ namespace Draderex
 
                                             Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorSendCommandType, false, false, false);
 
-                                            await this.PushPopupAsync(Alert, true);
+                                            await Navigation.PushPopupAsync(Alert, true);
 
                                             this.Alert = null;
 
@@ -1007,13 +1005,13 @@ namespace Draderex
 
                                     {
 
-                                        await this.PopPopupAsync(true);
+                                        await Navigation.PopPopupAsync(true);
 
                                     }
 
                                     OptionsMenuPopup p = new OptionsMenuPopup(lstMenuDimmer, AppResources.txtSelectDimmer.ToUpper(), AppResources.txtCancel.ToUpper());
 
-                                    await this.PushPopupAsync(p, true);
+                                    await Navigation.PushPopupAsync(p, true);
 
                                     // The flag is set again after the push, so the percentage
                                     // reply is handled as a power-on level.
@@ -1088,7 +1086,7 @@ namespace Draderex
                             {
 
                                 // The proximity popup is popped before the reset starts.
-                                await this.PopPopupAsync(true);
+                                await Navigation.PopPopupAsync(true);
 
                                 await TryToResetDevice(false);
 
@@ -1098,7 +1096,7 @@ namespace Draderex
 
                             {
 
-                                await this.PopPopupAsync(true);
+                                await Navigation.PopPopupAsync(true);
 
                                 if (Alert == null)
 
@@ -1106,7 +1104,7 @@ namespace Draderex
 
                                     Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtProximityResetFailed, false, false, false);
 
-                                    await this.PushPopupAsync(Alert, true);
+                                    await Navigation.PushPopupAsync(Alert, true);
 
                                     this.Alert = null;
 
@@ -1137,7 +1135,7 @@ namespace Draderex
                                 // differ between the two outcomes.
                                 LoadingWaitIndicatorPage = new LoadingPopupPage(true, AppResources.txtPleaseWait, AppResources.txtSavingData, false);
 
-                                await this.PushPopupAsync(LoadingWaitIndicatorPage, true);
+                                await Navigation.PushPopupAsync(LoadingWaitIndicatorPage, true);
 
                                 if (await GetAndSetMiniGwIPAddress())
 
@@ -1169,7 +1167,7 @@ namespace Draderex
 
                                         this.LoadingWaitIndicatorPage = null;
 
-                                        await this.PopPopupAsync(true);
+                                        await Navigation.PopPopupAsync(true);
 
                                     }
 
@@ -1179,7 +1177,7 @@ namespace Draderex
 
                                         Alert = new AlertPopup(AppResources.txtOperationComplete, AppResources.txtConfigurationSavingCompleted, false, true, false);
 
-                                        await this.PushPopupAsync(Alert, true);
+                                        await Navigation.PushPopupAsync(Alert, true);
 
                                         this.Alert = null;
 
@@ -1212,7 +1210,7 @@ namespace Draderex
 
                                         this.LoadingWaitIndicatorPage = null;
 
-                                        await this.PopPopupAsync(true);
+                                        await Navigation.PopPopupAsync(true);
 
                                     }
 
@@ -1222,7 +1220,7 @@ namespace Draderex
 
                                         Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorConnectingWiFi + "\r\n" + AppResources.txtPressOnUpdateOnlyIpButton, false, false, false);
 
-                                        await this.PushPopupAsync(Alert, true);
+                                        await Navigation.PushPopupAsync(Alert, true);
 
                                         this.Alert = null;
 
@@ -1271,7 +1269,7 @@ namespace Draderex
 
                                     Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorConnectingWiFi, false, false, false);
 
-                                    await this.PushPopupAsync(Alert, true);
+                                    await Navigation.PushPopupAsync(Alert, true);
 
                                     this.Alert = null;
 
@@ -1309,7 +1307,7 @@ namespace Draderex
 
                                     AlertChoose = new AlertChoosePopup(AppResources.txtAttention, AppResources.txtTimeOutMiniGwSendingParametersMsg, AppResources.txtConfirm.ToUpper(), AppResources.txtCancel.ToUpper());
 
-                                    await this.PushPopupAsync(AlertChoose, true);
+                                    await Navigation.PushPopupAsync(AlertChoose, true);
 
                                     this.AlertChoose = null;
 
@@ -1427,7 +1425,7 @@ namespace Draderex
 
                                 Alert = new AlertPopup(AppResources.txtOperationComplete, AppResources.txtLampDeleted, false, true, false);
 
-                                await this.PushPopupAsync(Alert, true);
+                                await Navigation.PushPopupAsync(Alert, true);
 
                                 this.Alert = null;
 

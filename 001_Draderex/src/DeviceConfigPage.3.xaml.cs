@@ -11,7 +11,6 @@ using Xamarin.Forms;
 using System.Timers;
 using System.Runtime.ExceptionServices;
 using UXDivers.Artina.Shared;
-using UXDivers.Artina.Shared.Global;
 
 namespace Draderex
 {

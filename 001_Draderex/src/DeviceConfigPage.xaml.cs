@@ -1,8 +1,3 @@
-using Draderex.CustomViews;
-using Draderex.Lang;
-using Draderex.Models;
-using Draderex.Resources.AppConfig;
-using Draderex.Resources.Enums;
 using Plugin.BLE.Abstractions.Contracts;
 using Rg.Plugins.Popup.Extensions;
 using System;

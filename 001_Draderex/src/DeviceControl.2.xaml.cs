@@ -1,21 +1,17 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using DraderexApp.Resx;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.BLE.Abstractions.Contracts;
 using TouchTracking;
-using Draderex.Device;
 
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 
-using DraderexApp;
-using DraderexApp.View;
 
 namespace Draderex
 {
@@ -429,13 +425,13 @@ namespace Draderex
                     {
                         // The point is passed by ref, so a control may change it before the second
                         // control sees it.
-                        bool resultdrv1 = lstCustomControls[0].ManageTouchEvents(args, ref pt);
+                        lstCustomControls[0].ManageTouchEvents(args, ref pt);
                         // The second control is used only when currentdriver2 is above -1, and it
                         // must then exist at index 1. An out-of-range index is swallowed by the
                         // catch.
                         if (currentdriver2 > -1)
                         {
-                            bool resultdrv2 = lstCustomControls[1].ManageTouchEvents(args, ref pt);
+                            lstCustomControls[1].ManageTouchEvents(args, ref pt);
                         }
                     }
                 }

@@ -6,6 +6,79 @@ namespace	Draderex
 {
 	public	partial	class	DeviceControl	:	ContentPage
 	{
+        #region Layout
+        private Image btnBack;
+        private BoxView BoxLeft;
+        private Image imgLamp;
+        private Label lblLampNameLandPhone;
+        private Label lblLampName;
+        private Image btnRefresh;
+        private BoxView BoxRight;
+        private Label lblTitleEnOcean;
+        private Label lblEnOcean1;
+        private Label lblEnOcean2;
+        private Label lblEnOcean3;
+        private Grid Grid_EnOceanList;
+        private ActivityIndicator WaitIndicator;
+        private Label lblMsgError;
+        private SKCanvasView canvasView;
+        private Label lblTitleButton;
+        private Label lblTitleFunction;
+        private Label lblTitleDestination;
+        private Label lblTitleCommand;
+        private Label lblButtonA;
+        private Label lblButtonFunction_A;
+        private Label lblButtonDestination_A;
+        private Label lblButtonCommand_A;
+        private BoxView boxButtonCommand_A;
+        private Image imgEditButton_A;
+        private BoxView boxEditButton_A;
+        private Grid Grid_Button_A;
+        private Label lblButtonB;
+        private Label lblButtonFunction_B;
+        private Label lblButtonDestination_B;
+        private Label lblButtonCommand_B;
+        private BoxView boxButtonCommand_B;
+        private Image imgEditButton_B;
+        private BoxView boxEditButton_B;
+        private Grid Grid_Button_B;
+        private Label lblButtonC;
+        private Label lblButtonFunction_C;
+        private Label lblButtonDestination_C;
+        private Label lblButtonCommand_C;
+        private BoxView boxButtonCommand_C;
+        private Image imgEditButton_C;
+        private BoxView boxEditButton_C;
+        private Grid Grid_Button_C;
+        private Label lblButtonD;
+        private Label lblButtonFunction_D;
+        private Label lblButtonDestination_D;
+        private Label lblButtonCommand_D;
+        private BoxView boxButtonCommand_D;
+        private Image imgEditButton_D;
+        private BoxView boxEditButton_D;
+        private Grid Grid_Button_D;
+        private Grid ButtonsDetailsGrid;
+        private Label lblOptions;
+        private BoxView BoxViewOptions;
+        private BoxView BoxOptions;
+        private Image btnXOptions;
+        private Label lblXOptions;
+        private BoxView BoxXOptions;
+        private Grid FooterGrid;
+        private Grid grid;
+        private ColumnDefinition colLeft;
+        private ColumnDefinition colCenter;
+        private ColumnDefinition colRight;
+        private ColumnDefinition FooterGridColumn1;
+        private ColumnDefinition FooterGridColumn2;
+        private RowDefinition rw0;
+        private RowDefinition rw1;
+        private RowDefinition rw2;
+        private RowDefinition rw3;
+        private RowDefinition rw4;
+        #endregion
+
         /// <summary>
         /// Transparent boxes added after images in the same cell catch taps.
         /// </summary>

@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SkiaSharp.Views.Forms;
-using Draderex.Helpers;
 using System.Threading.Tasks;
 using SkiaSharp;
 using Rg.Plugins.Popup.Extensions;
-using Plugin.BLE.Abstractions.Extensions;
 using Plugin.BLE.Abstractions;
-using ZXing.Mobile;
 using ZXing;
 using Syncfusion.SfCalendar.XForms;
-using static Draderex.ProgressBarPage;
 
 namespace Draderex
 {

@@ -1,9 +1,6 @@
-using Draderex.Helpers;
-using Draderex.ViewModels;
 using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;
-using Plugin.BLE.Abstractions.Exceptions;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Linq;

@@ -58,6 +58,18 @@ namespace Draderex
             BllMasterName = Scene.BllMasterName;
         }
 
+        /// <summary>
+        /// Values of BllSceneDestionation: 1 = a lamp (the master), 2 = a group, 3 = the whole
+        /// network, 0 = none (see DestinationString).
+        /// </summary>
+        public enum EnumSceneDestionation
+        {
+            None = 0,
+            Lamp = 1,
+            Group = 2,
+            Network = 3
+        }
+
         public int BllIdScene { get; set; }
         public string BllNameScene { get; set; }
         public int BllIdSceneStart { get; set; }

@@ -1,9 +1,7 @@
-using Draderex.Business.BLE;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Draderex.Business;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Services;

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using UXDivers.Artina.Shared;
 using System.Threading.Tasks;
-using UXDivers.Artina.Shared.Interfaces;
 using Plugin.BLE.Abstractions.EventArgs;
 using Plugin.BLE.Abstractions;
 using Rg.Plugins.Popup.Extensions;
@@ -104,14 +103,14 @@ namespace Draderex
                     // Alert Network Changed
                     if (Alert == null)
                     {
-                        Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtNetworkChanged, FirstButtonIsVisible: false, SecondButtonIsVisible: false);
+                        Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtNetworkChanged);
                         await Navigation.PushPopupAsync(Alert);
                         Alert = null;
                     }
 
                     // The view model is rebuilt from the same scene, destination and stage, so the
                     // grid shows the newly received configuration.
-                    MyDashboard = new DynamicSceneDashboardViewModel(Scene: SelecetedScene.BllMasterName, Destination: SelecetedScene.BllSceneDestionation, MasterOrScenePhase: SelectedPhase, NotificationPage: true);
+                    MyDashboard = new DynamicSceneDashboardViewModel(MasterName: SelecetedScene.BllMasterName, SceneDestination: SelecetedScene.BllSceneDestionation, ScedeId: SelectedPhase, Checked: true);
                     this.BindingContext = MyDashboard;
 
                     if (App.CurrentConfiguration != null)
@@ -154,7 +153,7 @@ namespace Draderex
                 // rebuilt.
                 App.lstItemsSelected.Clear();
                 // Display List
-                MyDashboard = new DynamicSceneDashboardViewModel(Scene: SelecetedScene.BllMasterName, Destination: SelecetedScene.BllSceneDestionation, MasterOrScenePhase: SelectedPhase, NotificationPage: true);
+                MyDashboard = new DynamicSceneDashboardViewModel(MasterName: SelecetedScene.BllMasterName, SceneDestination: SelecetedScene.BllSceneDestionation, ScedeId: SelectedPhase, Checked: true);
                 this.BindingContext = MyDashboard;
 
                 // Display scene stage in navigation bar

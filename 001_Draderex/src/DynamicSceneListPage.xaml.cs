@@ -1,4 +1,3 @@
-using Draderex.Classes;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,4 @@
-using Draderex.Views.Shared;
-using Draderex.iOSSpecific;
 
-using ObbeTix.EffectSoftware.Core.Entities;
 
 using FFImageLoading.Forms;
 

@@ -7,9 +7,6 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System.Reflection;
 using TouchTracking;
-using Draderex.ViewModels.Scenes;
-using Draderex.ViewModels.DynamicScenes;
-using Draderex.BackEnds.Helpers;
 
 namespace Draderex
 {

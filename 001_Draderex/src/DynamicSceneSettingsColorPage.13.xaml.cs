@@ -1,4 +1,3 @@
-using FFImageLoading;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;
 using System;
@@ -6,7 +5,6 @@ using System.Linq;
 using TouchTracking;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SKColour = Draderex.Consts.SkiaColor;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 

@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace Draderex
 {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class DynamicSceneSettingsColorPage : ContentPage
 	{
 		/// <summary>

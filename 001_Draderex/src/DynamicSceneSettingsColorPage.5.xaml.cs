@@ -687,11 +687,11 @@ namespace Draderex
                         if (CurrentGroup == null)
                         {
                             // A lamp opens the popup as dynamic. A group opens it as non-dynamic.
-                            pop = new StaticSceneSettingsPopup(SelectedLamp, IsGroup: false,IsDynamic:true,IsText:false);
+                            pop = new StaticSceneSettingsPopup(SelectedLamp, IsGroup: false,ShowMenuStoredScene:true,ShowStoredScenes:false);
                         }
                         else
                         {
-                            pop = new StaticSceneSettingsPopup(SelectedLamp, IsGroup: true, IsDynamic: false, IsText: false);
+                            pop = new StaticSceneSettingsPopup(SelectedLamp, IsGroup: true, ShowMenuStoredScene: false, ShowStoredScenes: false);
                         }
 
                         await this.Navigation.PushPopupAsync(pop, true);

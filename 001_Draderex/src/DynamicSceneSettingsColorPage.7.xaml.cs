@@ -1,4 +1,3 @@
-using Draderex.Controls;
 using Rg.Plugins.Popup.Services;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
@@ -164,7 +163,7 @@ namespace Draderex
                     if (cntrl.ischangedDirect)
                     {
                         int valueDimmer = Convert.ToInt32(cntrl.valuedimmerDirect * 10);
-                        App.Bluetooth.CmdWriteColor(cntrl.CurrentDriver.BllAddress, valueDimmer, 0, 0, 0, commandDimmable: true);
+                        App.Bluetooth.CmdWriteColor(cntrl.CurrentDriver.BllAddress, valueDimmer, 0, 0, 0, false, true);
                         cntrl.ischangedDirect = false;
                         // The stored value is the scaled one, so 45 on the slider is stored as
                         // 450.
@@ -173,7 +172,7 @@ namespace Draderex
                     else if (cntrl.ischangedIndirect)
                     {
                         int valueDimmer = Convert.ToInt32(cntrl.valueDimmerIndirect * 10);
-                        App.Bluetooth.CmdWriteColor(cntrl.CurrentDriverIndirect.BllAddress, valueDimmer, 0, 0, 0, commandDimmable: true);
+                        App.Bluetooth.CmdWriteColor(cntrl.CurrentDriverIndirect.BllAddress, valueDimmer, 0, 0, 0, false, true);
                         cntrl.ischangedIndirect = false;
                         cntrl.CurrentDriverIndirect.BllWhiteValue = valueDimmer;
                     }

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Draderex
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DynamicSceneSettingsColorPage : ContentPage
 	{
 		private Grid grid;
@@ -56,12 +55,6 @@ namespace Draderex
 		private Image btnXOptions;
 		private Label lblXOptions;
 		private BoxView BoxXOptions;
-
-		public DynamicSceneSettingsColorPage ()
-		{
-			// The view tree is built entirely in code by the private InitializeComponent below.
-			this.InitializeComponent ();
-		}
 
 		private void InitializeComponent ()
 		{
@@ -157,6 +150,7 @@ namespace Draderex
 				Aspect = Aspect.AspectFit,
 				IsVisible = false
 			};
+			btnSwitch.GestureRecognizers.Add (CreateTap (async (s, e) => await btnSwitch_Clicked ()));
 			headerGrid.Children.Add (btnSwitch, 2, 0);
 
 			BoxRight = new BoxView {
@@ -168,6 +162,7 @@ namespace Draderex
 			// both share cell (2,0) beneath it.
 			BoxRight.GestureRecognizers.Add (CreateTap (btnRefresh_Tapped));
 			headerGrid.Children.Add (BoxRight, 2, 0);
+			headerGrid.RaiseChild (btnSwitch);
 
 			// Add(view, column, row) places the header at column 0, row 1.
 			grid.Children.Add (headerGrid, 0, 1);

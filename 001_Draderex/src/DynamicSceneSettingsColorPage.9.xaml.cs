@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using Draderex.Effects;
 using Xamarin.Forms.Xaml;
 using SkiaSharp;
 using TouchTracking;

@@ -8,12 +8,10 @@ namespace Draderex
     using Xamarin.Forms.Xaml;
     using Xamarin.Forms.Internals;
 
-    using Plugin.BLE.Abstractions.Exceptions;
     using Plugin.BLE.Abstractions.EventArgs;
 
     using Plugin.BLE.Abstractions;
     using Plugin.BLE.Abstractions.Contracts;
-    using Plugin.BLE.Abstractions.Extensions;
 
     using SkiaSharp;
     using SkiaSharp.Views.Forms;

@@ -6,7 +6,6 @@ using System;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Rg.Plugins.Popup.Pages;
-using ZXing.Net.Mobile.Forms;
 using ZXing.Common;
 using System.Threading.Tasks;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
 
-using Draderex.data;
-using Draderex.Views.EnOcean.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -135,6 +135,14 @@ namespace Draderex
             heterogeneous
         }
 
+        /// <summary>
+        /// Group kinds as the pages name them: a Normal group has lamps of one model only.
+        /// </summary>
+        public static class TypeEnum
+        {
+            public const GroupType Normal = GroupType.homogeneous;
+        }
+
 
         public GroupType Type { get { return grptype; } }
 

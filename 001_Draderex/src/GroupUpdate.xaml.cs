@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using System.Collections.Generic;
-using Draderex.Resx;
 using Plugin.BLE.Abstractions.Contracts;
 using Rg.Plugins.Popup.Extensions;
 using System.Threading.Tasks;

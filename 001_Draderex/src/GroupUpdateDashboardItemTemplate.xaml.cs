@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
-using Draderex.NetworkInfo;
-using Draderex.AppUser;
 using Draderex;
 
 namespace Draderex
@@ -129,7 +127,7 @@ namespace Draderex
                             {//It's a Dali lamp
                                 // A DALI lamp can join only a LampGroup. Any other group type
                                 // rejects it outright.
-                                if(App.GroupSelected.Type == UserGroup.EnumGroupType.LampGroup)    
+                                if(App.GroupSelected.Type == Group.GroupType.homogeneous)    
                                 {
                                     foreach(LampDetails lamp in App.GroupSelected.DevicesInGroup)
                                     {
@@ -179,7 +177,7 @@ namespace Draderex
                         {
                             if(detail.ListLampDrivers[0].BllSName.ToUpper() == "BLL DALI")
                             {
-                                if (App.GroupSelected.Type == UserGroup.EnumGroupType.LampGroup)
+                                if (App.GroupSelected.Type == Group.GroupType.homogeneous)
                                 {
                                     foreach (LampDetails lamp in App.GroupSelected.DevicesInGroup)
                                     {

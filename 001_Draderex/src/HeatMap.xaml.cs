@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Draderex.Resources;
 
 #pragma warning disable 4014
 namespace Draderex

@@ -1,5 +1,3 @@
-using Draderex.SkiaModels;
-using FFImageLoading;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Extensions;
 using SkiaSharp;

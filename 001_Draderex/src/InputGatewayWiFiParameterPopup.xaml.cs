@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 
 
 
-using Draderex.DLMS;
 
 namespace Draderex
 {

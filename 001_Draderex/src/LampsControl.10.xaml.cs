@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using ZXing;
-using ZXing.Net.Mobile.Forms;
 
 namespace Draderex
 {

@@ -1,11 +1,8 @@
 using System;
 using SkiaSharp.Views.Forms;
 using SkiaSharp;
-using Draderex.Helpers;
 using TouchTracking;
 using Xamarin.Forms;
-using Draderex.Services;
-using Draderex.Helpers.Netduino;
 using System.Linq;
 
 namespace Draderex

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using Plugin.Media;
-using ZXing.Net.Mobile.Forms;
 using ZXing.Common;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
@@ -15,7 +14,6 @@ using TouchTracking;
 
 namespace Draderex
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LampsControl : ContentPage
     {
         /// <summary>

@@ -1,7 +1,5 @@
-using Com.UXDivers.Artina.Controls;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.EventArgs;
-using Plugin.BLE.Abstractions.Exceptions;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System;

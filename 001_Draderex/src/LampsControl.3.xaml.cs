@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 
 namespace Draderex
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class LampsControl : ContentPage
 	{
 		/// <summary>
@@ -73,7 +72,7 @@ namespace Draderex
 										// That choice then applies to every driver of the lamp.
 										if (SelectedLamp.ListLampDrivers[0].BllSName.ToUpper() == "BLL DALI")
 										{
-											if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.White || App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGBW)
+											if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGB || App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGBW)
 											{
 												// Levels are rescaled from 0..255 to 0..1000 with
 												// integer division, which truncates. For example 128
@@ -130,7 +129,7 @@ namespace Draderex
 											// On non-DALI lamps a TW driver keeps its raw white
 											// and blue values. White and RGBW drivers get the
 											// 0..1000 rescale.
-											if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.White || App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGBW)
+											if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGB || App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGBW)
 											{
 												App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllWhiteSceneValue = SelectedLamp.ListLampDrivers[j].WhiteValue * 1000 / 255;
 											}
@@ -210,7 +209,7 @@ namespace Draderex
 									//BllWhiteSceneValue and RGB
                                     if (SelectedLamp.ListLampDrivers[0].BllSName.ToUpper() == "BLL DALI")
                                     {
-                                        if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.White || App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGBW)
+                                        if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGB || App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGBW)
                                         {
                                             // If any of the four levels is negative, the whole new
                                             // scene is stored as zeros rather than clamping
@@ -265,7 +264,7 @@ namespace Draderex
                                     }
                                     else
                                     {
-                                        if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.White || App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGBW)
+                                        if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGB || App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ControlType == ControlDriver.RGBW)
                                         {
                                             if (SelectedLamp.ListLampDrivers[j].WhiteValue < 0 || SelectedLamp.ListLampDrivers[j].RedValue < 0 || SelectedLamp.ListLampDrivers[j].GreenValue < 0 || SelectedLamp.ListLampDrivers[j].BlueValue < 0)
                                             {

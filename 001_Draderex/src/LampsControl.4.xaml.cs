@@ -14,7 +14,6 @@ using Plugin.BLE.Abstractions.Contracts;
 
 namespace Draderex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LampsControl : ContentPage
     {
         bool CheckDeviceNameInserted(string NewName)
@@ -429,7 +428,6 @@ namespace Draderex
             lblMsgError.IsVisible = false;
         }
 
-        bool isStrartIntialization = false;
 
         public async void InitApplication()
         {

@@ -12,7 +12,6 @@ using static Draderex.App;
 
 namespace Draderex
 {	
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class LampsControl : ContentPage
 	{
         /// <summary>

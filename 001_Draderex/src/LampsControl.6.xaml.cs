@@ -1,4 +1,3 @@
-using BleStandard;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System;

@@ -1,12 +1,8 @@
-using Draderex.ClassBLE;
-using Leadinglight.SXR200.Core;
-using Plugin.BLE.Abstractions.Exceptions;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Configuration = Draderex.ClassBLE.Configuration;
 
 namespace Draderex
 {

@@ -10,9 +10,7 @@ using System.Net.Http.Headers;
 
 using ZXing;
 using ZXing.Common;
-using ZXing.Mobile;
 using ZXing.QrCode;
-using ZXing.Net.Mobile.Forms;
 using ZXing.QrCode.Internal;
 
 using System.Net.NetworkInformation;
@@ -23,7 +21,6 @@ using Plugin.Media.Abstractions;
 
 using Plugin.BLE.Abstractions;
 using Plugin.BLE;
-using Plugin.BLE.Abstractions.Exceptions;
 using Plugin.BLE.Abstractions.Contracts;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
@@ -31,12 +28,9 @@ using SkiaSharp.Views.Forms;
 using Syncfusion.SfCalendar.XForms;
 using System.ServiceModel;
 
-using Plugin.BLE.Abstractions.Extensions;
 
 using TouchTracking;
-using static Draderex.LampsControl.CurrentControlManagement;
 
-using FFImageLoading;
 using FFImageLoading.Forms;
 
 namespace Draderex

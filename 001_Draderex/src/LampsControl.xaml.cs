@@ -6,14 +6,10 @@ using UXDivers.Artina.Shared;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.BLE.Abstractions.Contracts;
-using Plugin.BLE.Abstractions.Exceptions;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Extensions;
-using FFImageLoading;
-using FFImageLoading.Helpers;
-using ZXing.Net.Mobile.Forms;
 using ZXing.OneD;
 using System.Text.RegularExpressions;
 

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using UXDivers.Artina.Shared.Shared;
 
 namespace Draderex
 {

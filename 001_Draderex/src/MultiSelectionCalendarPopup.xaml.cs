@@ -123,7 +123,7 @@ namespace Draderex
             }
         }
 
-        void Calendar_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        void Calendar_SelectionChanged(object sender, Syncfusion.SfCalendar.XForms.SelectionChangedEventArgs e)
         {
             try
             {

@@ -326,10 +326,11 @@ namespace Draderex
 
                 TagLampCounter = 0;
                 TagLampDriverCounter = 0;
-                // Only the lamp list is reset before parsing. Keys, group names, the broadcast
-                // flag and IsAlexaConfigured are overwritten only by tags present in the string,
-                // so a tag missing from it leaves the earlier value in place.
+                // Only the lamp and circadian lists are reset before parsing. Keys, group names,
+                // the broadcast flag and IsAlexaConfigured are overwritten only by tags present in
+                // the string, so a tag missing from it leaves the earlier value in place.
                 AppBllNetworkDetails.ListNwkLamps.Clear();
+                ListCircadianCycles.Clear();
 
 
 
@@ -1228,8 +1229,8 @@ namespace Draderex
         {
             // Writes the XML that SetNetworkFromCurrentConfig reads. Unlike
             // UpdateConfigurationString, it writes no cloud:alexa, cloud:circadian,
-            // bll:bllalexamanagement or EnOcean elements. Its power-on commands carry three fields
-            // instead of four. Those settings are therefore absent when this string is read back.
+            // bll:bllalexamanagement or EnOcean elements. Those settings are therefore absent when
+            // this string is read back.
             try
             {
                 XmlParse xmlLib = new XmlParse();
@@ -1383,11 +1384,11 @@ namespace Draderex
                                 XmlData += "<bll:bllpowerontxcommands>";
                             foreach (PowerOnTxCommand pItem in lamdrivItem.ListDriverPowerOnTxCommands)
                             {
-                                // There are three fields here: delay#effect#destination.
-                                // UpdateConfigurationString adds the master as a fourth.
+                                // Four fields, delay#effect#destination#master, as every reader
+                                // (new PowerOnTxCommand) and UpdateConfigurationString expect.
                                 XmlData +=
                                 "<bll:bllidpowerontxcommand" + pItem.IDPowerOnTxCommand.ToString() + ">" + pItem.DelayTime.ToString() + "#" +
-                                pItem.Effect + "#" + pItem.Destination + "</bll:bllidpowerontxcommand" + pItem.IDPowerOnTxCommand.ToString() + ">";
+                                pItem.Effect + "#" + pItem.Destination + "#" + pItem.Master + "</bll:bllidpowerontxcommand" + pItem.IDPowerOnTxCommand.ToString() + ">";
                             }
                             if (lamdrivItem.ListDriverPowerOnTxCommands.Count > 0)
                                 XmlData += "</bll:bllpowerontxcommands>";

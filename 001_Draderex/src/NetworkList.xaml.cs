@@ -1,4 +1,3 @@
-using Draderex.Helper;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Draderex.Droid;
 using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Rg.Plugins.Popup.Extensions;
@@ -13,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Draderex
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PowerOnTxCommandSettingsPage : ContentPage
 	{
         //Send DelayTime and read the value
@@ -41,19 +39,19 @@ namespace Draderex
                         // padded to four digits, e.g. "12" → "0012". If there is no driver or the
                         // address isn't numeric, this throws and the catch ends the attempt
                         // without reporting to the caller.
-                        await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WI102" + "65535", true);
+                        await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WI102" + "65535", true);
                     }
                     else
                     {
                         // D5 pads to the five-digit field, e.g. 90 → "00090".
                         strDelayTime = Power.DelayTime.ToString("D5");
-                        await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WI102" + Power.DelayTime.ToString("D5"), true);
+                        await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WI102" + Power.DelayTime.ToString("D5"), true);
                     }
 
                     //Delay to read after send
                     await Task.Delay(WAIT_NEXT_COMMAND);
 
-                    await App.Bluetooth.GetDelayTimePowerOnTxCommandFindOperation(Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4"));
+                    await App.Bluetooth.GetDelayTimePowerOnTxCommandFindOperation(LampMaster.ListLampDrivers[0].BllAddress);
 
                     AttemptsCounter++;
 
@@ -81,12 +79,12 @@ namespace Draderex
                         // ON and OFF send the same WS112 value and differ only in the WS113 value
                         // sent by SendEffect2ForPowerOnTxCommand.
                         strEffect1 = "WF100";
-                        await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS112" + "WF100", true);
+                        await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS112" + "WF100", true);
                     }
                     else if (Power.Effect == "OFF")
                     {
                         strEffect1 = "WF100";
-                        await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS112" + "WF100", true);
+                        await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS112" + "WF100", true);
                     }
                     else if (GridDimmer.BackgroundColor == Color.FromHex("#88FFFFFF"))
                     {
@@ -94,7 +92,7 @@ namespace Draderex
                         if (lblDimmer.IsVisible && lblDimmer.Text != "")
                         {
                             strEffect1 = "WI106";
-                            await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS112" + "WI106", true);
+                            await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS112" + "WI106", true);
                         }
                     }
                     else if (GridScene.BackgroundColor == Color.FromHex("#88FFFFFF"))
@@ -105,14 +103,14 @@ namespace Draderex
                             string SceneId = GetSceneIdFromName(lblScene.Text).ToString("D3");
 
                             strEffect1 = "GS" + SceneId;
-                            await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS112" + "GS" + SceneId, true);
+                            await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS112" + "GS" + SceneId, true);
                         }
                     }
 
                     //Delay to read after send
                     await Task.Delay(WAIT_NEXT_COMMAND);
 
-                    await App.Bluetooth.GetEffect1PowerOnTxCommandFindOperation(Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4"));
+                    await App.Bluetooth.GetEffect1PowerOnTxCommandFindOperation(LampMaster.ListLampDrivers[0].BllAddress);
 
                     AttemptsCounter++;
 
@@ -140,12 +138,12 @@ namespace Draderex
                         // Each WS113 value fills five characters, so ON and OFF are padded with
                         // spaces and a scene sends five spaces.
                         strEffect2 = "1    ";
-                        await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS113" + "1    ", true);
+                        await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS113" + "1    ", true);
                     }
                     else if (Power.Effect == "OFF")
                     {
                         strEffect2 = "0    ";
-                        await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS113" + "0    ", true);
+                        await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS113" + "0    ", true);
                     }
                     else if (GridDimmer.BackgroundColor == Color.FromHex("#88FFFFFF"))
                     {
@@ -156,7 +154,7 @@ namespace Draderex
                             // before parsing; 87 becomes 870 and is sent as "00870". A label with
                             // no number throws, and the catch ends the retries.
                             strEffect2 = ConvertDimmerValueForCommand(Convert.ToInt32(lblDimmer.Text.Substring(0, lblDimmer.Text.Length - 1))).ToString("D5");
-                            await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS113" + strEffect2, true);
+                            await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS113" + strEffect2, true);
                         }
                     }
                     else if (GridScene.BackgroundColor == Color.FromHex("#88FFFFFF"))
@@ -164,14 +162,14 @@ namespace Draderex
                         if (lblScene.IsVisible && lblScene.Text != "")
                         {
                             strEffect2 = "     ";
-                            await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS113" + "     ", true);
+                            await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS113" + "     ", true);
                         }
                     }
 
                     //Delay to read after send
                     await Task.Delay(WAIT_NEXT_COMMAND);
 
-                    await App.Bluetooth.GetEffect2PowerOnTxCommandFindOperation(Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4"));
+                    await App.Bluetooth.GetEffect2PowerOnTxCommandFindOperation(LampMaster.ListLampDrivers[0].BllAddress);
 
                     AttemptsCounter++;
 
@@ -210,7 +208,7 @@ namespace Draderex
                                 }
                             }
                             strDestination = "N" + Address;
-                            await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS111" + "N" + Address, true);
+                            await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS111" + "N" + Address, true);
                         }
                     }
                     else if (GridGroups.BackgroundColor == Color.FromHex("#88FFFFFF"))
@@ -220,19 +218,19 @@ namespace Draderex
                             // The group id is repeated four times, e.g. id 3 → "G3333".
                             string GroupId = CurrentNetwork.GetGroupId(lblGroups.Text).ToString() + CurrentNetwork.GetGroupId(lblGroups.Text).ToString() + CurrentNetwork.GetGroupId(lblGroups.Text).ToString() + CurrentNetwork.GetGroupId(lblGroups.Text).ToString();
                             strDestination = "G" + GroupId;
-                            await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS111" + "G" + GroupId, true);
+                            await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS111" + "G" + GroupId, true);
                         }
                     }
                     else if (GridBroadcast.BackgroundColor == Color.FromHex("#88FFFFFF"))
                     {
                         strDestination = "NFFFF";
-                        await App.Bluetooth.SendCommand("SMS LN" + Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4") + "WS111" + "NFFFF", true);
+                        await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS111" + "NFFFF", true);
                     }
 
                     //Delay to read after send
                     await Task.Delay(WAIT_NEXT_COMMAND);
 
-                    await App.Bluetooth.GetDestinationPowerOnTxCommandFindOperation(Convert.ToInt32(LampMaster.ListLampDrivers[0].BllAddress).ToString("D4"));
+                    await App.Bluetooth.GetDestinationPowerOnTxCommandFindOperation(LampMaster.ListLampDrivers[0].BllAddress);
 
                     AttemptsCounter++;
 

@@ -1,12 +1,9 @@
 using System;
-using Draderex.BLE;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Draderex.DataManager;
 
 namespace Draderex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PowerOnTxCommandSettingsPage : ContentPage
     {
         /// <summary>

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using App;
 using Xamarin.Forms;
 
 namespace Draderex

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Draderex.PopUp;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -348,7 +347,7 @@ namespace Draderex
                     fManager.Deletefile("zerotier", FolderType.ApplicationData);
                 }
 
-                await fManager.SaveTextAsync(strNewFileZeroTier, FolderType.ApplicationData, "zerotier");
+                await fManager.SaveTextAsync(strNewFileZeroTier, FolderType.ApplicationData, "zerotier", false);
             }
             catch (Exception ex)
             {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using ZXing.Net.Mobile;
-using ZXing.Net.Mobile.Forms;
 using ZXing.Mobile;
 using Plugin.BLE.Abstractions.Contracts;
 

@@ -1,5 +1,3 @@
-using Draderex.Business.Mqtt;
-using Draderex.Framework;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System;
@@ -8,10 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Draderex.ScheduleLampControlPage;
 using TouchTracking;
-using Draderex.lampmodel;
-using Draderex.View.Templates;
 using Plugin.Media.Abstractions;
-using static Draderex.View.Templates.TwControlPage;
 
 namespace Draderex
 {

@@ -1,5 +1,3 @@
-using Draderex.Business;
-using Draderex.Droid.Adapters;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System;

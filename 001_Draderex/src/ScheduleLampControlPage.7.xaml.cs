@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Draderex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ScheduleLampControlPage : ContentPage
     {
         private Grid grid;
@@ -179,6 +178,9 @@ namespace Draderex
             };
             Grid.SetRow(btnSwitch, 0);
             Grid.SetColumn(btnSwitch, 2);
+            TapGestureRecognizer switchTap = new TapGestureRecognizer();
+            switchTap.Tapped += async (s, e) => await btnSwitch_Clicked();
+            btnSwitch.GestureRecognizers.Add(switchTap);
             headerGrid.Children.Add(btnSwitch);
 
             BoxRight = new BoxView
@@ -192,6 +194,7 @@ namespace Draderex
             refreshTap.Tapped += btnRefresh_Tapped;
             BoxRight.GestureRecognizers.Add(refreshTap);
             headerGrid.Children.Add(BoxRight);
+            headerGrid.RaiseChild(btnSwitch);
 
             grid.Children.Add(headerGrid);
 

@@ -4,10 +4,6 @@ using Xamarin.Forms.Xaml;
 using SkiaSharp.Views.Forms;
 using TouchTracking;
 using SkiaSharp;
-using Message;
-using SchedulerModel;
-using static MessagesData.MessagesData;
-using B;
 
 namespace Draderex
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Draderex.resources;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using App;
 using Xamarin.Forms;
 
 namespace Draderex

@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Threading.Tasks;
-using Draderex.BLE;
 using System.Runtime.CompilerServices;
 using Rg.Plugins.Popup.Extensions;
 using Draderex;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Rg.Plugins.Popup.Events;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using UXDivers.Artina.Shared;

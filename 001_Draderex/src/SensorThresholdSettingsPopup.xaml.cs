@@ -2,7 +2,6 @@ using System;
 
 namespace Draderex
 {
-[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\Popup\\SensorThresholdSettingsPopup.xaml")]
 public partial class SensorThresholdSettingsPopup : global::Rg.Plugins.Popup.Pages.PopupPage {
     
     App.EndOperationEventArgs Event;

@@ -1,4 +1,3 @@
-using Draderex.Interfaces;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using System;

@@ -9,6 +9,7 @@ using System.Windows;
 using System.ServiceModel;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
+using Rg.Plugins.Popup.Extensions;
 using System.Resources;
 
 namespace Draderex

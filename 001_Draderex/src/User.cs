@@ -15,5 +15,13 @@ namespace Draderex
             this.Name = name;
             this.Avatar = avatar;
         }
+
+        /// <summary>
+        /// User kinds as the pages name them (values of AppUser.Typeusr).
+        /// </summary>
+        public static class UserType
+        {
+            public const AppUser.Typeusr ADMIN = AppUser.Typeusr.Administrator;
+        }
     }
 }

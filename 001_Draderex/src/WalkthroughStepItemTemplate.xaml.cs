@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using UXDivers.Artina.Shared.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -18,7 +18,7 @@ namespace Draderex
             try
             {
                 
-                ws = new AxGenericWebServiceClient();
+                ws = new AxGenericWebServiceClient(AxGenericWebServiceClient.EndpointConfiguration.BasicHttpBinding_IAxGenericWebService, App.Settings.WsAddress);
                 ws.Endpoint.Binding.CloseTimeout = new TimeSpan(0, 0, App.Settings.SecCloseTimeout);
                 ws.Endpoint.Binding.OpenTimeout = new TimeSpan(0, 0, App.Settings.SecOpenTimeout);
                 ws.Endpoint.Binding.ReceiveTimeout = new TimeSpan(0, 0, App.Settings.SecReceiveTimeout);

@@ -15,7 +15,7 @@ namespace UXDivers.Artina.Shared
 
 		public ArtinaTimePickerRenderer()
 		{
-			LicenseManager.VerifyUIKitInitialized();
+			Licensing.LicenseManager.VerifyUIKitInitialized();
 			// The helper passes the computed gravity back through SetTextAlignment.
 			_helper = new PickerRendererHelper(SetTextAlignment);
 		}

@@ -2,8 +2,6 @@ namespace Draderex.wsGeneric {
     using System;
     
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public partial class AxGenericWebServiceClient : System.ServiceModel.ClientBase<IAxGenericWebService>, IAxGenericWebService {
 
         public void SubscriptionManageAsync(string wsPassword, string beaconList, string IDUtente, string userNameSw, string passwordSw, short operationType, object userState) {

@@ -1,8 +1,6 @@
 namespace Draderex.wsGeneric {
     
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     public partial class AxGenericWebServiceClient : System.ServiceModel.ClientBase<IAxGenericWebService>, IAxGenericWebService {
         
         private partial class AxGenericWebServiceClientChannel : System.ServiceModel.ClientBase<IAxGenericWebService>.ChannelBase<IAxGenericWebService>, IAxGenericWebService {

@@ -5,7 +5,6 @@ using Android.Views;
 
 using Android.App;
 using Android.Graphics;
-using Java.Lang.Reflect;
 
 
 namespace UXDivers.Artina.Shared.Droid

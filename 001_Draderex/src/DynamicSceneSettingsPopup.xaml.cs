@@ -115,17 +115,17 @@ namespace Draderex
                         #region Setta il Master Address e il Master Name
                         switch (pDynamicSceneLamp.BllSceneDestionation)
                         {
-                            case (int)Draderex.Constants.AddressingModes.PointToPointAddressing: //LAMP
+                            case (int)App.SceneDestination.Lamp: //LAMP
                                 pDynamicSceneProject.BllMasterAddress = Lamp.ListLampDrivers[0].BllAddress;
                                 pDynamicSceneProject.BllMasterName = Lamp.LampName;
                                 break;
-                            case (int)Draderex.Constants.AddressingModes.GroupcastAddressing: //GROUP
+                            case (int)App.SceneDestination.Group: //GROUP
                                 // A group scene's address joins the driver's four group ids, and
                                 // its name comes from the first group id alone.
                                 pDynamicSceneProject.BllMasterAddress = Lamp.ListLampDrivers[0].BllFirstGroupId + Lamp.ListLampDrivers[0].BllSecondGroupId + Lamp.ListLampDrivers[0].BllThirdGroupId + Lamp.ListLampDrivers[0].BllFourthGroupId;
                                 pDynamicSceneProject.BllMasterName = App.CurrentConfiguration.GetGroupName(Lamp.ListLampDrivers[0].BllFirstGroupId[0]);
                                 break;
-                            case (int)Draderex.Constants.AddressingModes.BroadcastAddressing: //NETWORK
+                            case (int)App.SceneDestination.Network: //NETWORK
                                 // A network-wide scene gets a fixed address and the network name.
                                 pDynamicSceneProject.BllMasterAddress = "FFFF";
                                 pDynamicSceneProject.BllMasterName = App.CurrentConfiguration.AppBllNetworkDetails.NwkName;

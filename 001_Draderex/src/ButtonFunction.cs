@@ -1,0 +1,13 @@
+namespace Draderex
+{
+    /// <summary>
+    /// Function of a switch button, as the numeric code kept in SwitchBll's strButtonFunction.
+    /// </summary>
+    public enum ButtonFunction
+    {
+        Disabled,
+        OnOffToggle,
+        MultiClick,
+        OnOffDimm
+    }
+}

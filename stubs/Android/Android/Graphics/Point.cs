@@ -1,0 +1,20 @@
+// Stand-in for Android.Graphics.Point (Mono.Android): an integer point the display fills in.
+namespace Android.Graphics
+{
+    public class Point : Java.Lang.Object
+    {
+        public Point()
+        {
+        }
+
+        public Point(int x, int y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public int X { get; set; }
+
+        public int Y { get; set; }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Draderex.Tests
+{
+    /// <summary>
+    /// Boots the app through the head on the device stand-in, as `dotnet run --project
+    /// stubs/AndroidDevice` does, with its own app folder; Restart keeps the folder.
+    /// </summary>
+    public sealed class Phone : IDisposable
+    {
+        public string Home { get; }
+        public AndroidDevice.Device Device { get; private set; }
+
+        public Phone()
+        {
+            Home = Path.Combine(Path.GetTempPath(), "draderex-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Home);
+            Environment.SetEnvironmentVariable("DRADEREX_HOME", Home);
+            Start();
+        }
+
+        void Start()
+        {
+            Device = new AndroidDevice.Device();
+            Device.Start();
+        }
+
+        public void Restart()
+        {
+            Device.Dispose();
+            Start();
+        }
+
+        public string Screen => Device.Screen();
+
+        public string Do(string command) => Device.Execute(command);
+
+        public void Dispose()
+        {
+            Device.Dispose();
+            Directory.Delete(Home, true);
+        }
+    }
+}
