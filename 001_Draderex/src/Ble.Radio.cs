@@ -1,6 +1,3 @@
-// Built once stubs/Plugin.BLE has the radio (connect, services, characteristics): the symbol
-// PLUGIN_BLE_RADIO turns it on. Without it Ble finds devices but never opens a link.
-#if PLUGIN_BLE_RADIO
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -126,4 +123,3 @@ namespace Draderex
         }
     }
 }
-#endif

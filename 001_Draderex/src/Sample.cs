@@ -9,13 +9,14 @@ namespace Draderex
     /// </summary>
     public class Sample
     {
-        public Sample(string name, Type pageType, string backgroundImage, string icon, bool isModal, bool isHighlighted, bool isNew, Action<INavigation> customNavigation, bool isHidden)
+        public Sample(string name, Type pageType, string backgroundImage, string icon, bool isModal, bool isNew, bool isSelected, Action<INavigation> customNavigation, bool isHidden)
         {
             Name = name;
             PageType = pageType;
             BackgroundImage = backgroundImage;
             Icon = icon;
             IsModal = isModal;
+            IsNew = isNew;
             CustomNavigation = customNavigation;
         }
 
@@ -24,6 +25,14 @@ namespace Draderex
         public string BackgroundImage { get; set; }
         public string Icon { get; set; }
         public bool IsModal { get; set; }
+        /// <summary>
+        /// A device entry: true while the device is at its factory identity.
+        /// </summary>
+        public bool IsNew { get; set; }
+        /// <summary>
+        /// A device entry: how far its reset has gone (3 = done).
+        /// </summary>
+        public int StateCmdSent { get; set; }
         public Action<INavigation> CustomNavigation { get; set; }
     }
 }

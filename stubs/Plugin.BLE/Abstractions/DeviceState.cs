@@ -1,8 +1,10 @@
-// Stand-in for Plugin.BLE: a device's connection state (only the state the app tests for).
+// Stand-in for Plugin.BLE: a device's connection state.
 namespace Plugin.BLE.Abstractions
 {
     public enum DeviceState
     {
         Disconnected,
+        Connecting,
+        Connected,
     }
 }
