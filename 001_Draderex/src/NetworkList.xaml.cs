@@ -282,6 +282,8 @@ namespace Draderex
                     }
                     else
                     {
+                        // The password is answered: the next input popup asks for a network name again.
+                        isPasswdSet = false;
                         if (((String)e.Data) == "")
                         {
                             App.CurrentUser.pwd = "STATIC_PASSWORD_PLACEHOLDER";
@@ -310,8 +312,9 @@ namespace Draderex
                 if (str1 == AppResources.txtImportFromLocalUser)
                 {
                     App.Settings.ImportNetworkFromLocalUser();
-                    listNetwork.HeightRequest = (int)ListViewRowHeight * App.Networks.ListNetwork.Count();
-                    this.BindingContext = App.Networks;
+                    MyNetworkList = new NetworkListViewModel();
+                    listNetwork.HeightRequest = (int)ListViewRowHeight * MyNetworkList.NetworksAvaiable.Count();
+                    this.BindingContext = MyNetworkList;
                 }
                 if (str1 == AppResources.txtCreateNewNetwork)
                 {

@@ -62,8 +62,8 @@ namespace Draderex
 
                             if (TempNetwork.IDParent == "")
                             {
-                                // Local users never get the bin icon.
-                                TempNetwork.IsBinVisible = false;
+                                // Local users delete their networks on this device only.
+                                TempNetwork.IsBinVisible = true;
                                 NetworksAvaiable.Add(TempNetwork);
                             }
                         }

@@ -110,6 +110,7 @@ namespace Draderex
                 // would run each event twice.
                 App.EndOperation += App_EndOperation;
                 NavigationBar.btnPrevious_EventClick += NavigationBar_btnPrevious_EventClick;
+                NavigationBar.btnSave_EventClick += btnDone_Tapped;
             }
             catch (Exception)
             {
@@ -128,6 +129,7 @@ namespace Draderex
                 // reacting to popups raised by other pages.
                 App.EndOperation -= App_EndOperation;
                 NavigationBar.btnPrevious_EventClick -= NavigationBar_btnPrevious_EventClick;
+                NavigationBar.btnSave_EventClick -= btnDone_Tapped;
             }
             catch (Exception)
             {
@@ -193,6 +195,12 @@ namespace Draderex
 
         private void SetCheckForAll(bool check)
         {
+            foreach (LampDetails cl in MyDashboard.DashboardMutipleTilesList)
+                if (cl.IdLamp != null)
+                    cl.IsChecked = check;
+            // Rebinding rebuilds the tiles, so their check marks follow.
+            BindingContext = null;
+            BindingContext = MyDashboard;
         }
         private async Task AcceptChanges()
         {
@@ -246,6 +254,9 @@ namespace Draderex
         }
         private void CheckButtonState(bool IsButtonAvaiable = true)
         {
+            // Save asks for confirmation; it is offered once a tile has been changed.
+            NavigationBar.IsSaveVisible = IsButtonAvaiable;
+            NavigationBar.IsSaveEnabled = IsButtonAvaiable && hascanged;
         }
 
 
@@ -287,7 +298,11 @@ namespace Draderex
 
         private async void btnDone_Tapped(object sender, EventArgs e)
         {
-
+            if (AlertChoose == null)
+            {
+                AlertChoose = new AlertChoosePopup(AppResources.txtAttention, AppResources.txtConfirmUpdateNwk, AppResources.txtConfirm, AppResources.txtCancel);
+                await Navigation.PushPopupAsync(AlertChoose, true);
+            }
         }
 
         #endregion

@@ -34,6 +34,12 @@ namespace Draderex
                 // The tap recognizer sits on the root element, so sender is this tile; its binding
                 // context must be a LampDetails, otherwise the cast throws and no event is raised.
                 detail = (LampDetails)((ProfileLampsItemTemplate)sender).BindingContext;
+                // A checked tile stays in the network, an unchecked one is removed on save. An
+                // empty padding tile (no id) is not toggled.
+                if (detail.IdLamp == null)
+                    return;
+                detail.IsChecked = !detail.IsChecked;
+                CheckFlag.IsVisible = detail.IsChecked;
 
                 Event = new App.EndOperationEventArgs(App.EnumEventType.EventTouchItem);
                 // Data carries the app-wide selected count at tap time, not anything taken from

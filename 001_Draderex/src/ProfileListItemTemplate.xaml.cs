@@ -61,5 +61,22 @@ namespace Draderex
             
             }
         }
+        async void btnClone_Tapped(object sender, EventArgs e)
+        {
+            try
+            {
+                // Asks ProfileNetwork for a copy of this network under a new name.
+                await AnimateItem(btnClone, 500);
+                var data = (NetworkInfo)BindingContext;
+                Event = new EndOperationEventArgs(EnumEventType.EventTouchItem)
+                {
+                    Data = data.IsOwner
+                };
+                RaiseEvent(data, Event);
+            }
+            catch (Exception)
+            {
+            }
+        }
     }
 }

@@ -292,6 +292,8 @@ namespace Draderex
                         App.Settings.SaveListNetworks();
                         await App.Settings.SaveCompressionConfigurationFile(Network.IDNetwork, Network.ConfigurationString);
                         App.Settings.CheckIfRefreshcloud(Network.IDNetwork);
+                        // The copy is profiled next: which lamps and groups stay in it.
+                        await Navigation.PushAsync(new ProfileLamps(Network));
                     }
                 }
                 else

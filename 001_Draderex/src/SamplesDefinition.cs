@@ -138,7 +138,9 @@ namespace Draderex
                                 {
                                      new Sample(AppResources.titleGroups, typeof(GroupList), SampleData.DashboardImagesList[2],"\ue8f0", false, false,false,null,false),          
                                      new Sample(AppResources.titleDynamicScenes, typeof(DynamicSceneListPage), SampleData.DashboardImagesList[2],"\ue429", false, false,false,null,false),
-                                     new Sample(AppResources.titleScanList, typeof(DeviceScanListPage), SampleData.DashboardImagesList[2],"\ue896", false, false,false,null,false)
+                                     new Sample(AppResources.titleScanList, typeof(DeviceScanListPage), SampleData.DashboardImagesList[2],"\ue896", false, false,false,null,false),
+                                     new Sample(AppResources.titleConfigGateway, typeof(IPConfig), SampleData.DashboardImagesList[2],"\ue8b8", false, false,false,null,false),
+                                     new Sample(AppResources.titleProfileNetwork, typeof(ProfileNetwork), SampleData.DashboardImagesList[2],"\ue226", false, false,false,null,false)
                                 }
                 });
 
@@ -226,7 +228,9 @@ namespace Draderex
                             SamplesList = new List<Sample>
                                 {
                                     new Sample(AppResources.titleLoginLogout, typeof(LogOff), SampleData.DashboardImagesList[5],"\ue897", true, false,false,null,false),
-                                    new Sample(AppResources.titleAccount, typeof(AccountProfilePage), SampleData.DashboardImagesList[2], "\ue7fd", false, false,false,null,false)                
+                                    new Sample(AppResources.titleAccount, typeof(AccountProfilePage), SampleData.DashboardImagesList[2], "\ue7fd", false, false,false,null,false),
+                                    new Sample(AppResources.titleCloudUpdate, typeof(CloudUpdatePage), SampleData.DashboardImagesList[2], "\ue2c3", false, false,false,null,false),
+                                    new Sample(AppResources.titleModBasic, typeof(SwitchToBasicModePage), SampleData.DashboardImagesList[5],"\ue892", true, false,false,null,false)
                                 }
                         });
                     }
@@ -317,6 +321,8 @@ namespace Draderex
                                     new Sample(AppResources.titleDynamicScenes, typeof(DynamicSceneListPage), SampleData.DashboardImagesList[2],"\ue429", false, false,false,null,false),
                                     new Sample(AppResources.titlePowerOnTxCommand, typeof(PowerOnTxCommandListPage), SampleData.DashboardImagesList[2],"\ue8b9", false, false,false,null,false),
                                     new Sample(AppResources.titleEnOcean, typeof(EnOceansListPage), SampleData.DashboardImagesList[2],"\ue871", false, false,false,null,false),
+                                    new Sample(AppResources.titleCircadianCycle, typeof(CircadianConfigurationListPage), SampleData.DashboardImagesList[2],"\ue425", false, false,false,null,false),
+                                    new Sample(AppResources.titleScheduling, typeof(SchedulesListPage), SampleData.DashboardImagesList[2],"\ue916", false, false,false,null,false),
                                     new Sample(AppResources.titleScanList, typeof(DeviceScanListPage), SampleData.DashboardImagesList[2],"\ue896", false, false,false,null,false)
                                 }
                         });
@@ -337,6 +343,8 @@ namespace Draderex
                                     new Sample(AppResources.titleDynamicScenes, typeof(DynamicSceneListPage), SampleData.DashboardImagesList[2],"\ue429", false, false,false,null,false),
                                     new Sample(AppResources.titlePowerOnTxCommand, typeof(PowerOnTxCommandListPage), SampleData.DashboardImagesList[2],"\ue8b9", false, false,false,null,false),
                                     new Sample(AppResources.titleEnOcean, typeof(EnOceansListPage), SampleData.DashboardImagesList[2],"\ue871", false, false,false,null,false),
+                                    new Sample(AppResources.titleCircadianCycle, typeof(CircadianConfigurationListPage), SampleData.DashboardImagesList[2],"\ue425", false, false,false,null,false),
+                                    new Sample(AppResources.titleScheduling, typeof(SchedulesListPage), SampleData.DashboardImagesList[2],"\ue916", false, false,false,null,false),
                                     new Sample(AppResources.titleScanList, typeof(DeviceScanListPage), SampleData.DashboardImagesList[2],"\ue896", false, false,false,null,false)
                                 }
                         });
@@ -370,6 +378,8 @@ namespace Draderex
                     Badge = 0,
                     SamplesList = new List<Sample>
                                 {
+                                    new Sample(AppResources.titleNews, typeof(ArticlesListPage), SampleData.DashboardImagesList[4],"\ue926", false, false,false,null,false),
+                                    new Sample(AppResources.titleWalkthrough, typeof(WalkthroughPage), SampleData.DashboardImagesList[4],"\ue8fd", true, false,false,null,false),
                                     new Sample(AppResources.titleCustomerService, typeof(ContactsPage), SampleData.DashboardImagesList[4],"\ue7ef", false, false,false,null,false)
                                 }
                 });

@@ -15,16 +15,20 @@ namespace Draderex.Tests
         public string Home { get; }
         public AndroidDevice.Device Device { get; private set; }
 
-        public Phone()
+        /// <param name="prepare">Given the app folder before the app starts (e.g. to pre-seed its files).</param>
+        public Phone(Action<string> prepare = null)
         {
             Home = Path.Combine(Path.GetTempPath(), "draderex-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("DRADEREX_HOME", Home);
+            prepare?.Invoke(Home);
             Start();
         }
 
         void Start()
         {
+            // A new process keeps no handler of the run before on the app's static event.
+            typeof(App).GetField("EndOperation", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)?.SetValue(null, null);
             Device = new AndroidDevice.Device();
             Device.Start();
         }
