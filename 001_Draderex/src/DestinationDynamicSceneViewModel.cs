@@ -804,8 +804,8 @@ namespace Draderex
                     foreach (LampDriverDetails driver in lamp.ListLampDrivers)
                     {
                         // A driver qualifies only if its name is not exactly "BLL DALI", it has an
-                        // EnOcean configuration, that configuration lists no device yet, and its
-                        // firmware version is at least strFwLimit. The && chain short-circuits, so
+                        // EnOcean configuration, that configuration has a free slot of its three,
+                        // and its firmware version is at least strFwLimit. The && chain short-circuits, so
                         // the null test on EnOceansConfiguration must stay ahead of every read of
                         // EnOceanList. The firmware strings are converted only for drivers that
                         // passed the earlier tests. Both versions are compared as integers, so a
@@ -816,7 +816,6 @@ namespace Draderex
                         // driver.
                         if (driver.BllSName != "BLL DALI"
                             && driver.EnOceansConfiguration != null
-                            && driver.EnOceansConfiguration.EnOceanList.Count < 1
                             && Convert.ToInt32(driver.BllFwVersion) >= Convert.ToInt32(strFwLimit)
                             && driver.EnOceansConfiguration.EnOceanList.Count < 3)
                         {

@@ -579,7 +579,9 @@ namespace Draderex
                     EnOceanConfigurationToSave_tmp = EnOceanConf;
 
                     //ENOCEAN
-                    App.ModeTwoConfiguration = EnOceanConf.ButtonsConfig;
+                    // The stored buttons stand only when none were chosen in the mode 2 page.
+                    if (App.ModeTwoConfiguration == null)
+                        App.ModeTwoConfiguration = EnOceanConf.ButtonsConfig;
                 }
 
                 //GENERAL

@@ -484,10 +484,8 @@ namespace Draderex
                                         else if (strEnOceanBrand == AppResources.txtEnOceanBrand2)
                                         {
                                             // Sends the 32 characters starting at index 17, so the
-                                            // text needs at least 49 characters.
-                                            // CheckIfEnOceanKeyIsValid asks for more than 10 with
-                                            // this brand, and a shorter text throws into the
-                                            // handler's catch.
+                                            // text needs at least 49 characters
+                                            // (CheckIfEnOceanKeyIsValid).
                                             await App.Bluetooth.SendCommandEnOceanKey(GetEnOceanKeyToConvert(strEnOceanKey.Substring(17, 32)), true);
                                             await System.Threading.Tasks.Task.Delay(500);
 
@@ -3800,8 +3798,9 @@ namespace Draderex
             try
             {
                 // Minimum lengths by brand: more than 30 for the first (its key is read from index
-                // 5), more than 80 for the fourth (32 characters from index 17 fit), and more than
-                // 10 otherwise. A null key throws and counts as invalid.
+                // 5), more than 80 for the fourth and more than 48 for the second and third (32
+                // characters from index 17 fit), and more than 10 otherwise. A null key throws and
+                // counts as invalid.
                 if (strEnOceanBrand == AppResources.txtEnOceanBrand1)
                 {
                     if (strEnOceanKey.Length > 30)
@@ -3815,7 +3814,7 @@ namespace Draderex
                 }
                 else if (strEnOceanBrand == AppResources.txtEnOceanBrand2)
                 {
-                    if (strEnOceanKey.Length > 10)
+                    if (strEnOceanKey.Length > 48)
                     {
                         return true;
                     }
@@ -3826,7 +3825,7 @@ namespace Draderex
                 }
                 else if (strEnOceanBrand == AppResources.txtEnOceanBrand3)
                 {
-                    if (strEnOceanKey.Length > 10)
+                    if (strEnOceanKey.Length > 48)
                     {
                         return true;
                     }
