@@ -12,7 +12,7 @@ namespace Draderex
     public partial class DynamicSceneConfigPage : ContentPage
     {
         /// <summary>
-        /// Kept for DynamicSceneSettingsPage when the demo button is tapped.
+        /// The new scene (destination chosen), for its settings page or the demo page.
         /// </summary>
         DynamicScene DynamicSceneCreated;
 
@@ -119,9 +119,8 @@ namespace Draderex
         {
             try
             {
-                var popup = new AlertPopup(AppResources.txtAttention, AppResources.txtDynamiSceneWorkInProgress, false, false, false);
-                await Navigation.PushPopupAsync(popup, true);
-                popup = null;
+                // The new scene's own settings: steps, loop, timer, save (nothing stored before).
+                await Navigation.PushAsync(new DynamicSceneSettingsPage(DynamicSceneCreated, true));
             }
             catch (Exception) { }
 
@@ -137,7 +136,9 @@ namespace Draderex
                 await Task.Delay(100);
                 await lblDemoConfig.ScaleTo(1, 50, Easing.Linear);
 
-                await Navigation.PushAsync(new DynamicSceneSettingsPage(DynamicSceneCreated,false));
+                // The demo: ten steps taken from the default static scenes, for the same destination.
+                await Navigation.PushAsync(new DynamicSceneDemoSettingsPage(DynamicSceneCreated.BllIdScene, DynamicSceneCreated.BllNameScene, DynamicSceneCreated.BllMasterName,
+                    DynamicSceneCreated.BllSceneDestionation == (int)DynamicScene.EnumSceneDestionation.Group, DynamicSceneCreated.BllSceneDestionation == (int)DynamicScene.EnumSceneDestionation.Network));
             }
             catch (Exception) { }
         }

@@ -122,7 +122,7 @@ namespace Draderex
                     NavigationBar.Subtitle = AppResources.txtError_006;
                 }
                 //new Dynamic Scene
-                DemoDynamicScene = new DynamicScene(SceneId, SceneName+"#11#20#0#500#" + GetSceneDestination(Group, IsNetwork));
+                DemoDynamicScene = new DynamicScene(SceneId, SceneName+"#11#20#0#500#0#" + GetSceneDestination(Group, IsNetwork));
             }
             catch (Exception)
             {
@@ -144,12 +144,6 @@ namespace Draderex
             base.OnAppearing();
             try
             {
-                // This call is not awaited. It runs only up to its first await and then returns
-                // here, and its loop reads MyDynamicScenesItemsList, which is assigned a few lines
-                // below. The assignment must therefore stay inside this method and ahead of that
-                // loop in time.
-                LoadDemoStaticScenesToDestination();
-
                 //Eventi pagina associata
                 App.EndOperation += App_EndOperationDraderex;
                 //Eventi bottoni.
@@ -163,6 +157,8 @@ namespace Draderex
                 // The XAML binds DynamicScenesItemsList, so the context is set only after the view
                 // model exists.
                 BindingContext = MyDynamicScenesItemsList;
+                // Not awaited; its loop reads MyDynamicScenesItemsList, assigned just above.
+                LoadDemoStaticScenesToDestination();
             }
             catch (Exception)
             {
@@ -427,8 +423,8 @@ namespace Draderex
                     foreach (SampleDynamicScene Scene in MyDynamicScenesItemsList.DynamicScenesItemsList)
                     {
                         // The same offset as in PlayDemoDynamicScene applies.
-                        // DefaultStaticSceneList is read at IdScene - 1, so it must hold at least
-                        // IdScene entries. Scene 13 reads index 12.
+                        // Step n (scene 10 + n) takes default static scene n: scene 13 reads
+                        // DefaultStaticSceneList index 2.
                         var IdScene = Convert.ToInt16(Scene.Id) + 10;
                         switch (GetSceneDestination(Group, IsNetwork))
                         {
@@ -451,7 +447,7 @@ namespace Draderex
                                                 if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllIdScene == IdScene)
                                                 {
                                                     App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllNameScene = Scene.Name;
-                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue;
+                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue;
                                                     // The colour index is IdScene - 1 for white, and it
                                                     // steps by 20 for red, green and blue. The value is
                                                     // padded to five digits. For scene 13 with white 255
@@ -461,13 +457,13 @@ namespace Draderex
                                                     // Each command is followed by a 600 ms wait before
                                                     // the next one is sent.
                                                     await Task.Delay(600);
-                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue;
+                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue;
                                                     await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 20) + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllRedSceneValue.ToString("D5"), true);
                                                     await Task.Delay(600);
-                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue;
+                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue;
                                                     await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 40) + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllGreenSceneValue.ToString("D5"), true);
                                                     await Task.Delay(600);
-                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue;
+                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue;
                                                     await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 60) + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllBlueSceneValue.ToString("D5"), true);
                                                     await Task.Delay(600);
                                                     test = true;
@@ -479,14 +475,14 @@ namespace Draderex
                                                 // New static scenes are built from the text
                                                 // name#white#red#green#blue, for example
                                                 // "Sunset#100#255#0#0".
-                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue));
-                                                await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1) + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue.ToString("D5"), true);
+                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue));
+                                                await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1) + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue.ToString("D5"), true);
                                                 await Task.Delay(600);
-                                                await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 20) + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue.ToString("D5"), true);
+                                                await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 20) + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue.ToString("D5"), true);
                                                 await Task.Delay(600);
-                                                await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 40) + App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue.ToString("D5"), true);
+                                                await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 40) + App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue.ToString("D5"), true);
                                                 await Task.Delay(600);
-                                                await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 60) + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue.ToString("D5"), true);
+                                                await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 60) + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue.ToString("D5"), true);
                                                 await Task.Delay(600);
                                             }
                                         }
@@ -511,29 +507,29 @@ namespace Draderex
                                                 if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllIdScene == IdScene)
                                                 {
                                                     App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllNameScene = Scene.Name;
-                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue;
-                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue;
-                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue;
-                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue;
+                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue;
+                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue;
+                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue;
+                                                    App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue;
                                                     test = true;
                                                     break;
                                                 }
                                             }
                                             if (test == false)
-                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue));
+                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue));
                                         }
                                     }
                                 }
                                 // For a group, the local copies are updated driver by driver, but
                                 // the lamps receive one group-addressed command per colour instead
                                 // of one per driver.
-                                await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + "WI2" + (IdScene - 1) + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue.ToString("D5"), true);
+                                await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + "WI2" + (IdScene - 1) + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue.ToString("D5"), true);
                                 await Task.Delay(600);
-                                await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + "WI2" + (IdScene - 1 + 20) + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue.ToString("D5"), true);
+                                await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + "WI2" + (IdScene - 1 + 20) + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue.ToString("D5"), true);
                                 await Task.Delay(600);
-                                await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + "WI2" + (IdScene - 1 + 40) + App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue.ToString("D5"), true);
+                                await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + "WI2" + (IdScene - 1 + 40) + App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue.ToString("D5"), true);
                                 await Task.Delay(600);
-                                await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + "WI2" + (IdScene - 1 + 60) + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue.ToString("D5"), true);
+                                await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + App.CurrentConfiguration.GetGroupId(MasterName) + "WI2" + (IdScene - 1 + 60) + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue.ToString("D5"), true);
                                 await Task.Delay(600);
                                 break;
                             case "3":
@@ -549,25 +545,25 @@ namespace Draderex
                                             if (App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllIdScene == IdScene)
                                             {
                                                 App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllNameScene = Scene.Name;
-                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue;
-                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue;
-                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue;
-                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue;
+                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue;
+                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue;
+                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue;
+                                                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[x].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue;
                                                 test = true;
                                                 break;
                                             }
                                         }
                                         if (test == false)
-                                            App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue));
+                                            App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue));
                                     }
                                 }
-                                await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1) + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue.ToString("D5"), true);
+                                await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1) + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue.ToString("D5"), true);
                                 await Task.Delay(600);
-                                await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 20) + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue.ToString("D5"), true);
+                                await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 20) + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue.ToString("D5"), true);
                                 await Task.Delay(600);
-                                await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 40) + App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue.ToString("D5"), true);
+                                await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 40) + App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue.ToString("D5"), true);
                                 await Task.Delay(600);
-                                await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 60) + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue.ToString("D5"), true);
+                                await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 60) + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue.ToString("D5"), true);
                                 await Task.Delay(600);
                                 break;
                             default: break;
@@ -641,10 +637,10 @@ namespace Draderex
                                         }
                                     }
                                     // A new entry is built from the '#'-separated layout
-                                    // name#start#end#loop#time#destination. With the constructor's
-                                    // values for a group it reads "name#11#20#0#500#2".
+                                    // name#start#end#loop#time#fade#destination. With the
+                                    // constructor's values for a group it reads "name#11#20#0#500#0#2".
                                     if (test == false)
-                                        App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[0].ListDriverDynamicScenes.Add(new DynamicScene(DemoDynamicScene.BllIdScene, DemoDynamicScene.BllNameScene + "#" + DemoDynamicScene.BllIdSceneStart + "#" + DemoDynamicScene.BllIdSceneEnd + "#" + DemoDynamicScene.BllSceneLoop + "#" + DemoDynamicScene.BllSceneTime + "#" + DemoDynamicScene.BllSceneDestionation));
+                                        App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[0].ListDriverDynamicScenes.Add(new DynamicScene(DemoDynamicScene.BllIdScene, DemoDynamicScene.BllNameScene + "#" + DemoDynamicScene.BllIdSceneStart + "#" + DemoDynamicScene.BllIdSceneEnd + "#" + DemoDynamicScene.BllSceneLoop + "#" + DemoDynamicScene.BllSceneTime + "#" + DemoDynamicScene.BllSceneFadeTime + "#" + DemoDynamicScene.BllSceneDestionation));
                                     // Fields go to WI13 to WI17, each followed by BllIdScene - 1
                                     // and a five-digit value. For scene 2 with start 11 the first
                                     // command ends in "WI13100011", and destination 2 is sent as
@@ -686,7 +682,7 @@ namespace Draderex
                                         }
                                     }
                                     if (test == false)
-                                        App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[0].ListDriverDynamicScenes.Add(new DynamicScene(DemoDynamicScene.BllIdScene, DemoDynamicScene.BllNameScene + "#" + DemoDynamicScene.BllIdSceneStart + "#" + DemoDynamicScene.BllIdSceneEnd + "#" + DemoDynamicScene.BllSceneLoop + "#" + DemoDynamicScene.BllSceneTime + "#" + DemoDynamicScene.BllSceneDestionation));
+                                        App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[0].ListDriverDynamicScenes.Add(new DynamicScene(DemoDynamicScene.BllIdScene, DemoDynamicScene.BllNameScene + "#" + DemoDynamicScene.BllIdSceneStart + "#" + DemoDynamicScene.BllIdSceneEnd + "#" + DemoDynamicScene.BllSceneLoop + "#" + DemoDynamicScene.BllSceneTime + "#" + DemoDynamicScene.BllSceneFadeTime + "#" + DemoDynamicScene.BllSceneDestionation));
                                     await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[0].BllAddress + "WI13" + (DemoDynamicScene.BllIdScene - 1) + DemoDynamicScene.BllIdSceneStart.ToString("D5"), true);
                                     await Task.Delay(500);
                                     await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[0].BllAddress + "WI14" + (DemoDynamicScene.BllIdScene - 1) + DemoDynamicScene.BllIdSceneEnd.ToString("D5"), true);
@@ -726,7 +722,7 @@ namespace Draderex
                                             }
                                         }
                                         if (test == false)
-                                            App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverDynamicScenes.Add(new DynamicScene(DemoDynamicScene.BllIdScene, DemoDynamicScene.BllNameScene + "#" + DemoDynamicScene.BllIdSceneStart + "#" + DemoDynamicScene.BllIdSceneEnd + "#" + DemoDynamicScene.BllSceneLoop + "#" + DemoDynamicScene.BllSceneTime + "#" + DemoDynamicScene.BllSceneDestionation));
+                                            App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverDynamicScenes.Add(new DynamicScene(DemoDynamicScene.BllIdScene, DemoDynamicScene.BllNameScene + "#" + DemoDynamicScene.BllIdSceneStart + "#" + DemoDynamicScene.BllIdSceneEnd + "#" + DemoDynamicScene.BllSceneLoop + "#" + DemoDynamicScene.BllSceneTime + "#" + DemoDynamicScene.BllSceneFadeTime + "#" + DemoDynamicScene.BllSceneDestionation));
                                         await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI13" + (DemoDynamicScene.BllIdScene - 1) + DemoDynamicScene.BllIdSceneStart.ToString("D5"), true);
                                         await Task.Delay(500);
                                         await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI14" + (DemoDynamicScene.BllIdScene - 1) + DemoDynamicScene.BllIdSceneEnd.ToString("D5"), true);

@@ -129,7 +129,8 @@ namespace Draderex
 
         /// <summary>
         /// Single handler for every popup result on this page. The name from InputPopup leads to
-        /// the destination menu. A lamp or group choice either goes straight to settings, when
+        /// the destination menu. A lamp or group choice either goes straight to the new scene's
+        /// page (DynamicSceneConfigPage: its settings or the demo), when
         /// there is exactly one, or opens a selection popup whose pick comes back as
         /// EventSelectedItem or EventSelectedGroup. The empty catch keeps exceptions from escaping
         /// this async void method.
@@ -165,7 +166,7 @@ namespace Draderex
                                 NewDynamicScene = new DynamicScene(MyDynamicScenesList.DynamicScenesList.Count + 1, strNewDynamicSceneName + "#0#0#0#50#3#1#0#x");
                                 NewDynamicScene.BllMasterAddress = App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[0].ListLampDrivers[0].BllAddress;
                                 NewDynamicScene.BllMasterName = App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[0].LampName;
-                                await Navigation.PushAsync(new DynamicSceneSettingsPage(NewDynamicScene, true));
+                                await Navigation.PushAsync(new DynamicSceneConfigPage(NewDynamicScene));
                             }
                         }
                         else
@@ -190,7 +191,7 @@ namespace Draderex
                                 // first character is used for the name.
                                 NewDynamicScene.BllMasterAddress = App.CurrentConfiguration.GetFirstGroupId();
                                 NewDynamicScene.BllMasterName = App.CurrentConfiguration.GetGroupName(NewDynamicScene.BllMasterAddress[0]);
-                                await Navigation.PushAsync(new DynamicSceneSettingsPage(NewDynamicScene, true));
+                                await Navigation.PushAsync(new DynamicSceneConfigPage(NewDynamicScene));
                             }
                         }
                         else
@@ -210,7 +211,7 @@ namespace Draderex
                             // name. Play and Stop build their commands from this address.
                             NewDynamicScene.BllMasterAddress = "FFFF";
                             NewDynamicScene.BllMasterName = "";
-                            await Navigation.PushAsync(new DynamicSceneSettingsPage(NewDynamicScene, true));
+                            await Navigation.PushAsync(new DynamicSceneConfigPage(NewDynamicScene));
                         }
                     }
                 }
@@ -224,7 +225,7 @@ namespace Draderex
                             NewDynamicScene = new DynamicScene(MyDynamicScenesList.DynamicScenesList.Count + 1, strNewDynamicSceneName + "#0#0#0#50#3#1#0#x");
                             NewDynamicScene.BllMasterAddress = ((LampDetails)e.Data).ListLampDrivers[0].BllAddress;
                             NewDynamicScene.BllMasterName = ((LampDetails)e.Data).LampName;
-                            await Navigation.PushAsync(new DynamicSceneSettingsPage(NewDynamicScene, true));
+                            await Navigation.PushAsync(new DynamicSceneConfigPage(NewDynamicScene));
                         }
                     }
                 }
@@ -242,7 +243,7 @@ namespace Draderex
                             NewDynamicScene = new DynamicScene(MyDynamicScenesList.DynamicScenesList.Count + 1, strNewDynamicSceneName + "#0#0#0#50#2#2#0#x");
                             NewDynamicScene.BllMasterAddress = ((LampDetails)e.Data).IdLamp;
                             NewDynamicScene.BllMasterName = ((LampDetails)e.Data).Title;
-                            await Navigation.PushAsync(new DynamicSceneSettingsPage(NewDynamicScene, true));
+                            await Navigation.PushAsync(new DynamicSceneConfigPage(NewDynamicScene));
                         }
                     }
                 }

@@ -115,8 +115,9 @@ namespace Draderex
 
 				BindingContext = MyDynamicScenesItemsList;
 
-				// Adding is turned off at ten steps, which keeps scene ids between 11 and 20.
-				if (MyDynamicScenesItemsList.DynamicScenesItemsList.Count >= 10)
+				// Adding is turned off at ten steps, which keeps scene ids between 11 and 20; at five
+				// when DALI lamps are present, whose bus stores scenes up to 15 only.
+				if (MyDynamicScenesItemsList.DynamicScenesItemsList.Count >= (IsDriverDaliPresent() ? 5 : 10))
 				{
 					btnAdd.IsEnabled = false;
 					btnAdd.Opacity = 0.1;
@@ -484,10 +485,9 @@ namespace Draderex
 													{   //Store new scene name on local configuration
 														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllNameScene = Scene.Name;
 
-														// Defaults are read at IdScene - 1, so scene 11
-														// takes entry 10. For steps 1 to 10 the index runs
-														// from 10 to 19.
-														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue;
+														// Step n (scene 10 + n) takes default static scene
+														// n: scene 11 reads entry 0.
+														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue;
 														// The register is 2 followed by IdScene - 1 plus a
 														// channel offset: white +0, red +20, green +40, blue
 														// +60. For scene 11 that gives WI210, WI230, WI250
@@ -498,15 +498,15 @@ namespace Draderex
 														// with ten steps takes about 10 × 4 × 0.6 = 24 s.
 														await Task.Delay(600);
 
-														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue;
+														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue;
 														await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 20) + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllRedSceneValue.ToString("D5"), true);
 														await Task.Delay(600);
 
-														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue;
+														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue;
 														await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 40) + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllGreenSceneValue.ToString("D5"), true);
 														await Task.Delay(600);
 
-														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue;
+														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue;
 														await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 60) + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllBlueSceneValue.ToString("D5"), true);
 														await Task.Delay(600);
 
@@ -522,27 +522,27 @@ namespace Draderex
 													// default entry whose levels are written to the
 													// driver.
 													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].
-													ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue + "#"
-													+ App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue + "#"));
+													ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue + "#"
+													+ App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue + "#"));
 
 													await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].
 														 ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1) +
-														 (App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue).ToString("D5"), true);
+														 (App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue).ToString("D5"), true);
 													await Task.Delay(600);
 
 													await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].
 														ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 20) +
-														 (App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue).ToString("D5"), true);
+														 (App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue).ToString("D5"), true);
 													await Task.Delay(600);
 
 													await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].
 														ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 40) +
-														 (App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue).ToString("D5"), true);
+														 (App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue).ToString("D5"), true);
 													await Task.Delay(600);
 
 													await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].
 														ListLampDrivers[j].BllAddress + "WI2" + (IdScene - 1 + 60) +
-														 (App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue).ToString("D5"), true);
+														 (App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue).ToString("D5"), true);
 													await Task.Delay(600);
 												}
 											}
@@ -574,10 +574,10 @@ namespace Draderex
 													{   //Store new scene name on local configuration
 														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllNameScene = Scene.Name;
 
-														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue;
-														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue;
-														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue;
-														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue;
+														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue;
+														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue;
+														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue;
+														App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue;
 														sceneAlreadyStored = true;
 														break;
 													}
@@ -585,24 +585,24 @@ namespace Draderex
 
 												if (!sceneAlreadyStored)
 												{   //Because this is a custom scene, we need to store the White,Red,Green,Blue values
-													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue + "#"
-														+ App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue + "#"));
+													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue + "#"
+														+ App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue + "#"));
 												}
 											}
 										}
 									}
 
 									//Send a command to Local Configuration of the Destination to Store scene basic configuration strings
-									await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + "WI2" + (IdScene - 1) + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue.ToString("D5"), true);
+									await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + "WI2" + (IdScene - 1) + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue.ToString("D5"), true);
 									await Task.Delay(600);
 
-									await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + "WI2" + (IdScene - 1 + 20) + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue.ToString("D5"), true);
+									await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + "WI2" + (IdScene - 1 + 20) + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue.ToString("D5"), true);
 									await Task.Delay(600);
 
-									await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + "WI2" + (IdScene - 1 + 40) + App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue.ToString("D5"), true);
+									await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + "WI2" + (IdScene - 1 + 40) + App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue.ToString("D5"), true);
 									await Task.Delay(600);
 
-									await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + "WI2" + (IdScene - 1 + 60) + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue.ToString("D5"), true);
+									await App.Bluetooth.SendCommand("SMS LG" + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + App.CurrentConfiguration.GetGroupId(SelectedDynamicScene.BllMasterName) + "WI2" + (IdScene - 1 + 60) + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue.ToString("D5"), true);
 									await Task.Delay(600);
 								}
 								break;
@@ -624,10 +624,10 @@ namespace Draderex
 												{   //Store new scene name on local configuration
 													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllNameScene = Scene.Name;
 
-													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue;
-													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue;
-													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue;
-													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue;
+													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllWhiteSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue;
+													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllRedSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue;
+													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllGreenSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue;
+													App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].ListDriverScenes[k].BllBlueSceneValue = App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue;
 
 													sceneAlreadyStored = true;
 													break;
@@ -637,23 +637,23 @@ namespace Draderex
 											if (!sceneAlreadyStored)
 											{   //Because this is a custom scene, we need to store the White,Red,Green,Blue values
 												App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].
-												ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue + "#"
-												+ App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue + "#"));
+												ListDriverScenes.Add(new StaticScene(IdScene, Scene.Name + "#" + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue + "#"
+												+ App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue + "#" + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue + "#"));
 											}
 										}
 									}
 
 									//Send the scene levels to the whole network
-									await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1) + App.DefaultStaticSceneList[IdScene - 1].BllWhiteSceneValue.ToString("D5"), true);
+									await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1) + App.DefaultStaticSceneList[IdScene - 11].BllWhiteSceneValue.ToString("D5"), true);
 									await Task.Delay(600);
 
-									await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 20) + App.DefaultStaticSceneList[IdScene - 1].BllRedSceneValue.ToString("D5"), true);
+									await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 20) + App.DefaultStaticSceneList[IdScene - 11].BllRedSceneValue.ToString("D5"), true);
 									await Task.Delay(600);
 
-									await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 40) + App.DefaultStaticSceneList[IdScene - 1].BllGreenSceneValue.ToString("D5"), true);
+									await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 40) + App.DefaultStaticSceneList[IdScene - 11].BllGreenSceneValue.ToString("D5"), true);
 									await Task.Delay(600);
 
-									await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 60) + App.DefaultStaticSceneList[IdScene - 1].BllBlueSceneValue.ToString("D5"), true);
+									await App.Bluetooth.SendCommand("SMS LNFFFFWI2" + (IdScene - 1 + 60) + App.DefaultStaticSceneList[IdScene - 11].BllBlueSceneValue.ToString("D5"), true);
 									await Task.Delay(600);
 								}
 								break;

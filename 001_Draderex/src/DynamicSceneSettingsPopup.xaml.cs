@@ -158,8 +158,11 @@ namespace Draderex
             try
             {
                 Event = new App.EndOperationEventArgs(App.EnumEventType.EventDynamicScenePopup);
-                // Subscribers receive the displayed scene name, not an id.
+                // Subscribers receive the displayed scene name; asked for the id (bReturnId) they
+                // get "name|scene", the scene that plays it (dynamic scene n is scene n + 10).
                 Event.Data = e.SelectedItem; //send the selected scene name
+                if (ReturnIdScene)
+                    Event.Data = e.SelectedItem + "|" + (GetDynamicSceneFromFileConfig().Find(s => s.BllNameScene == (string)e.SelectedItem).BllIdScene + 10);
                 // The event fires before the popup is popped, so handlers run while it is still
                 // shown.
                 App.RaiseEvent(this, Event);
