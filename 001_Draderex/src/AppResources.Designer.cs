@@ -3539,6 +3539,12 @@ namespace Draderex {
             }
         }
 
+        internal static string txtSendValidationMailAgain {
+            get {
+                return ResourceManager.GetString("txtSendValidationMailAgain", resourceCulture);
+            }
+        }
+
         internal static string txtReset {
             get {
                 return ResourceManager.GetString("txtReset", resourceCulture);

@@ -2,6 +2,7 @@ using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -20,6 +21,7 @@ namespace Draderex
         bool isLoading = false;
         LoadingPopupPage LoadingWaitIndicatorPage;
         int countercallws = 0;
+        Guid idRequestNews;
 
         public ArticlesListPage()
         {
@@ -36,6 +38,54 @@ namespace Draderex
             NavigationBar.IsCancelVisible = false;
             NavigationBar.IsRefreshVisible = false;
             NavigationBar.IsSettingVisible = true;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            try
+            {
+                App.EndOperation += App_EndOperation;
+                NavigationBar.btnSetting_EventClick += NavigationBar_btnSetting_EventClick;
+                waitusertap = false;
+                // First appearance, or back from the channels: the news of the last days again.
+                if (WaitNewChannels)
+                {
+                    dtend = DateTime.Now;
+                    dtstart = dtend.AddDays(App.Settings.DefaultSubctractDaysForNews);
+                    LoadNews();
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        protected override void OnDisappearing()
+        {
+            try
+            {
+                App.EndOperation -= App_EndOperation;
+                NavigationBar.btnSetting_EventClick -= NavigationBar_btnSetting_EventClick;
+            }
+            catch (Exception ex)
+            {
+            }
+            base.OnDisappearing();
+        }
+
+        void App_EndOperation(object sender, App.EndOperationEventArgs e)
+        {
+            try
+            {
+                if (e.Type == App.EnumEventType.receivenews && e.IDRequest == idRequestNews && e.Data != null)
+                {
+                    lstNews.ItemsSource = (List<News>)e.Data;
+                }
+            }
+            catch (Exception ex)
+            {
+            }
         }
 
         private async Task WaitChannels()
@@ -74,8 +124,8 @@ namespace Draderex
             try
             {
                 // Each request gets a new id, so no two loads share one.
-                var uid = Guid.NewGuid();
-                App.Settings.GetPreviewNewsByAccount( uid, dtstart, dtend);
+                idRequestNews = Guid.NewGuid();
+                App.Settings.GetPreviewNewsByAccount(idRequestNews, dtstart, dtend);
                 WaitNewChannels = false;
             }
             catch (Exception ex)

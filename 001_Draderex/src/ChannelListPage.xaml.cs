@@ -60,11 +60,10 @@ namespace Draderex
 
         async void App_EndOperation(object sender, App.EndOperationEventArgs e)
         {
-            // The popup is removed on every EndOperation event, whatever its type, but the list is
-            // rebound only after channels arrive.
-            await Navigation.RemovePopupPageAsync(LoadingWaitIndicatorPage, true);
-            if (e.Type==App.EnumEventType.receiveChannels)
+            // The popup is removed and the list rebound when the channels arrive.
+            if (e.Type==App.EnumEventType.receiveChannels && e.IDRequest == IdRequest)
             {                
+                await Navigation.RemovePopupPageAsync(LoadingWaitIndicatorPage, true);
                 refreshbinding();                
             }
         }

@@ -67,5 +67,18 @@ namespace Draderex
             catch (Exception ex)
             { }
         }
+        /// <summary>
+        /// Uploads the current network to the cloud.
+        /// </summary>
+        void btnUpdate_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                if (App.CurrentConfiguration != null && App.CurrentConfiguration.IDNetwork != "")
+                    App.Settings.CheckIfRefreshcloud(App.CurrentConfiguration.IDNetwork);
+            }
+            catch (Exception ex)
+            { }
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
+using Xamarin.Forms;
 
 namespace Draderex
 {
@@ -28,21 +29,35 @@ namespace Draderex
 
         /// <summary>
         /// Asks the cloud whether the account is enabled (IsAccountEnabled_v2). The reply comes as
-        /// WsDownload with the request id and the result code in state. With UpdateUser the reply
-        /// is taken here too: an enabled account marks the current user as known on the cloud;
-        /// with NotifyUser a refused account is reported to the user (DisplayAlert).
+        /// WsDownload with the request id and the result code in state. An enabled account's
+        /// details (id, e-mail, user type) are then read into the current user (GetAccountInfo).
+        /// With UpdateUser the reply is taken here too: an enabled account marks the current user
+        /// as known on the cloud; with NotifyUser a refused account is reported to the user
+        /// (DisplayAlert). A check of the stored user (UpdateUser) without a kept password is
+        /// left to the login page.
         /// </summary>
         public void CheckUserCloud(Guid IdRequest, string UserName, string Password, bool UpdateUser, bool NotifyUser)
         {
             try
             {
-                if (UpdateUser || NotifyUser)
-                    pendingRequests[IdRequest] = "CheckUserCloud|" + UpdateUser + "|" + NotifyUser;
+                if (UpdateUser && string.IsNullOrEmpty(Password))
+                    return;
+                pendingRequests[IdRequest] = "CheckUserCloud|" + UpdateUser + "|" + NotifyUser;
                 App.Ws.CheckIfUserExsist(IdRequest, UserName, Password);
             }
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>
+        /// Reads the current user's cloud id, e-mail and user type (GetAccountInfo).
+        /// </summary>
+        void GetAccountInfo()
+        {
+            Guid IdRequest = Guid.NewGuid();
+            pendingRequests[IdRequest] = "GetAccountInfo";
+            LaunchQuery(IdRequest, "GetAccountInfo");
         }
 
         public void CreateUserCloud(Guid IdRequest, AppUser user)
@@ -114,6 +129,19 @@ namespace Draderex
             Guid IdRequest = Guid.NewGuid();
             pendingRequests[IdRequest] = "UploadNetwork|" + network.IDNetwork;
             App.Ws.XmlSetConfigurazioneReteCompression_V2(IdRequest, network, App.CurrentUser);
+        }
+
+        /// <summary>
+        /// Downloads the current user's networks (XmlGetConfigurazioneReteCompression): new ones
+        /// are added, the others take the cloud's configuration unless they wait for an upload.
+        /// Raises receivenewlistnetwork, and receivenewconfigurationstring when the current
+        /// network changed.
+        /// </summary>
+        void DownloadNetworks()
+        {
+            Guid IdRequest = Guid.NewGuid();
+            pendingRequests[IdRequest] = "DownloadNetworks";
+            App.Ws.XmlGetConfigurazioneReteCompression(IdRequest);
         }
 
         /// <summary>
@@ -239,13 +267,14 @@ namespace Draderex
 
         /// <summary>
         /// Asks the previews of the news of the subscribed channels published between the two
-        /// dates; the reply comes as receivenews.
+        /// dates; the reply comes as receivenews, Data = the List&lt;News&gt; (newest first).
         /// </summary>
         public void GetPreviewNewsByAccount(Guid IdRequest, DateTime Start, DateTime End)
         {
             try
             {
-                LaunchQuery(IdRequest, "GetPreviewNewsByAccount", App.EnumEventType.receivenews, "IDAccount", App.CurrentUser.IDAccount,
+                pendingRequests[IdRequest] = "GetPreviewNewsByAccount";
+                LaunchQuery(IdRequest, "GetPreviewNewsByAccount", "IDAccount", App.CurrentUser.IDAccount,
                     "Start", Start.ToString("o"), "End", End.ToString("o"));
             }
             catch (Exception)
@@ -479,9 +508,11 @@ namespace Draderex
                         {
                             if (parts[1] == true.ToString())
                                 App.CurrentUser.RemoteExists = true;
+                            // After the pages took the reply (the login page accepts the user).
+                            Device.BeginInvokeOnMainThread(GetAccountInfo);
                         }
                         else if (parts[2] == true.ToString() && e.Type != App.EnumEventType.Error
-                            && (e.state == (int)App.WSResponse.not_valid || e.state == (int)App.WSResponse.badPassword || e.state == -4))
+                            && (e.state == (int)App.WSResponse.not_valid || e.state == (int)App.WSResponse.badPassword || e.state == (int)App.WSResponse.ko))
                         {
                             MessagesforUsers.Add(e.Message);
                             App.RaiseEvent(this, new App.EndOperationEventArgs(App.EnumEventType.DisplayAlert));
@@ -550,6 +581,82 @@ namespace Draderex
                             SaveListChannels();
                         }
                         RaiseResult(App.EnumEventType.receiveChannels, e.IDRequest, e.state);
+                        break;
+
+                    case "GetAccountInfo":
+                        foreach (Dictionary<string, string> row in ParseRows(reply ?? ""))
+                        {
+                            if (!string.Equals(Column(row, "UserName"), App.CurrentUser.Name, StringComparison.OrdinalIgnoreCase))
+                                continue;
+                            App.CurrentUser.IDAccount = Column(row, "IDAccount");
+                            App.CurrentUser.Email = Column(row, "Email");
+                            AppUser.Typeusr type;
+                            if (Enum.TryParse(Column(row, "UserType"), out type) && type != App.CurrentUser.Usertype)
+                            {
+                                App.CurrentUser.Usertype = type;
+                                isUserChanged = true;
+                            }
+                            if (App.CurrentUser.IsLogged)
+                            {
+                                SaveCredentials();
+                                DownloadNetworks();
+                            }
+                        }
+                        break;
+
+                    case "DownloadNetworks":
+                        if (reply == null)
+                            break;
+                        bool currentChanged = false;
+                        foreach (Dictionary<string, string> row in ParseRows(reply))
+                        {
+                            string configuration = Column(row, "Configuration");
+                            NetworkInfo network = App.Networks.GetNetworkInfo(Column(row, "IDNetwork"));
+                            if (network == null)
+                            {
+                                network = new NetworkInfo();
+                                network.IDNetwork = Column(row, "IDNetwork");
+                                network.CloudEnabled = true;
+                                App.Networks.Add(network);
+                            }
+                            else if (network.RequestUpdate || network.ConfigurationString == configuration)
+                                continue;
+                            else if (App.CurrentConfiguration != null && App.CurrentConfiguration.IDNetwork == network.IDNetwork)
+                                currentChanged = true;
+                            network.NetworkName = Column(row, "NetworkName");
+                            network.IDParent = Column(row, "IDParent");
+                            NetworkInfo.Typeusr permission;
+                            if (Enum.TryParse(Column(row, "PermissionType"), out permission))
+                                network.PermissionType = permission;
+                            network.RequestUpdate = false;
+                            network.ConfigurationString = configuration;
+                            WriteFile(ConfigurationFileName(network.IDNetwork), App.Compression.Zip(configuration));
+                        }
+                        SaveListNetworks();
+                        if (currentChanged)
+                        {
+                            SetCurrentConfiguration(App.CurrentConfiguration.IDNetwork, false, "");
+                            RaiseResult(App.EnumEventType.receivenewconfigurationstring, e.IDRequest, 1);
+                        }
+                        RaiseResult(App.EnumEventType.receivenewlistnetwork, e.IDRequest, 1);
+                        break;
+
+                    case "GetPreviewNewsByAccount":
+                        List<News> list = new List<News>();
+                        foreach (Dictionary<string, string> row in ParseRows(reply ?? ""))
+                        {
+                            News item = new News();
+                            item.IDNews = Column(row, "IDNews");
+                            item.Section = Column(row, "Section");
+                            DateTime when;
+                            item.When = DateTime.TryParse(Column(row, "When"), CultureInfo.InvariantCulture, DateTimeStyles.None, out when) ? when.ToString("d") : Column(row, "When");
+                            list.Add(item);
+                        }
+                        App.EndOperationEventArgs answer = new App.EndOperationEventArgs(App.EnumEventType.receivenews);
+                        answer.IDRequest = e.IDRequest;
+                        answer.Data = list;
+                        answer.state = e.state;
+                        App.RaiseEvent(this, answer);
                         break;
 
                     case "GetNewsDetail":

@@ -127,10 +127,11 @@ namespace Draderex {
                     }
                     break;
                 case App.EnumEventType.EventInputPopup:
-                    // Addresses from the input popup always get Limited rights.
+                    // The address is kept; its rights are chosen in UserSettingsPopup
+                    // (EventUSerModePopup adds the user).
                     if (((string)e.Data) != null) {
                         strNewUser = (string)e.Data;
-                        await AddUser(AppUser.Typeusr.Limited.ToString());
+                        await Navigation.PushPopupAsync(new UserSettingsPopup());
                     }
                     break;
                 case App.EnumEventType.EventUSerModePopup:

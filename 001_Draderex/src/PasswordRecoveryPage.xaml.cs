@@ -220,7 +220,7 @@ namespace Draderex
                 }
                 else
                 {
-                    Guid idRequest = new Guid();
+                    Guid idRequest = Guid.NewGuid();
                     // The id is recorded before the request is sent, so App_EndOperation
                     // recognizes the answer even if it arrives immediately.
                     lstIdRequest.Add(idRequest.ToString(), "RequestPasswordRecovery");

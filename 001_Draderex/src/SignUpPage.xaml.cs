@@ -84,6 +84,8 @@ namespace Draderex
                     {
                         Guid idRequest = new Guid(App.CurrentUser.IDAccount);
                         lstIdRequest.Add(idRequest.ToString(), "AxReSendValidationEmail");
+                        // The registration alert was closed without an answer (back), so none is shown.
+                        Alert = null;
                         // Only one loading popup is kept. It is shared by both operations and
                         // removed by the next EndOperation event.
                         if (WaitingPage == null)
@@ -306,6 +308,8 @@ namespace Draderex
                                 repeatpassword.IsEnabled = false;
                                 lblSignUp.IsEnabled = false;
                                 lblSignUp.Opacity = 0.1;
+                                btnNewEmail.Text = AppResources.txtSendValidationMailAgain;
+                                btnNewEmail.IsVisible = true;
                                 // On success Alert is not cleared after the push. It stays set
                                 // until the user answers the popup, which arrives as an
                                 // EventChoosePopup with an id not in lstIdRequest and clears it at

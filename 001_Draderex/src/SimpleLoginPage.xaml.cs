@@ -161,6 +161,7 @@ namespace Draderex
                         {
                             case (int)App.WSResponse.ok:
                                 App.CurrentUser.RemoteExists = true;
+                                App.CurrentUser.Enabled = true;
                                 App.CurrentUser.AcceptUser();
                                 break;
                             case (int)App.WSResponse.not_valid:
@@ -225,9 +226,7 @@ namespace Draderex
             {
                 CheckCloud(false, true);
             }
-            await Navigation.RemovePopupPageAsync(WaitingPage, true);
             Alert = null;
-            CheckUserAndClose();
         }
 
         private void CheckCloud(bool markLogged, bool interceptcalback)

@@ -97,7 +97,7 @@ namespace Draderex
                 App.Networks = new lstNetworkinfo();
                 App.CurrentConfiguration = null;
 
-                if (App.Bluetooth.BluetoothLE.Adapter.ConnectedDevices.Count > 0)
+                if (App.Bluetooth != null && App.Bluetooth.BluetoothLE.Adapter.ConnectedDevices.Count > 0)
                 {
                     await TryToDisconnect();
                 }

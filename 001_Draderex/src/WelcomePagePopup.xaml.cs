@@ -94,7 +94,7 @@ namespace Draderex
                 await imgClose.ScaleTo(1.3, 50, Easing.Linear);
                 await Task.Delay(100);
                 await imgClose.ScaleTo(1, 50, Easing.Linear);
-                await Navigation.PopModalAsync();
+                await Navigation.PopPopupAsync();
             }
             catch (Exception)
             {
