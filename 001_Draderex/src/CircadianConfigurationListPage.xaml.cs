@@ -427,9 +427,9 @@ namespace Draderex
         {
             try
             {
-                // At most 55 cycles. With 54 stored, one more can be added; at 55 the alert is
-                // shown instead.
-                if (App.CurrentConfiguration.ListCircadianCycles.Count <= 54)
+                // At most 54 cycles, one per gateway template id (001-054). With 53 stored, one
+                // more can be added; at 54 the alert is shown instead.
+                if (App.CurrentConfiguration.ListCircadianCycles.Count < 54)
                 {
                     if (Input == null)
                     {
@@ -664,6 +664,7 @@ namespace Draderex
                         {
                             IsDeleteCircadian = IsDeleteAllDay = false;
                         }
+                        IsChangingCircadianStatus = false;
 
                         Event = new App.EndOperationEventArgs(App.EnumEventType.EventMqttResponse);
                         Event.Data = "Finito";
@@ -811,7 +812,7 @@ namespace Draderex
                                     // gateway. Other commands wait for a real reply, such as "OK"
                                     // after a delete. IsChangingCircadianStatus is not cleared
                                     // here, so it keeps every command of a status change on this
-                                    // path.
+                                    // path until the queue is done.
                                     if (IsDeleteCircadian == true || IsDeleteAllDay == true || IsEnableDisableSlot == true || IsChangingCircadianStatus == true)
                                     {
 
@@ -1393,9 +1394,9 @@ namespace Draderex
                 ListTopics = "";
                 ListCommands = "";
 
-                // Three topics pair by position with the three commands below. The stop command
-                // goes to this fixed topic, and the two reads go to the circadian Tx topic.
-                ListTopics = ListTopics + "/branevex/00000000-0000-0000-0000-000000000001/cts/nde/00000000-0000-0000-0000-000000000002/axcircadian/;";
+                // Three topics pair by position with the three commands below, all on the
+                // circadian Tx topic.
+                ListTopics = ListTopics + App.Settings.strTopicMqttCircadianTx + ";";
                 ListTopics = ListTopics + App.Settings.strTopicMqttCircadianTx + ";";
                 ListTopics = ListTopics + App.Settings.strTopicMqttCircadianTx + ";";
 

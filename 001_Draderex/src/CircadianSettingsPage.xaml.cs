@@ -944,7 +944,7 @@ namespace Draderex
 
 				 
 				// Each selected day becomes its own "!#circadia" command with every slot appended.
-				// All day commands share one fixed topic.
+				// All day commands go to the circadian Tx topic.
 				foreach (DateTime Date in SelectedDatesList)
                 {
                    
@@ -1029,13 +1029,13 @@ namespace Draderex
 					}
                     Command += "#!;";
 					ListCommands += Command;
-					ListTopics += "/axlight/f48e30d0-566f-4524-9130-1d65f17d8a53/cts/nde/8ee098b5-c24b-43c3-9bf3-869a4302adef/axcircadian/;";
+					ListTopics += App.Settings.strTopicMqttCircadianTx + ";";
 				}
 
 				// The reset command is appended last so it follows all day commands. It needs its
 				// own topic entry to keep the two lists aligned.
 				ListCommands += "!#resetcou;";
-				ListTopics += "/axlight/f48e30d0-566f-4524-9130-1d65f17d8a53/cts/nde/8ee098b5-c24b-43c3-9bf3-869a4302adef/axcircadian/;";
+				ListTopics += App.Settings.strTopicMqttCircadianTx + ";";
 				// A non-default state makes connect and response events continue sending, instead
 				// of just revealing the editor as on page load.
 				ConnectionState = CONN_STATE_WAIT;
@@ -1059,8 +1059,9 @@ namespace Draderex
                         // Maps the slot's colour temperature linearly onto 0–1000 within the TC
                         // range. The numeric part is taken by dropping the last two characters.
                         // For example, 4500 within 2500–6500 gives (2000 / 4000) × 1000 = 500.
-                        // Only slots with no blue value yet are filled.
-                        Slot.BlueChannelValue = (((Value - Min)/(Max - Min))*1000).ToString();
+                        // Only slots with no blue value yet are filled, with the value rounded
+                        // to a whole number (the command carries it as four digits).
+                        Slot.BlueChannelValue = ((int)Math.Round(((Value - Min)/(Max - Min))*1000)).ToString();
                     }
                    
                 }

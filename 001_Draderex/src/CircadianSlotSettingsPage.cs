@@ -171,10 +171,6 @@ namespace Draderex
         {
             try
             {
-                // The intensity page writes into the slot of App.CircadianToSave.SlotList with
-                // this ID, so the slot has to be there.
-                AddNewSlotToList();
-
                 string strDestination = App.CircadianToSave.Destination;
                 LampDetails Lamp = null;
                 string strName = "";
@@ -225,6 +221,9 @@ namespace Draderex
                 {
                     page = new CircadianIntensityAndTempColorSettingsPage(Lamp, Slot.ID, strName, strAddress, isGroup);
                 }
+                // The intensity page writes into the slot of App.CircadianToSave.SlotList with
+                // this ID, so the slot has to be there.
+                AddNewSlotToList();
                 lblMsgError.IsVisible = false;
                 await Navigation.PushModalAsync(page);
             }

@@ -24,7 +24,7 @@ namespace Draderex
         /// </summary>
         static readonly string[] StoredSettings =
         {
-            "IPAddressNewGateway", "IPAddressOldGateway", "IPAddressZeroTier", "UserGw", "PasswordGw",
+            "IPAddressNewGateway", "IPAddressOldGateway", "IPAddressZeroTier", "UserGw", "PasswordGw", "SshPortGw",
             "WsAddress", "WsPassword", "SwUserName", "SwPassord",
             "ZeroTierApiAddress", "ZeroTierNetworkId", "ZeroTierApiToken",
             "strTopicMqttCircadianTx", "strTopicMqttCircadianRx", "strTopicMqttSchedulerTx", "strTopicMqttSchedulerRx"
@@ -37,6 +37,7 @@ namespace Draderex
         public string IPAddressZeroTier { get; set; } = "";
         public string UserGw { get; set; } = "root";
         public string PasswordGw { get; set; } = "";
+        public int SshPortGw { get; set; } = 22;
 
         // ZeroTier central API (authorisation of the gateway as network member)
         public string ZeroTierApiAddress { get; set; } = "https://my.zerotier.com/";

@@ -123,7 +123,8 @@ namespace Draderex
                     Icon = "\ue897",
                     SamplesList = new List<Sample>
                                 {
-                                    new Sample(AppResources.titleCurrentNetwork, typeof(DashboardMultipleTilesPage), SampleData.DashboardImagesList[2],"\ue838", false, false,false,null,false)
+                                    new Sample(AppResources.titleCurrentNetwork, typeof(DashboardMultipleTilesPage), SampleData.DashboardImagesList[2],"\ue838", false, false,false,null,false),
+                                    new Sample(AppResources.titleCurrentDevices, typeof(DashboardCurrentDeviceList), SampleData.DashboardImagesList[2],"\ue896", false, false,false,null,false)
                                 }
                 });
 
@@ -266,7 +267,8 @@ namespace Draderex
                         Icon = "\ue897",
                         SamplesList = new List<Sample>
                                 {
-                                    new Sample(AppResources.titleCurrentNetwork, typeof(DashboardMultipleTilesPage), SampleData.DashboardImagesList[2],"\ue838", false, false,false,null,false)
+                                    new Sample(AppResources.titleCurrentNetwork, typeof(DashboardMultipleTilesPage), SampleData.DashboardImagesList[2],"\ue838", false, false,false,null,false),
+                                    new Sample(AppResources.titleCurrentDevices, typeof(DashboardCurrentDeviceList), SampleData.DashboardImagesList[2],"\ue896", false, false,false,null,false)
                                 }
                     });
                 }
@@ -281,7 +283,8 @@ namespace Draderex
                         Icon = "\ue897",
                         SamplesList = new List<Sample>
                                 {
-                                    new Sample(AppResources.titleCurrentNetwork, typeof(DashboardMultipleTilesPage), SampleData.DashboardImagesList[2],"\ue838", false, false,false,null,false)
+                                    new Sample(AppResources.titleCurrentNetwork, typeof(DashboardMultipleTilesPage), SampleData.DashboardImagesList[2],"\ue838", false, false,false,null,false),
+                                    new Sample(AppResources.titleCurrentDevices, typeof(DashboardCurrentDeviceList), SampleData.DashboardImagesList[2],"\ue896", false, false,false,null,false)
                                 }
                     });
                 }
@@ -296,7 +299,8 @@ namespace Draderex
                         Icon = "\ue897",
                         SamplesList = new List<Sample>()
                                 {
-                                    new Sample(AppResources.titleCurrentNetwork, typeof(DashboardMultipleTilesPage), SampleData.DashboardImagesList[2],"\ue838", false, false,false,null,false)
+                                    new Sample(AppResources.titleCurrentNetwork, typeof(DashboardMultipleTilesPage), SampleData.DashboardImagesList[2],"\ue838", false, false,false,null,false),
+                                    new Sample(AppResources.titleCurrentDevices, typeof(DashboardCurrentDeviceList), SampleData.DashboardImagesList[2],"\ue896", false, false,false,null,false)
                                 }
                     });
                 }
@@ -323,6 +327,9 @@ namespace Draderex
                                     new Sample(AppResources.titleEnOcean, typeof(EnOceansListPage), SampleData.DashboardImagesList[2],"\ue871", false, false,false,null,false),
                                     new Sample(AppResources.titleCircadianCycle, typeof(CircadianConfigurationListPage), SampleData.DashboardImagesList[2],"\ue425", false, false,false,null,false),
                                     new Sample(AppResources.titleScheduling, typeof(SchedulesListPage), SampleData.DashboardImagesList[2],"\ue916", false, false,false,null,false),
+                                    new Sample(AppResources.titleAlexa, typeof(AlexaConfigurationListPage), SampleData.DashboardImagesList[2],"\ue029", false, false,false,null,false),
+                                    new Sample(AppResources.titleRemoteControl, typeof(RemoteControlPage), SampleData.DashboardImagesList[2],"\ue8c0", false, false,false,null,false),
+                                    new Sample(AppResources.titleHeatmapConfiguration, typeof(HeatmapConfigurationPage), SampleData.DashboardImagesList[2],"\ue55b", false, false,false,null,false),
                                     new Sample(AppResources.titleScanList, typeof(DeviceScanListPage), SampleData.DashboardImagesList[2],"\ue896", false, false,false,null,false)
                                 }
                         });
@@ -345,6 +352,9 @@ namespace Draderex
                                     new Sample(AppResources.titleEnOcean, typeof(EnOceansListPage), SampleData.DashboardImagesList[2],"\ue871", false, false,false,null,false),
                                     new Sample(AppResources.titleCircadianCycle, typeof(CircadianConfigurationListPage), SampleData.DashboardImagesList[2],"\ue425", false, false,false,null,false),
                                     new Sample(AppResources.titleScheduling, typeof(SchedulesListPage), SampleData.DashboardImagesList[2],"\ue916", false, false,false,null,false),
+                                    new Sample(AppResources.titleAlexa, typeof(AlexaConfigurationListPage), SampleData.DashboardImagesList[2],"\ue029", false, false,false,null,false),
+                                    new Sample(AppResources.titleRemoteControl, typeof(RemoteControlPage), SampleData.DashboardImagesList[2],"\ue8c0", false, false,false,null,false),
+                                    new Sample(AppResources.titleHeatmapConfiguration, typeof(HeatmapConfigurationPage), SampleData.DashboardImagesList[2],"\ue55b", false, false,false,null,false),
                                     new Sample(AppResources.titleScanList, typeof(DeviceScanListPage), SampleData.DashboardImagesList[2],"\ue896", false, false,false,null,false)
                                 }
                         });

@@ -1557,8 +1557,9 @@ namespace Draderex
                 ListCommands = "";
 
                 // Topics and commands are paired by index after splitting on ';'. The trailing ';'
-                // leaves an empty last element.
-                ListTopics += "/axlight/YOUR_DISTRIBUTION_ID/cts/nde/YOUR_NODE_ID/axms/;";
+                // leaves an empty last element. The calendar goes to the scheduler topic, where
+                // the list page reads it back.
+                ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
 
                 string TempNewConfigurationStringSlot = "";
                 string ConfString = "";

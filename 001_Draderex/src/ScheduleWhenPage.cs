@@ -71,7 +71,7 @@ namespace Draderex
             WeekDaysLayout = new StackLayout { Spacing = 2 };
             foreach (string Day in WeekDays)
             {
-                Switch sw = new Switch();
+                Switch sw = new Switch { StyleId = "sw" + Day };
                 swWeekDays[Day] = sw;
                 WeekDaysLayout.Children.Add(new StackLayout
                 {

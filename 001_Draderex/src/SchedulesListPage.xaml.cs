@@ -447,9 +447,10 @@ namespace Draderex
                         }
                         else if ((string)e.Data == AppResources.txtOK)
                         {
-                            // An OK answer ends the SSH session and drops the manager. It then
-                            // clears the shown list and both cached scheduler strings before
-                            // redrawing, so nothing from before the erase stays on screen.
+                            // Only the completed erase answers OK. It ends the SSH session and
+                            // drops the manager. It then clears the shown list and both cached
+                            // scheduler strings before redrawing, so nothing from before the
+                            // erase stays on screen.
                             await DisconnectFromGatewaySSH();
                             App.SshManager = null;
                             MyMultinetworkScheduler.DayWeekSlotSchedulerList.Clear();
@@ -605,7 +606,7 @@ namespace Draderex
 
                             if (Alert == null)
                             {
-                                Alert = new AlertPopup(AppResources.txtOperationComplete, AppResources.txtConfigurationSavingCompleted, false, true, false);
+                                Alert = new AlertPopup(AppResources.txtOperationComplete, AppResources.txtConfigurationSavingCompleted, false, false, false);
                                 await Navigation.PushPopupAsync(Alert);
                                 Alert = null;
                             }
@@ -951,7 +952,7 @@ namespace Draderex
                         if (SlotSelected.LightValue.StartsWith("a"))
                         {
                             ListTopics = "";
-                            ListTopics += "/axlight/f48e30d0-566f-4524-9130-1d65f17d8a53/cts/nde/8ee098b5-c24b-43c3-9bf3-869a4302adef/axms/;";
+                            ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
 
                             /// PULISCO LA VARIABILE
                             ListCommands = "";
@@ -1056,7 +1057,7 @@ namespace Draderex
 
                             /// STEP 3 → PER TUTTE LE DESTINAZIONI CREO I VARI COMANDI DA MANDARE
                             ListTopics = "";
-                            ListTopics += "/axlight/f48e30d0-566f-4524-9130-1d65f17d8a53/cts/nde/8ee098b5-c24b-43c3-9bf3-869a4302adef/axms/;";
+                            ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
 
                             /// PULISCO LA VARIABILE
                             ListCommands = "";
@@ -1149,7 +1150,7 @@ namespace Draderex
                         ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
                         // The leading ';' closes the configuration command. The reload that
                         // follows rereads the list after the write. Its transmit topic is paired
-                        // with it, after the fixed topic used for the write.
+                        // with it, after the topic of the write.
                         ListCommands += ";!#getlistc#!\n\r;";
 
                    
@@ -1164,7 +1165,7 @@ namespace Draderex
                         if (SlotSelected.LightValue.StartsWith("a"))
                         {
                             ListTopics = "";
-                            ListTopics += "/axlight/f48e30d0-566f-4524-9130-1d65f17d8a53/cts/nde/8ee098b5-c24b-43c3-9bf3-869a4302adef/axms/;";      
+                            ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";      
 
                             /// PULISCO LA VARIABILE
                             ListCommands = "";
@@ -1295,7 +1296,7 @@ namespace Draderex
 
                             /// STEP 3 → PER TUTTE LE DESTINAZIONI CREO I VARI COMANDI DA MANDARE
                             ListTopics = "";
-                            ListTopics += "/axlight/f48e30d0-566f-4524-9130-1d65f17d8a53/cts/nde/8ee098b5-c24b-43c3-9bf3-869a4302adef/axms/;";
+                            ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
 
                             /// PULISCO LA VARIABILE
                             ListCommands = "";
@@ -1805,7 +1806,7 @@ namespace Draderex
                     /// PER TUTTE LE DESTINAZIONI
                     /// STEP.2 - CREO I VARI COMANDI DA MANDARE
                     ListTopics = "";
-                    ListTopics += "/axlight/f48e30d0-566f-4524-9130-1d65f17d8a53/cts/nde/8ee098b5-c24b-43c3-9bf3-869a4302adef/axms/;";
+                    ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
 
                     /// PULISCO LA VARIABILE
                     ListCommands = "";
@@ -2028,7 +2029,7 @@ namespace Draderex
 
                         /// STEP 3 → PER TUTTE LE DESTINAZIONI CREO I VARI COMANDI DA MANDARE
                         ListTopics = "";
-                        ListTopics += "/axlight/f48e30d0-566f-4524-9130-1d65f17d8a53/cts/nde/8ee098b5-c24b-43c3-9bf3-869a4302adef/axms/;";
+                        ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
 
                         /// PULISCO LA VARIABILE
                         ListCommands = "";
@@ -2160,7 +2161,7 @@ namespace Draderex
 
 
 
-                    // Three topics are paired with three commands: the fixed topic for the write,
+                    // Three topics are paired with three commands: the topic of the write,
                     // then the transmit topic for each of the two reloads.
                     ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
                     ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
@@ -2226,7 +2227,7 @@ namespace Draderex
 
                 /// PER ABILITARE/DISABILITRE LO SCHEDULER
                 ListTopics = "";
-                ListTopics += "/axlight/f48e30d0-566f-4524-9130-1d65f17d8a53/cts/nde/8ee098b5-c24b-43c3-9bf3-869a4302adef/axms/;";
+                ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
                 ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
                 ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
                 ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
@@ -3675,7 +3676,7 @@ namespace Draderex
                                 await CloseLoadingPopup();
                                 if (Alert == null)
                                 {
-                                    Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingSchedulerMsg, false, true, false);
+                                    Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingSchedulerMsg, false, false, false);
                                     await Navigation.PushPopupAsync(Alert);
                                     Alert = null;
                                 }
@@ -3684,14 +3685,20 @@ namespace Draderex
                             await CloseLoadingPopup();
                             if (Alert == null)
                             {
-                                Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingSchedulerMsg, false, true, false);
+                                Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingSchedulerMsg, false, false, false);
                                 await Navigation.PushPopupAsync(Alert);
                                 Alert = null;
                             }
 
                         }
+                        return;
                     }
                 }
+                // The gateway could not be reached or refused the login.
+                await CloseLoadingPopup();
+                Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingSchedulerMsg, false, false, false);
+                await Navigation.PushPopupAsync(Alert);
+                Alert = null;
             }
             catch (Exception ex)
             {

@@ -1,0 +1,575 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace Draderex.Tests
+{
+    /// <summary>
+    /// Starts the broker (Debian's mosquitto with stubs/Gateway/mosquitto.conf, 127.0.0.2:1883) and
+    /// the gateway stand-in (its own temporary root, SSH on a free port of 127.0.0.2) and stops both.
+    /// </summary>
+    public sealed class GatewayFixture : IDisposable
+    {
+        public string Root { get; } = Path.Combine(Path.GetTempPath(), "draderex-gateway-" + Guid.NewGuid().ToString("N"));
+        public int SshPort { get; } = FreePort();
+        /// <summary>Topics of this run only, so that runs sharing the broker do not answer each other.</summary>
+        public string CircadianTx { get; } = "/test/" + Guid.NewGuid().ToString("N") + "/axcircadian/";
+        public string SchedulerTx { get; } = "/test/" + Guid.NewGuid().ToString("N") + "/axms/";
+        Process broker, gateway;
+
+        public GatewayFixture()
+        {
+            string repo = AppContext.BaseDirectory;
+            while (!System.IO.File.Exists(Path.Combine(repo, "Draderex.sln")))
+                repo = Path.GetDirectoryName(repo.TrimEnd('/'));
+            string config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+            try
+            {
+                // A broker another run left on the port serves as well (this one then exits).
+                broker = Start("mosquitto", "-c " + Path.Combine(repo, "stubs/Gateway/mosquitto.conf"));
+                WaitFor(() => Listening(1883), "mosquitto");
+                var ready = new ManualResetEventSlim();
+                gateway = Start("dotnet", Path.Combine(repo, "stubs/Gateway/bin", config, "net10.0/Gateway.dll") + " --root " + Root
+                    + " --ssh-port " + SshPort + " --zerotier-port " + FreePort() + " --circadian-tx " + CircadianTx + " --scheduler-tx " + SchedulerTx,
+                    line => { if (line.Contains("GATEWAY: ready")) ready.Set(); });
+                WaitFor(() => ready.IsSet, "gateway");
+            }
+            catch (Exception)
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>Empties the gateway's files.</summary>
+        public void Reset()
+        {
+            foreach (string f in new[] { "circadian", "calendar.txt", "holidays.txt", "scheduler_state.txt" }.Select(File))
+            {
+                if (Directory.Exists(f)) Directory.Delete(f, true);
+                System.IO.File.Delete(f);
+            }
+        }
+
+        /// <summary>The local path of a gateway file ("circadian/001/03-05.txt").</summary>
+        public string File(string path) => Path.Combine(Root, path);
+
+        public string Read(string path) => System.IO.File.Exists(File(path)) ? System.IO.File.ReadAllText(File(path)) : null;
+
+        public void Write(string path, string text)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(File(path)));
+            System.IO.File.WriteAllText(File(path), text);
+        }
+
+        static Process Start(string file, string args, Action<string> onLine = null)
+        {
+            var p = new Process { StartInfo = new ProcessStartInfo(file, args) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false } };
+            p.OutputDataReceived += (s, e) => { if (e.Data != null) onLine?.Invoke(e.Data); };
+            p.ErrorDataReceived += (s, e) => { };
+            p.Start();
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            return p;
+        }
+
+        static void WaitFor(Func<bool> ready, string what)
+        {
+            for (int i = 0; i < 300 && !ready(); i++) Thread.Sleep(100);
+            if (!ready()) throw new InvalidOperationException(what + " did not start");
+        }
+
+        static bool Listening(int port)
+        {
+            try { using (var c = new TcpClient()) { c.Connect("127.0.0.2", port); return true; } }
+            catch (SocketException) { return false; }
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            foreach (Process p in new[] { gateway, broker }.Where(p => p != null))
+            {
+                try { p.Kill(true); p.WaitForExit(5000); } catch (Exception) { }
+            }
+            if (Directory.Exists(Root)) Directory.Delete(Root, true);
+        }
+    }
+
+    /// <summary>
+    /// Issue "Circadian cycles and schedules on the gateway": the circadian and scheduler pages
+    /// against the gateway stand-in over MQTT and SSH.
+    /// </summary>
+    public class GatewayTests : IClassFixture<GatewayFixture>, IDisposable
+    {
+        const string Cycle = "!#circadia|001|03-05|G|2500-6500|#d08:00a08:01z000d100b0125#d09:00a09:01z000d100b0375#!";
+        readonly GatewayFixture gw;
+        Phone phone;
+
+        public GatewayTests(GatewayFixture fixture)
+        {
+            gw = fixture;
+            gw.Reset();
+        }
+
+        /// <summary>
+        /// Leaves the page first, so that it lets go of the MQTT service and the app's events
+        /// (OnDisappearing), as on a phone, before the next test boots the app again.
+        /// </summary>
+        public void Dispose()
+        {
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => App.MasterDetailPage.Detail = new Xamarin.Forms.ContentPage());
+            phone.Do("wait 1");
+            phone.Dispose();
+        }
+
+        /// <summary>
+        /// A local user with network "Home" holding the mini gateway (at 127.0.0.2) and one lamp
+        /// (001A), made a standard user known to the cloud, whose menu has the gateway pages; the
+        /// gateway settings point at the fixture's gateway.
+        /// </summary>
+        void Boot()
+        {
+            // A new process on a phone.
+            App.Bluetooth = null;
+            App.Timersubscribers?.Clear();
+            phone = new Phone();
+            phone.Do("tap lblBasic");
+            phone.Do("wait 1");
+            phone.Do("type txtInputEntry Home");
+            phone.Do("tap BoxImgOk");
+            phone.Do("wait 1");
+            phone.Do("tap BoxImgOk");
+            phone.Do("wait 1");
+            App.Settings.IPAddressNewGateway = "127.0.0.2";
+            App.Settings.SshPortGw = gw.SshPort;
+            App.Settings.strTopicMqttCircadianTx = gw.CircadianTx;
+            App.Settings.strTopicMqttCircadianRx = gw.CircadianTx + "rx/";
+            App.Settings.strTopicMqttSchedulerTx = gw.SchedulerTx;
+            App.Settings.strTopicMqttSchedulerRx = gw.SchedulerTx + "rx/";
+            App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Add(Lamp("MGW", "BLL MGW D0:4B:11:00:00:09", "0000", "127.0.0.2"));
+            App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Add(Lamp("Kitchen", "BLL*LV4 D0:4B:11:00:00:01", "001A", ""));
+            App.CurrentUser.Usertype = AppUser.Typeusr.Standard;
+            App.CurrentUser.RemoteExists = true;
+            App.Settings.isUserChanged = true;
+        }
+
+        /// <summary>
+        /// Opens the page of the menu entry, as tapping it does; returns once the gateway's state
+        /// is shown.
+        /// </summary>
+        string Open(Type page)
+        {
+            Sample sample = SamplesDefinition.SamplesGroupedByCategory.SelectMany(g => g).Single(s => s.PageType == page);
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => App.MasterDetailPage.Detail = NavigationPageHelper.Create((Xamarin.Forms.Page)Activator.CreateInstance(sample.PageType)));
+            return Until(s => s.Contains(" circadian\"") || s.Contains(" scheduler\""));
+        }
+
+        /// <summary>Runs a command, then lets time pass until the screen shows what it expects.</summary>
+        string Do(string command, string expect)
+        {
+            phone.Do(command);
+            return Until(s => s.Contains(expect));
+        }
+
+        /// <summary>
+        /// Lets time pass until the screen is done, with no loading popup on top (at most 20 s);
+        /// the last screen.
+        /// </summary>
+        string Until(Func<string, bool> done)
+        {
+            string screen = phone.Screen;
+            for (int i = 0; i < 40 && (screen.StartsWith("== LoadingPopupPage") || !done(screen)); i++)
+                screen = phone.Do("wait 0.5");
+            return screen;
+        }
+
+        static LampDetails Lamp(string name, string sname, string address, string ip)
+        {
+            var lamp = new LampDetails { IdLamp = Guid.NewGuid().ToString(), LampName = name, Title = name, DCHPIpAddress = ip };
+            lamp.ListLampDrivers.Add(new LampDriverDetails { BllSName = sname, BllAddress = address, BllDeviceType = "W" });
+            return lamp;
+        }
+
+        static CircadianCycle LocalCycle(string id)
+        {
+            var cycle = new CircadianCycle { CircadianName = "Office", IDCircardian = id, IDNetwork = App.CurrentConfiguration.IDNetwork };
+            App.CurrentConfiguration.ListCircadianCycles.Add(cycle);
+            return cycle;
+        }
+
+        [Fact]
+        public void A1_ViewShowsTheGatewayCyclesAndState()
+        {
+            gw.Write("circadian/001/03-05.txt", Cycle);
+            Boot();
+            var cycle = LocalCycle("G");
+            var screen = Open(typeof(CircadianConfigurationListPage));
+
+            Assert.Contains("Label \"Office\"", screen);
+            Assert.Contains("Label lblCircadianStatus \"Disable circadian\"", screen);
+            Assert.Equal("001", cycle.IDTemplate);
+            Assert.Equal(new[] { "03-05" }, cycle.DateList);
+        }
+
+        [Fact]
+        public void A7_StatusTapStopsCircadianOnTheGateway()
+        {
+            Boot();
+            LocalCycle("G");
+            Open(typeof(CircadianConfigurationListPage));
+            Do("tap boxSchedulerStatus", "CONFIRM");
+            var screen = Do("tap CONFIRM", "\"Enable circadian\"");
+
+            Assert.Equal("0", gw.Read("circadian/state.txt"));
+            Assert.Contains("Label lblCircadianStatus \"Enable circadian\"", screen);
+        }
+
+        /// <summary>After a status change, a delete deletes (the status flag is cleared).</summary>
+        [Fact]
+        public void A5_DeleteAfterStatusChangeRemovesTheCycleFromGatewayAndList()
+        {
+            gw.Write("circadian/001/03-05.txt", Cycle);
+            Boot();
+            LocalCycle("G");
+            Open(typeof(CircadianConfigurationListPage));
+            Do("tap boxSchedulerStatus", "CONFIRM");
+            Do("tap CONFIRM", "\"Enable circadian\"");
+            Do("tap BoxDelete", "CONFIRM");
+            var screen = Do("tap CONFIRM", "Circadian cycle deleted.");
+
+            Assert.Contains("Circadian cycle deleted.", screen);
+            Assert.Null(gw.Read("circadian/001/03-05.txt"));
+            Assert.Equal("0", gw.Read("circadian/state.txt"));
+            Assert.Empty(App.CurrentConfiguration.ListCircadianCycles);
+        }
+
+        /// <summary>The user's taps on days of the calendar popup on top.</summary>
+        void TapDays(params DateTime[] days)
+        {
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+            {
+                var popup = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last();
+                var calendar = Xamarin.Forms.NameScopeExtensions.FindByName<Syncfusion.SfCalendar.XForms.SfCalendar>(popup, "calendar");
+                foreach (DateTime day in days)
+                    calendar.TapDate(day);
+            });
+            phone.Do("wait 0.2");
+        }
+
+        [Fact]
+        public void A2_NewCycleGoesToTheGatewayDayByDay()
+        {
+            Boot();
+            Open(typeof(CircadianConfigurationListPage));
+            Do("tap BoxRight", "txtInputEntry");
+            phone.Do("type txtInputEntry Office");
+            Do("tap BoxImgOk", "== CircadianSettingsPage");
+            Do("tap BoxView_GridWhere", "Whole network");
+            Do("tap Whole network", "lblWhere");
+            Do("tap BoxView_GridTCRange", "txtInputEntry2");
+            phone.Do("type txtInputEntry2 6600");
+            Do("tap BoxImgOk", "lblTCRange");
+            Do("tap BoxView_SelectDays", "btnConfirm");
+            int year = DateTime.Today.Year;
+            TapDays(new DateTime(year, 3, 5), new DateTime(year, 3, 6));
+            Do("tap btnConfirm", "== CircadianSettingsPage");
+            Do("tap BoxRight", "Save circadian cycle");
+            Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
+            var screen = Do("tap BoxOk", "== CircadianConfigurationListPage");
+
+            string id = App.CurrentConfiguration.ListCircadianCycles.Single(c => c.CircadianName == "Office").IDCircardian;
+            foreach (string day in new[] { "03-05", "03-06" })
+                Assert.Equal("!#circadia|001|" + day + "|" + id + "|2500-6600|" + DefaultSlots, gw.Read("circadian/001/" + day + ".txt"));
+            Assert.Contains("Label \"Office\"", screen);
+        }
+
+        /// <summary>
+        /// The default 12 slots on the whole network in 2500-6600 K, whose blue values do not
+        /// divide evenly (3000 K gives 121.95..., sent as 0122).
+        /// </summary>
+        const string DefaultSlots = "#d08:00a08:01z000d100b0122#d09:00a09:01z000d100b0366#d10:00a10:01z000d100b0488#d11:00a11:01z000d100b0610#d12:00a12:01z000d100b0732#d13:00a13:01z000d100b0976#d14:00a14:01z000d100b0854#d15:00a15:01z000d100b0732#d16:00a16:01z000d100b0610#d17:00a17:01z000d100b0366#d18:00a18:01z000d100b0122#d19:00a19:01z000d100b0000#!";
+
+        /// <summary>The gateway has 54 template ids (001-054): a 55th cycle is refused.</summary>
+        [Fact]
+        public void A2_NoCycleBeyondTheGatewayTemplateIds()
+        {
+            Boot();
+            for (int i = 0; i < 54; i++)
+                LocalCycle("C" + i).IDTemplate = (i + 1).ToString("D3");
+            Open(typeof(CircadianConfigurationListPage));
+
+            Assert.Contains("Label lblMessage \"", Do("tap BoxRight", "== AlertPopup"));
+            Assert.DoesNotContain("InputPopup", phone.Screen);
+        }
+
+        /// <summary>Editing resends the kept days and removes the unselected ones.</summary>
+        [Fact]
+        public void A3_EditResendsKeptDaysAndRemovesTheOthers()
+        {
+            gw.Write("circadian/001/03-05.txt", Cycle);
+            gw.Write("circadian/001/03-06.txt", Cycle.Replace("03-05", "03-06"));
+            Boot();
+            LocalCycle("G");
+            Open(typeof(CircadianConfigurationListPage));
+            Do("tap Office", "== CircadianSettingsPage");
+            Do("tap BoxView_SelectDays", "btnConfirm");
+            TapDays(new DateTime(DateTime.Today.Year, 3, 6));
+            Do("tap btnConfirm", "== CircadianSettingsPage");
+            Do("tap BoxRight", "Save circadian cycle");
+            Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
+
+            Assert.Null(gw.Read("circadian/001/03-06.txt"));
+            Assert.Equal(Cycle, gw.Read("circadian/001/03-05.txt"));
+        }
+
+        [Fact]
+        public void A6_RenameKeepsTheCycleUnderItsNewName()
+        {
+            Boot();
+            LocalCycle("G");
+            Open(typeof(CircadianConfigurationListPage));
+            Do("tap BoxOptions", "Rename circadian cycle");
+            Do("tap Rename circadian cycle", "txtInputEntry");
+            phone.Do("type txtInputEntry Lab");
+            var screen = Do("tap BoxImgOk", "Label \"Lab\"");
+
+            Assert.Contains("Label \"Lab\"", screen);
+            Assert.Equal("Lab", App.CurrentConfiguration.ListCircadianCycles.Single().CircadianName);
+        }
+
+        const string Calendar = "!#calendar:1#d18:30a18:31z000d050[11111111-1111-1111-1111-111111111111]#d20:00a20:01z126D020[22222222-2222-2222-2222-222222222222]#!|";
+
+        /// <summary>The scheduler page on Monday's rules.</summary>
+        string OpenMonday()
+        {
+            Open(typeof(SchedulesListPage));
+            Do("tap btnDaySelected", "Monday");
+            return Do("tap Monday", "\"Monday");
+        }
+
+        [Fact]
+        public void B1_ViewShowsTheDayRulesAndSchedulerState()
+        {
+            gw.Write("calendar.txt", Calendar);
+            Boot();
+            var screen = OpenMonday();
+
+            Assert.Contains("Label lblSchedulerStatus \"Disable scheduler\"", screen);
+            Assert.Contains("ListView ListSchedulerSlots (2 items)", screen);
+            Assert.Contains("Label \"18:30\" | Label \"WHERE\" | Label \"Whole network\" | Label \"EFFECT\" | Label \"50%\"", screen);
+            Assert.Contains("Label \"Single lamp: Kitchen\" | Label \"EFFECT\" | Label \"20%\" | Image btnDelete (delete.png) | BoxView BoxDelete * | Image btnEnableDisable (scheduler_enable.png)", screen);
+        }
+
+        /// <summary>B2 with B4: the dimmer level is picked live on the lamp (over BLE).</summary>
+        [Fact]
+        public void B2_B4_NewRuleWithALevelSetOnTheLampGoesToTheGatewayCalendar()
+        {
+            Boot();
+            var node = SimulatedKitchen();
+            Open(typeof(SchedulesListPage));
+            Do("tap btnAddSlot", "== ScheduleSettingsPage");
+            Do("tap BoxView_GridWhen", "entTimeStart");
+            phone.Do("type entTimeStart 18:30");
+            phone.Do("toggle swMonday");
+            phone.Do("toggle swWednesday");
+            Do("tap btnSave", "lblWhen");
+            Do("tap BoxView_GridWhere", "Single lamp");
+            Do("tap Single lamp", "== SlotSchedulerDestinationPage");
+            Do("tap btnAdd", "== SelectionSingleDeviceListPage");
+            Do("tap Kitchen", "imgChecked");
+            Do("tap BoxLeft", "== SlotSchedulerDestinationPage");
+            Do("tap BoxLeft", "imgEditWhat");
+            Do("tap BoxView_GridWhat", "pickEffect");
+            Do("pick pickEffect 0", "btnLampControl");
+            Do("tap btnLampControl", "== ScheduleLampControlPage");
+            Until(s => node.IsConnected);
+            RingBottom();
+            Assert.Contains("Entry entDimmer [0 - 100 %] = 51", Do("tap btnConfirmScene", "== ScheduleWhatPage"));
+            Do("tap btnSave", "lblWhat");
+            Assert.Contains("Data sent to the gateway.", Do("tap BoxRight", "== AlertPopup"));
+            Do("tap BoxOk", "== SchedulesListPage");
+            Do("tap btnDaySelected", "Wednesday");
+            var screen = Do("tap Wednesday", "\"Wednesday");
+
+            Assert.Equal("00510", node.Register(106));
+            Assert.Matches(@"^!#calendar:1#d18:30a18:31z126d051\[[-0-9a-f]{36}\]#!\|!#calendar:3#d18:30a18:31z126d051\[[-0-9a-f]{36}\]#!\|$", gw.Read("calendar.txt"));
+            Assert.Contains("Label \"18:30\" | Label \"WHERE\" | Label \"Single lamp: Kitchen\" | Label \"EFFECT\" | Label \"51%\"", screen);
+        }
+
+        /// <summary>
+        /// A finger pressed and released at the bottom of the lamp page's ring (half way round:
+        /// 51 %), then the page's command timer runs.
+        /// </summary>
+        void RingBottom()
+        {
+            var page = App.Current.MainPage.Navigation.ModalStack.Last();
+            var control = ((System.Collections.IList)Field(page, "lstCustomControls"))[0];
+            var outer = ((EllipseDrawingFigure)Field(control, "ElipseExtBorder")).Rectangle;
+            var inner = ((EllipseDrawingFigure)Field(control, "ElipseIntControl")).Rectangle;
+            var canvas = (SkiaSharp.Views.Forms.SKCanvasView)Field(page, "canvasView");
+            double scale = canvas.Width / canvas.CanvasSize.Width, radius = (outer.Width + inner.Width) / 4;
+            string at = $" {outer.MidX * scale:0.##} {(outer.MidY + radius) * scale:0.##}";
+            foreach (string touch in new[] { "pressed", "moved", "moved", "released" })
+                phone.Do("touch canvasView " + touch + at);
+            phone.Do("wait 2");
+        }
+
+        [Fact]
+        public void B3_EditMovesTheRuleOnTheGateway()
+        {
+            gw.Write("calendar.txt", Calendar);
+            Boot();
+            OpenMonday();
+            Do("tap 18:30", "== ScheduleSettingsPage");
+            Do("tap BoxView_GridWhen", "entTimeStart");
+            phone.Do("type entTimeStart 19:45");
+            Do("tap btnSave", "Time 19:45");
+            Assert.Contains("Data sent to the gateway.", Do("tap BoxRight", "== AlertPopup"));
+
+            Assert.Matches(@"^!#calendar:1#d20:00a20:01z126D020\[22222222-2222-2222-2222-222222222222\]#d19:45a19:46z000d050\[[-0-9a-f]{36}\]#!\|$", gw.Read("calendar.txt"));
+        }
+
+        [Fact]
+        public void B5_DeleteRuleRewritesTheGatewayCalendar()
+        {
+            gw.Write("calendar.txt", Calendar);
+            Boot();
+            OpenMonday();
+            Do("tap BoxDelete", "CONFIRM");
+            var screen = Do("tap CONFIRM", "(1 items)");
+
+            Assert.Equal("!#calendar:1#d20:00a20:01z126D020[22222222-2222-2222-2222-222222222222]#!|", gw.Read("calendar.txt"));
+            Assert.DoesNotContain("18:30", screen);
+        }
+
+        [Fact]
+        public void B6_RuleTapDisablesItOnTheGateway()
+        {
+            gw.Write("calendar.txt", Calendar);
+            Boot();
+            OpenMonday();
+            Do("tap BoxEnableDisable", "CONFIRM");
+            phone.Do("tap CONFIRM");
+            Until(s => gw.Read("calendar.txt").Contains("z000D050"));
+
+            Assert.Equal(Calendar.Replace("z000d050", "z000D050"), gw.Read("calendar.txt"));
+        }
+
+        [Fact]
+        public void B7_StatusTapStopsTheScheduler()
+        {
+            Boot();
+            Open(typeof(SchedulesListPage));
+            Do("tap boxSchedulerStatus", "CONFIRM");
+            var screen = Do("tap CONFIRM", "\"Enable scheduler\"");
+
+            Assert.Equal("0", gw.Read("scheduler_state.txt"));
+            Assert.Contains("Label lblSchedulerStatus \"Enable scheduler\"", screen);
+        }
+
+        [Fact]
+        public void B8_DeleteAllErasesTheScheduleFilesOverSsh()
+        {
+            gw.Write("calendar.txt", Calendar);
+            gw.Write("holidays.txt", "!#holidays:20240501#d08:00a08:01z000o001[33333333-3333-3333-3333-333333333333]#!|");
+            Boot();
+            Open(typeof(SchedulesListPage));
+            Do("tap boxDeleteScheduler", "CONFIRM");
+            Assert.Contains("Scheduler deleted.", Do("tap CONFIRM", "== AlertPopup"));
+            Do("tap BoxOk", "== SchedulesListPage");
+
+            Assert.Null(gw.Read("calendar.txt"));
+            Assert.Null(gw.Read("holidays.txt"));
+            Assert.Equal("", App.CurrentConfiguration.NetworkScheduler.ConfigurationString);
+        }
+
+        /// <summary>A refused login closes the loading popup, says so, and keeps the cached schedule.</summary>
+        [Fact]
+        public void B8_FailedLoginKeepsTheScheduleAndSaysSo()
+        {
+            gw.Write("calendar.txt", Calendar);
+            Boot();
+            Open(typeof(SchedulesListPage));
+            App.Settings.PasswordGw = "wrong";
+            Do("tap boxDeleteScheduler", "CONFIRM");
+            Assert.Contains("Label lblTitle \"Attention\"", Do("tap CONFIRM", "== AlertPopup"));
+            Do("tap BoxOk", "== SchedulesListPage");
+
+            Assert.Equal(Calendar, gw.Read("calendar.txt"));
+            Assert.Equal(Calendar, App.CurrentConfiguration.NetworkScheduler.ConfigurationString);
+        }
+    
+        /// <summary>
+        /// The lamp Kitchen is the simulated W node of the sample nodes (address 001A, unit 0011,
+        /// the app's password, the network's keys).
+        /// </summary>
+        static Plugin.BLE.Simulation.SimulatedNode SimulatedKitchen()
+        {
+            Environment.SetEnvironmentVariable(Plugin.BLE.Simulation.SimulatedNodes.NodesFileVariable, Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Plugin.BLE/sample-nodes.json"));
+            Plugin.BLE.Simulation.SimulatedNodes.Reload();
+            var driver = App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Single(l => l.LampName == "Kitchen").ListLampDrivers[0];
+            var node = Plugin.BLE.Simulation.SimulatedNodes.Find("BLL 2GO D0:4B:11:00:00:01");
+            driver.BllSName = node.Name;
+            driver.BllHwPassword = "PASSWORD01";
+            driver.BllUnitId = "0011";
+            driver.BllFwVersion = "112";
+            driver.BllCmdType = "0";
+            node.Registers[11] = "001A ";
+            node.Registers[12] = "0011 ";
+            node.Registers[100] = "PASSW";
+            node.Registers[101] = "ORD01";
+            typeof(BllNetworkDetails).GetProperties().Where(p => p.Name.StartsWith("BllKey_")).OrderBy(p => int.Parse(p.Name.Substring(7)))
+                .Select(p => (string)p.GetValue(App.CurrentConfiguration.AppBllNetworkDetails)).ToArray().CopyTo(node.Keys, 0);
+            return node;
+        }
+
+        [Fact]
+        public void A4_SlotIntensitySetOnTheLampJoinsTheCycle()
+        {
+            Boot();
+            var node = SimulatedKitchen();
+            App.Bluetooth = new Ble(); // as the dashboard left it
+            Open(typeof(CircadianConfigurationListPage));
+            Do("tap BoxRight", "txtInputEntry");
+            phone.Do("type txtInputEntry Office");
+            Do("tap BoxImgOk", "== CircadianSettingsPage");
+            Do("tap BoxView_GridWhere", "Single lamp");
+            Do("tap Single lamp", "Kitchen");
+            Do("tap Kitchen", "lblWhere");
+            Do("tap BoxView_GridTCRange", "txtInputEntry2");
+            Do("tap BoxImgOk", "lblTCRange");
+            Do("tap BoxView_SelectDays", "btnConfirm");
+            TapDays(new DateTime(DateTime.Today.Year, 3, 5));
+            Do("tap btnConfirm", "== CircadianSettingsPage");
+            Do("tap BoxRight", "Create new slot");
+            Do("tap Create new slot", "entTimeStart");
+            phone.Do("type entTimeStart 20:00");
+            Do("tap btnIntensityAndTC", "== CircadianIntensityAndTempColorSettingsPage");
+            Until(s => node.IsConnected);
+            RingBottom();
+            Assert.Contains("Label lblIntensity \"51 %", Do("tap btnConfirmScene", "== CircadianSlotSettingsPage"));
+            var screen = Do("tap btnSave", "== CircadianSettingsPage");
+
+            Assert.Equal("00510", node.Register(106));
+            Assert.Equal("51 %", App.CircadianToSave.SlotList.Single(x => x.TimeStart == "20:00").LightIntensity);
+            Assert.Contains("(13 items)", screen);
+        }
+
+        static object Field(object owner, string name) =>
+            owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+    }
+}
