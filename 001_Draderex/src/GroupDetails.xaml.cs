@@ -567,6 +567,9 @@ namespace Draderex
                         lblMsgError.IsVisible = false;
                         NavigationBar.IsRefreshVisible = false;
                         DashboardGrid.IsVisible = true;
+                        // Connected now: shown as when the page opens already connected (empty
+                        // group message, delete offered).
+                        InitApplication();
                         break;
                     }
                 }

@@ -62,6 +62,10 @@ namespace Draderex
         /// </summary>
         private void InitializeComponent()
         {
+            // The key of this page's subscription to the app timer (App.StartTimer): pages left
+            // without one share the null key and stop each other's timer.
+            ClassId = nameof(LampsControl);
+
             //Background
             Image background = new Image
             {

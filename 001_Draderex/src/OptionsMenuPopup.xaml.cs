@@ -55,8 +55,8 @@ namespace Draderex
             }
             else
             {
-                listViewOptionsMenu.ItemsSource = new List<string>() {AppResources.txtMenuSaveScene, AppResources.txtMenuRenameScene, AppResources.txtMenuRenameLamp };
-                listViewOptionsMenu.HeightRequest = 150;
+                listViewOptionsMenu.ItemsSource = new List<string>() {AppResources.txtMenuSaveScene, AppResources.txtMenuRenameScene, AppResources.txtMenuRenameLamp, AppResources.txtMenuDelete };
+                listViewOptionsMenu.HeightRequest = 200;
             }
         }
 
