@@ -1088,6 +1088,11 @@ namespace Draderex
                                 // The proximity popup is popped before the reset starts.
                                 await Navigation.PopPopupAsync(true);
 
+                                // The page could not read the device (its password was refused);
+                                // the popup's check has just read it, and the reset needs both.
+                                strFwVer = App.Bluetooth.strFwVer;
+                                strAddressMaster = App.Bluetooth.strAddress;
+
                                 await TryToResetDevice(false);
 
                             }

@@ -107,10 +107,16 @@ namespace Plugin.BLE
 
         public Task StopScanningForDevicesAsync()
         {
+            CancellationTokenSource cancellation;
             lock (gate)
             {
-                scanCancellation?.Cancel();
+                cancellation = scanCancellation;
+                cancellation?.Cancel();
             }
+            // Stopped at once, as the library does, even when the scan's own continuation waits
+            // for a main loop that no longer runs.
+            if (cancellation != null)
+                EndScan(cancellation);
             return Task.CompletedTask;
         }
 
