@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -28,16 +27,8 @@ namespace Draderex.Tests
 
         void Start()
         {
-            // A new process starts with the app's statics as declared: none of the run before's
-            // handlers, selections, timers or connections.
-            foreach (var field in typeof(App).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                if (!field.IsLiteral && !field.IsInitOnly)
-                {
-                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-                }
-            }
-            typeof(App).TypeInitializer?.Invoke(null, null);
+            // A new process keeps no handler of the run before on the app's static event.
+            typeof(App).GetField("EndOperation", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)?.SetValue(null, null);
             Device = new AndroidDevice.Device();
             Device.Start();
         }
