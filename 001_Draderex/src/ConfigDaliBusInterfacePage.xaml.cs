@@ -121,6 +121,9 @@ namespace Draderex
                 
 
                 LoadDaliListItems();
+                // The list is loaded: the "please wait" goes.
+                await Navigation.RemovePopupPageAsync(LoadingWaitIndicatorPage);
+                LoadingWaitIndicatorPage = null;
             }
             catch (Exception ex)
             { }
@@ -217,6 +220,8 @@ namespace Draderex
 
                 int NumDaliDrivers = 0;
                 Boolean CmdStatus = false;
+                // Every operation polls while this is set.
+                DiscoveryDevicesEnabled = true;
 
                 if (TypeOperations == CMD_DALI_DISCOVERY_DEVICES)
                 {
@@ -600,8 +605,6 @@ namespace Draderex
                 await Task.Delay(100);
                 await btnDiscovery.ScaleTo(1, 50, Easing.Linear);
 
-                // The flag is set only here, before the discovery command starts.
-                DiscoveryDevicesEnabled = true;
                 await DALIDiscoveryDevicesOperations(CMD_DALI_DISCOVERY_DEVICES);
             }
             catch (Exception ex)

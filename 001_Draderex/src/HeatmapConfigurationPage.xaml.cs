@@ -1115,9 +1115,9 @@ namespace Draderex
                                     {
                                         // The cloud replies with the count of lamps it saved, and
                                         // e.Data must be a boxed int. Only a count equal to the
-                                        // network's lamp count goes on to the question about the
-                                        // gateway files.
-                                        if ((int)e.Data == App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Count())
+                                        // network's placed lamps (the records sent) goes on to the
+                                        // question about the gateway files.
+                                        if ((int)e.Data == App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Count(l => l.IsPlaced))
                                         {
                                             if (Alert == null)
                                             {
@@ -1286,9 +1286,9 @@ namespace Draderex
                                 {
                                     if (e.Data != null)
                                     {
-                                        if ((int)e.Data == App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Count())
+                                        if ((int)e.Data == App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Count(l => l.IsPlaced))
                                         {
-                                            // Set only when the cloud saved every network lamp.
+                                            // Set only when the cloud saved every placed lamp.
                                             // The DownloadLampPosToGenerateFile result reads it.
                                             isLampsCoordinatesSavedForGw = true;
                                         }

@@ -94,7 +94,7 @@ namespace Draderex
                 if (MiniGwState != 1 && MiniGwState != 2)
                 {
                     Event = new App.EndOperationEventArgs(App.EnumEventType.EventMiniGwStatePopup);
-                    Event.Data = App.Bluetooth.strMiniGwState491;
+                    Event.Data = IsIPZeroTierRequest ? App.Bluetooth.strMiniGwState492 : App.Bluetooth.strMiniGwState491;
                     App.RaiseEvent(this, Event);
                     await Navigation.PopPopupAsync(true);
                 }

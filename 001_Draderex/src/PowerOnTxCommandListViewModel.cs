@@ -40,7 +40,8 @@ namespace Draderex
                     //Por ahora leo solo GW (Debe estar en la posicion 0)
                     foreach (var lampInfo in lamp.ListLampDrivers[0].ListDriverPowerOnTxCommands)
                     {
-                        Command = lampInfo;
+                        // A copy: the display texts below must not reach the stored command.
+                        Command = new PowerOnTxCommand(lampInfo.IDPowerOnTxCommand, lampInfo.DelayTime + "#" + lampInfo.Effect + "#" + lampInfo.Destination + "#" + lampInfo.Master);
                         // A DelayTime of 0 marks a disabled command. It gets a red background and
                         // the disabled text in both Effect and Destination.
                         if(lampInfo.DelayTime == 0)

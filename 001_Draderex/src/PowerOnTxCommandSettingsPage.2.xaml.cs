@@ -35,9 +35,8 @@ namespace Draderex
                         // A zero delay is sent as 65535, not 00000, and strDelayTime records the
                         // same text so CheckReadValue can match the read-back.
                         strDelayTime = "65535";
-                        // The target lamp is the first driver of LampMaster, with its address
-                        // padded to four digits, e.g. "12" → "0012". If there is no driver or the
-                        // address isn't numeric, this throws and the catch ends the attempt
+                        // The target lamp is the first driver of LampMaster, at its 4-hex-digit
+                        // address. Without a driver this throws and the catch ends the attempt
                         // without reporting to the caller.
                         await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WI102" + "65535", true);
                     }
@@ -74,14 +73,14 @@ namespace Draderex
                     //Exit do-while
                     if (AttemptsCounter > 3) break;
 
-                    if (Power.Effect == "ON")
+                    if (Power.Effect == AppResources.txtScene_4_ON)
                     {
                         // ON and OFF send the same WS112 value and differ only in the WS113 value
                         // sent by SendEffect2ForPowerOnTxCommand.
                         strEffect1 = "WF100";
                         await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS112" + "WF100", true);
                     }
-                    else if (Power.Effect == "OFF")
+                    else if (Power.Effect == AppResources.txtScene_4_OFF)
                     {
                         strEffect1 = "WF100";
                         await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS112" + "WF100", true);
@@ -133,14 +132,14 @@ namespace Draderex
                     //Exit do-while
                     if (AttemptsCounter > 3) break;
 
-                    if (Power.Effect == "ON")
+                    if (Power.Effect == AppResources.txtScene_4_ON)
                     {
                         // Each WS113 value fills five characters, so ON and OFF are padded with
                         // spaces and a scene sends five spaces.
                         strEffect2 = "1    ";
                         await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS113" + "1    ", true);
                     }
-                    else if (Power.Effect == "OFF")
+                    else if (Power.Effect == AppResources.txtScene_4_OFF)
                     {
                         strEffect2 = "0    ";
                         await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS113" + "0    ", true);
@@ -430,7 +429,7 @@ namespace Draderex
                 if (swEnableDisable.IsToggled)
                 {
                     // "ON"
-                    if (power.Effect == "ON")
+                    if (power.Effect == AppResources.txtScene_4_ON)
                     {
                         imgOn.Source = "check.png";
                         lblOn.IsVisible = true;
@@ -448,7 +447,7 @@ namespace Draderex
                         GridScene.BackgroundColor = Color.FromHex("#33FFFFFF");
                     }
                     // "OFF"
-                    else if (power.Effect == "OFF")
+                    else if (power.Effect == AppResources.txtScene_4_OFF)
                     {
                         imgOff.Source = "check.png";
                         lblOff.IsVisible = true;

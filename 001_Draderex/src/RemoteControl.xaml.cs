@@ -498,12 +498,13 @@ namespace Draderex
         {
             try
             {
-                // Only one alert at a time; while Alert is non-null, later alerts are dropped
+                // Only one alert at a time; while Alert is being pushed, later alerts are dropped
                 // silently.
                 if (Alert == null)
                 {
                     Alert = new AlertPopup(strTitle, strMessage, ShowImage, ReturnValue);  //Popup Allert
                     await Rg.Plugins.Popup.Extensions.NavigationExtension.PushPopupAsync(Navigation, Alert);
+                    Alert = null;
                 }
             }
             catch (Exception ex)

@@ -63,6 +63,9 @@ namespace AndroidDevice
         /// </summary>
         public void Start(Assembly headAssembly = null)
         {
+            // The app blocks pool threads on its waits; on a two-core machine the pool's few
+            // threads would hold the radio's replies past the app's reply timeouts.
+            System.Threading.ThreadPool.SetMinThreads(32, 32);
             OnMain(() =>
             {
                 MainLoop.Attach();

@@ -132,6 +132,13 @@ namespace AndroidDevice
                 page.Layout(screen);
             }
 
+            // The platform gives a flyout page the bounds of its parts, and lays out a new detail.
+            if (page is FlyoutPage flyout && (((IFlyoutPageController)flyout).DetailBounds != screen || flyout.Detail?.Bounds.Width <= 0))
+            {
+                ((IFlyoutPageController)flyout).FlyoutBounds = ((IFlyoutPageController)flyout).DetailBounds = screen;
+                page.ForceLayout();
+            }
+
             foreach (var canvas in Descendants(page).OfType<SKCanvasView>())
             {
                 if (!canvas.IsVisible || canvas.Width <= 0 || canvas.Height <= 0)
