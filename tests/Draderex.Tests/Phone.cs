@@ -29,6 +29,7 @@ namespace Draderex.Tests
         {
             // A new process keeps no handler of the run before on the app's static event.
             typeof(App).GetField("EndOperation", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)?.SetValue(null, null);
+            App.bChangeSelectionMode = false;   // a page that selects tiles may have left it on
             Device = new AndroidDevice.Device();
             Device.Start();
         }
