@@ -33,8 +33,9 @@ namespace Draderex
         /// details (id, e-mail, user type) are then read into the current user (GetAccountInfo).
         /// With UpdateUser the reply is taken here too: an enabled account marks the current user
         /// as known on the cloud; with NotifyUser a refused account is reported to the user
-        /// (DisplayAlert). A check of the stored user (UpdateUser) without a kept password is
-        /// left to the login page.
+        /// (DisplayAlert), and a logged user refused by a check of the stored user is sent back to
+        /// the login page (requestRefreshLogin). A check of the stored user (UpdateUser) without a
+        /// kept password is left to the login page.
         /// </summary>
         public void CheckUserCloud(Guid IdRequest, string UserName, string Password, bool UpdateUser, bool NotifyUser)
         {
@@ -122,7 +123,7 @@ namespace Draderex
 
         /// <summary>
         /// Uploads a network's configuration (XmlSetConfigurazioneReteCompression_v2); when it is
-        /// stored, the network no longer waits for an upload.
+        /// stored, the network no longer waits for an upload; refused, the user is checked again.
         /// </summary>
         void UploadNetworkOnCloud(NetworkInfo network)
         {
@@ -514,6 +515,10 @@ namespace Draderex
                         else if (parts[2] == true.ToString() && e.Type != App.EnumEventType.Error
                             && (e.state == (int)App.WSResponse.not_valid || e.state == (int)App.WSResponse.badPassword || e.state == (int)App.WSResponse.ko))
                         {
+                            // A stored user refused while logged in logs in again (first, as the pages
+                            // it leaves close their popups).
+                            if (parts[1] == true.ToString() && App.CurrentUser.IsLogged)
+                                App.RaiseEvent(this, new App.EndOperationEventArgs(App.EnumEventType.requestRefreshLogin));
                             MessagesforUsers.Add(e.Message);
                             App.RaiseEvent(this, new App.EndOperationEventArgs(App.EnumEventType.DisplayAlert));
                         }
@@ -530,6 +535,9 @@ namespace Draderex
                                 SaveListNetworks();
                             }
                         }
+                        else
+                            // Refused (e.g. the password was changed elsewhere): the user is checked again.
+                            CheckUserCloud(Guid.NewGuid(), App.CurrentUser.Name, App.CurrentUser.pwd, true, true);
                         break;
 
                     case "RemoveNetworkforUser":

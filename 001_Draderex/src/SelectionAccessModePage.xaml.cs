@@ -13,7 +13,7 @@ namespace Draderex
 	public partial class SelectionAccessModePage : ContentPage
 	{
         public static bool isBasicPopup = false;
-        private AlertPopup Alert;
+        private Rg.Plugins.Popup.Pages.PopupPage Alert;
 
 
 		public SelectionAccessModePage()
@@ -164,7 +164,7 @@ namespace Draderex
                 // Static, so the value is shared by every instance of this page; it is set before
                 // the popup is created and pushed.
                 isBasicPopup = true;
-                Alert = new AlertPopup(AppResources.txtPopupBasicModeTitle, AppResources.txtPopupBasicModeText, false,false,false);
+                Alert = new WelcomePagePopup();
                 await Navigation.PushPopupAsync(this.Alert,true);
 
                 Alert = null;
@@ -188,7 +188,7 @@ namespace Draderex
 
 
                 isBasicPopup = false;
-                Alert = new AlertPopup(AppResources.txtPopupAdvancedModeTitle, AppResources.txtPopupAdvancedModeText, false, false, false);
+                Alert = new WelcomePagePopup();
                 await Navigation.PushPopupAsync(this.Alert,true);
 
                 Alert = null;

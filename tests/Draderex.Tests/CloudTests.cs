@@ -407,5 +407,18 @@ namespace Draderex.Tests
                 Assert.StartsWith("== NetworkList", Login(phone, "valid@example.com", "pw1"));
             }
         }
+
+        [Fact]
+        public void J20_APasswordChangedElsewhereSendsTheUserBackToTheLogin()
+        {
+            using (var phone = LoggedIn("j20@example.com"))
+            {
+                cloud.Soap("PasswordRecovery", "<userName>j20@example.com</userName>");
+                var network = Upload(phone);
+                Assert.StartsWith("== SimpleLoginPage", phone.Screen);
+                Assert.False(App.CurrentUser.IsLogged);
+                Assert.False(File.Exists(Path.Combine(cloud.Data, "networks", network.IDNetwork + ".xml")));
+            }
+        }
     }
 }

@@ -17,10 +17,10 @@ namespace Draderex.Tests
                 Assert.Contains("Label lblAdvanced \"Advanced\"", phone.Screen);
 
                 var help = phone.Do("tap imgHelpAdvanced");
-                Assert.Contains("== AlertPopup (popup)", help);
+                Assert.Contains("== WelcomePagePopup (popup)", help);
                 Assert.Contains("Advanced mode", help);
 
-                Assert.StartsWith("== SelectionAccessModePage", phone.Do("tap BoxOk"));
+                Assert.StartsWith("== SelectionAccessModePage", phone.Do("tap imgClose"));
             }
         }
 
