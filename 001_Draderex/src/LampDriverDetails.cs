@@ -117,6 +117,11 @@ namespace Draderex
                     return ControlDriver.W;
                 if (IsType(type, "SWITCH", AppResources.txtType_Switch))
                     return ControlDriver.Switch;
+                // A WW lamp's direct and indirect drivers are types B and C (TryToConnect, group commands).
+                if (type.ToUpper() == "B")
+                    return ControlDriver.WWDirect;
+                if (type.ToUpper() == "C")
+                    return ControlDriver.WWIndirect;
                 return ControlDriver.Unknow;
             }
         }

@@ -487,7 +487,7 @@ namespace Draderex
                 double altangle = -getAngleFromPoint(LastwwDirectLocation);
                 // Degrees per percent: each half spans 180-2*wwangle degrees for 0..100. With
                 // wwangle 10 this is 160/100 = 1.6.
-                float kwwangle = (180 - (wwangle * 2)) / 100;
+                float kwwangle = (180 - (wwangle * 2)) / 100f;
                 bool checkangle = true;
                 if(loaddimmerDirect)
                 {
@@ -619,7 +619,7 @@ namespace Draderex
                 float angle = 80;
                 bool ischangedCursor = false;
                 double altangle = -getAngleFromPoint(LastwwInDirectLocation);
-                float kwwangle = (180 - (wwangle * 2)) / 100;
+                float kwwangle = (180 - (wwangle * 2)) / 100f;
                 bool checkangle = true;
                 if (loaddimmerIndirect)
                 {

@@ -1024,6 +1024,13 @@ namespace Draderex
                     case ControlDriver.W:
                         cntrl = new BaseControl(maxradius, cntrlcenter, CircleDistance, canvasView, maxangle, arccolor, SelectedLamp.ListLampDrivers[cntrldriver], txtdivisor, lbldivisor);
                         break;
+                    // A WW lamp's two drivers share one control: direct on the left, indirect on the right.
+                    case ControlDriver.WWDirect:
+                    case ControlDriver.WWIndirect:
+                        LampDriverDetails ww = SelectedLamp.ListLampDrivers[cntrldriver], ww2 = SelectedLamp.ListLampDrivers[cntrldriver + 1];
+                        bool direct = ww.ControlType == ControlDriver.WWDirect;
+                        cntrl = new WWControl(maxradius, cntrlcenter, CircleDistance, canvasView, maxangle, arccolor, wwangle, direct ? ww : ww2) { CurrentDriverIndirect = direct ? ww2 : ww };
+                        break;
                     default:
                         break;
                 }

@@ -639,6 +639,9 @@ namespace Draderex
                         case ControlDriver.TW:
                             await SendTWCommand((TWControl)cntrl);
                             break;
+                        case ControlDriver.WW:
+                            SendWWCommand((WWControl)cntrl);
+                            break;
                         default:
                             break;
                     }

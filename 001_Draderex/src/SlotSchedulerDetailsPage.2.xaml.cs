@@ -569,7 +569,7 @@ namespace Draderex
                 ListTopics = "";
                 ListCommands = "";
 
-                ListTopics += "/axlight/YOUR_GATEWAY_ID/cts/nde/YOUR_NETWORK_ID/axms/;";
+                ListTopics += App.Settings.strTopicMqttSchedulerTx + ";";
 
                 string strSlotScds = ListSlotNwkGlobal;
                 string str;               

@@ -67,9 +67,11 @@ namespace Draderex.Tests
 
         static string Typed(Phone phone, string key) => Run(phone, "tap Manually", "type txtInputEntry " + key, "tap BoxImgOk", "wait 4");
 
-        /// <summary>The switch is pressed: the lamp's output changes, then the check goes on.</summary>
+        /// <summary>Once the app asks for it, the switch is pressed: the lamp's output changes, then the check goes on.</summary>
         static string Pressed(Phone phone)
         {
+            for (int i = 0; i < 15 && !phone.Screen.Contains("Checking that the EnOcean key was sent"); i++)
+                phone.Do("wait 1");
             var node = SimulatedNodes.Find(W);
             node.Flags[100] = 1 - node.Flag(100);
             return Run(phone, "tap BoxOk", "wait 3");

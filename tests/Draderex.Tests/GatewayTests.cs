@@ -43,7 +43,15 @@ namespace Draderex.Tests
         /// </summary>
         void Boot()
         {
-            // A new process on a phone.
+            // A new process on a phone: a radio with no scan running and none of the pages of
+            // earlier phones listening (they would answer a lost link with their own reconnects
+            // and popups, on top of this test's pages); the sample nodes in their first state.
+            var adapter = Plugin.BLE.CrossBluetoothLE.Current.Adapter;
+            adapter.StopScanningForDevicesAsync().Wait();
+            foreach (var name in new[] { "DeviceDiscovered", "DeviceConnectionLost", "ScanTimeoutElapsed" })
+                adapter.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(adapter, null);
+            Environment.SetEnvironmentVariable(Plugin.BLE.Simulation.SimulatedNodes.NodesFileVariable, Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Plugin.BLE/sample-nodes.json"));
+            Plugin.BLE.Simulation.SimulatedNodes.Reload();
             App.Bluetooth = null;
             App.Timersubscribers?.Clear();
             phone = new Phone();
@@ -86,14 +94,16 @@ namespace Draderex.Tests
         }
 
         /// <summary>
-        /// Lets time pass until the screen is done, with no loading popup on top (at most 20 s);
-        /// the last screen.
+        /// Lets time pass until the screen is done, with no loading popup on top; the screen.
+        /// Fails after 20 s, so that a step that never comes stops the test there.
         /// </summary>
         string Until(Func<string, bool> done)
         {
             string screen = phone.Screen;
             for (int i = 0; i < 40 && (screen.StartsWith("== LoadingPopupPage") || !done(screen)); i++)
                 screen = phone.Do("wait 0.5");
+            if (screen.StartsWith("== LoadingPopupPage") || !done(screen))
+                throw new Xunit.Sdk.XunitException("never done:\n" + screen);
             return screen;
         }
 
@@ -279,7 +289,7 @@ namespace Draderex.Tests
         public void B2_B4_NewRuleWithALevelSetOnTheLampGoesToTheGatewayCalendar()
         {
             Boot();
-            var node = SimulatedKitchen();
+            var node = Simulated("Kitchen", "BLL 2GO D0:4B:11:00:00:01", "001A", "0011");
             Open(typeof(SchedulesListPage));
             Do("tap btnAddSlot", "== ScheduleSettingsPage");
             Do("tap BoxView_GridWhen", "entTimeStart");
@@ -412,24 +422,55 @@ namespace Draderex.Tests
             Assert.Equal(Calendar, gw.Read("calendar.txt"));
             Assert.Equal(Calendar, App.CurrentConfiguration.NetworkScheduler.ConfigurationString);
         }
+
+        /// <summary>
+        /// B9 as a user meets it: the dashboard links the phone to the nearest node of the network,
+        /// the mini gateway, whose stored address (127.0.0.3) no longer answers; the scheduler page
+        /// then offers the update, which reads the gateway's address over that link and stores it.
+        /// </summary>
+        [Fact]
+        public void B9_UpdateIpStoresTheAddressTheMiniGatewayReports()
+        {
+            Boot();
+            var network = App.CurrentConfiguration;
+            Simulated("MGW", "BLL MGW D0:4B:11:00:00:09", "0009", "").Registers[900] = "HomeW";
+            network.AppBllNetworkDetails.ListNwkLamps[0].SSID = "HomeWiFi";
+            network.AppBllNetworkDetails.ListNwkLamps[0].DCHPIpAddress = App.Settings.IPAddressNewGateway = "127.0.0.3";
+            network.UpdateConfigurationString();
+            App.Settings.SaveCompressionConfigurationFile(network.IDNetwork, network.ConfigurationString).Wait();
+            App.Settings.SaveListNetworks();
+            phone.Do("tap imgHamburger");
+            phone.Do("tap Current network");
+            // Refreshed when the first try comes before the boot's scan has ended.
+            for (int i = 0; i < 20 && (App.Bluetooth.ConnectedDevice == null || App.Bluetooth.DashboardScanning); i++)
+                phone.Do(phone.Screen.Contains("Connection to the device failed") ? "tap BoxRight" : "wait 1");
+            Open(typeof(SchedulesListPage));
+            Do("screen", "btnUpdateIpAddress");
+            phone.Do("tap btnUpdateIpAddress");
+            for (int i = 0; i < 50 && !phone.Screen.Contains("Configuration saved."); i++)
+                phone.Do("wait 1");
+
+            Assert.Equal("127.0.0.2", App.Settings.IPAddressNewGateway);
+            Assert.Equal("127.0.0.2", App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[0].DCHPIpAddress);
+            Assert.Contains("<bll:blldhcpipaddress>127.0.0.2<", App.Settings.LoadCompressionConfigurationFile(App.CurrentConfiguration.IDNetwork));
+        }
     
         /// <summary>
-        /// The lamp Kitchen is the simulated W node of the sample nodes (address 001A, unit 0011,
-        /// the app's password, the network's keys).
+        /// The lamp is the simulated node of the sample nodes with that name (at that address and
+        /// unit, with the app's password and the network's keys).
         /// </summary>
-        static Plugin.BLE.Simulation.SimulatedNode SimulatedKitchen()
+        static Plugin.BLE.Simulation.SimulatedNode Simulated(string lamp, string name, string address, string unit)
         {
-            Environment.SetEnvironmentVariable(Plugin.BLE.Simulation.SimulatedNodes.NodesFileVariable, Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Plugin.BLE/sample-nodes.json"));
-            Plugin.BLE.Simulation.SimulatedNodes.Reload();
-            var driver = App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Single(l => l.LampName == "Kitchen").ListLampDrivers[0];
-            var node = Plugin.BLE.Simulation.SimulatedNodes.Find("BLL 2GO D0:4B:11:00:00:01");
+            var driver = App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Single(l => l.LampName == lamp).ListLampDrivers[0];
+            var node = Plugin.BLE.Simulation.SimulatedNodes.Find(name);
             driver.BllSName = node.Name;
+            driver.BllAddress = address;
             driver.BllHwPassword = "PASSWORD01";
-            driver.BllUnitId = "0011";
+            driver.BllUnitId = unit;
             driver.BllFwVersion = "112";
             driver.BllCmdType = "0";
-            node.Registers[11] = "001A ";
-            node.Registers[12] = "0011 ";
+            node.Registers[11] = address + " ";
+            node.Registers[12] = unit.PadRight(5);
             node.Registers[100] = "PASSW";
             node.Registers[101] = "ORD01";
             typeof(BllNetworkDetails).GetProperties().Where(p => p.Name.StartsWith("BllKey_")).OrderBy(p => int.Parse(p.Name.Substring(7)))
@@ -441,7 +482,7 @@ namespace Draderex.Tests
         public void A4_SlotIntensitySetOnTheLampJoinsTheCycle()
         {
             Boot();
-            var node = SimulatedKitchen();
+            var node = Simulated("Kitchen", "BLL 2GO D0:4B:11:00:00:01", "001A", "0011");
             App.Bluetooth = new Ble(); // as the dashboard left it
             Open(typeof(CircadianConfigurationListPage));
             Do("tap BoxRight", "txtInputEntry");

@@ -470,5 +470,62 @@ namespace Draderex.Tests
                 Assert.Contains("<cloud:groupname1></cloud:groupname1>", Stored(phone));
             }
         }
-    }
+    
+        [Fact]
+        public void AWarmWhiteLampsRingSetsItsDirectAndIndirectDrivers()
+        {
+            // A WW lamp: driver types B (direct, left half of the ring) and C (indirect, right half); 9 and 3 o'clock are half way.
+            using (var phone = Lamps((Track1, "Track", "B"), (Track2, "Track", "C")))
+            {
+                Open(phone, "Track");
+                Ring(phone, 270);
+                Ring(phone, 90);
+
+                Assert.Equal(("00500", "00500"), (SimulatedNodes.Find(Track1).Register(106), SimulatedNodes.Find(Track2).Register(106)));
+            }
+        }
+
+        [Fact]
+        public void ADaliLampIsDrivenThroughItsInterface()
+        {
+            const string DA = "BLL DA  D0:4B:11:00:00:08";
+            using (var phone = Lamps((DA, "Bus", "BUS DALI")))
+            {
+                // Driver 01 (TW) of the interface's bus is the lamp "Desk": same IdLamp, the interface has the MAC.
+                var bus = App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[0];
+                bus.ListLampDrivers[0].BllMac = "D04B11000008";
+                var desk = new LampDetails { IdLamp = bus.IdLamp, LampName = "Desk", Title = "Desk" };
+                desk.ListLampDrivers.Add(new LampDriverDetails { BllSName = "BLL DALI", BllAddress = "01", BllDeviceType = "TW", BllFwVersion = "112", BllCmdType = "0" });
+                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Add(desk);
+                Save();
+                var node = SimulatedNodes.Find(DA);
+                Open(phone, "Desk");
+                Ring(phone, 90);
+                var control = ((System.Collections.IList)Field(Page, "lstCustomControls"))[0];
+                var slider = (SkiaSharp.SKRect)Field(control, "rectTWBorder");
+                Finger(phone, slider.Left + slider.Width * 0.25, slider.MidY);
+                phone.Do("tap BoxScene_1");
+                phone.Do("wait 1");
+
+                // 25 %: the DALI linear table takes 250 to arc level 204; colour temperature 1000 - 250; scene 1 is DALI command 17.
+                var driver = node.DaliDrivers.Single(d => d.ShortAddress == 1);
+                Assert.Equal((204, 750, "DCa01c017"), (driver.Level, driver.ColourTemperature, node.DaliCommands.Last()));
+            }
+        }
+
+        [Fact]
+        public void TheSwitchPageRenamesTheSwitch()
+        {
+            using (var phone = Lamps(("BLL PB3 D0:4B:11:00:00:06", "Wall", "SWITCH")))
+            {
+                Open(phone, "Wall");
+                phone.Do("tap BoxOptions");
+                phone.Do("pick listViewOptionsMenu 0");
+                phone.Do("type txtInputEntry Porch");
+
+                Assert.Contains("Label lblLampName \"Porch\"", phone.Do("tap BoxImgOk"));
+                Assert.Contains("<cloud:lampname>Porch</cloud:lampname>", Stored(phone));
+            }
+        }
+}
 }
