@@ -354,8 +354,7 @@ namespace Draderex.Tests
             cloud.Account("import@example.com", "pw1");
             using (var phone = NewPhone())
             {
-                foreach (var command in new[] { "tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 1" })
-                    phone.Do(command);
+                phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 1");
                 string id = App.CurrentConfiguration.IDNetwork;
                 Assert.StartsWith("== SwitchToAdvancedModePage", Menu(phone, "Advanced mode"));
                 phone.Do("tap lblLogOff");

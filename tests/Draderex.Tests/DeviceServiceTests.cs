@@ -18,11 +18,11 @@ namespace Draderex.Tests
         /// </summary>
         static Phone Network(string name)
         {
-            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, NodesFile());
+            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
             SimulatedNodes.Reload();
             App.Bluetooth = null;
             var phone = new Phone();
-            Run(phone, "tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");
+            phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");
             var network = App.CurrentConfiguration;
             // A device of a network advertises '*' at index 3.
             var node = SimulatedNodes.Find(name);
@@ -40,7 +40,7 @@ namespace Draderex.Tests
             App.Settings.SaveCompressionConfigurationFile(network.IDNetwork, network.ConfigurationString).Wait();
             App.Settings.SaveListNetworks();
             // The dashboard connects to a node of the network (refreshed when the first try fails).
-            Run(phone, "tap imgHamburger", "tap Current network");
+            phone.Run("tap imgHamburger", "tap Current network");
             for (int i = 0; i < 20 && App.Bluetooth?.ConnectedDevice == null; i++)
                 phone.Do(phone.Screen.Contains("Connection to the device failed") ? "tap BoxRight" : "wait 1");
             return phone;
@@ -48,26 +48,6 @@ namespace Draderex.Tests
 
         static void Open(Phone phone, Xamarin.Forms.Page page) =>
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() => App.MasterDetailPage.Detail = NavigationPageHelper.Create(page));
-
-        static string NodesFile([System.Runtime.CompilerServices.CallerFilePath] string here = null) =>
-            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../stubs/Plugin.BLE/sample-nodes.json"));
-
-        static string Run(Phone phone, params string[] commands)
-        {
-            string screen = null;
-            foreach (var command in commands)
-                screen = phone.Do(command);
-            return screen;
-        }
-
-        /// <summary>The network configuration stored in the app's folder.</summary>
-        static string Stored(Phone phone)
-        {
-            var file = Directory.GetFiles(Path.Combine(phone.Home, "ApplicationData"), "network_*.cfg").Single();
-            using (var zip = new System.IO.Compression.GZipStream(new MemoryStream(Convert.FromBase64String(File.ReadAllText(file))), System.IO.Compression.CompressionMode.Decompress))
-            using (var text = new StreamReader(zip))
-                return text.ReadToEnd();
-        }
 
         static string Registers(string node, params int[] numbers) => string.Join("|", numbers.Select(n => SimulatedNodes.Find(node.Substring(8)).Register(n)));
 
@@ -78,12 +58,12 @@ namespace Draderex.Tests
             using (var phone = Network(W))
             {
                 Open(phone, new PowerOnTxCommandListPage());
-                Run(phone, "wait 1", "tap BoxRight", "wait 1", "tap GridOn", "tap GridBroadcast", "tap BoxRight", "wait 6");
+                phone.Run("wait 1", "tap BoxRight", "wait 1", "tap GridOn", "tap GridBroadcast", "tap BoxRight", "wait 6");
                 Assert.Equal("00010|NFFFF|WF100|1    ", Registers(W, 102, 111, 112, 113));
-                Assert.Contains("<bll:bllidpowerontxcommand1>10#ON#WHOLE NETWORK#L1<", Stored(phone));
+                Assert.Contains("<bll:bllidpowerontxcommand1>10#ON#WHOLE NETWORK#L1<", phone.Stored());
                 Assert.Contains("Label \"10 sec\" | Label titleEffect \"Effect\" | Label \"ON\" | Label titleDestination \"Destination\" | Label \"WHOLE NETWORK\" | "
-                    + "Label titleMaster \"Master\" | Label \"Lamp: L1\"", Run(phone, "tap BoxOk", "wait 2"));
-                var opened = Run(phone, "tap 10 sec", "wait 2");
+                    + "Label titleMaster \"Master\" | Label \"Lamp: L1\"", phone.Run("tap BoxOk", "wait 2"));
+                var opened = phone.Run("tap 10 sec", "wait 2");
                 Assert.Contains("Label lblSS \"10s\"", opened);
                 // Only the selected effect and destination show their label.
                 Assert.Contains("Label lblOn ", opened);
@@ -98,7 +78,7 @@ namespace Draderex.Tests
             using (var phone = Network(W))
             {
                 Open(phone, new PowerOnTxCommandListPage());
-                Assert.Contains("Power-on command saved.", Run(phone, "wait 1", "tap BoxRight", "wait 1", "tap boxMMPlus", "tap GridDimmer", "wait 1", "tap imgEditDimmer", "wait 1",
+                Assert.Contains("Power-on command saved.", phone.Run("wait 1", "tap BoxRight", "wait 1", "tap boxMMPlus", "tap GridDimmer", "wait 1", "tap imgEditDimmer", "wait 1",
                     "pick listViewOptionsMenu 4", "wait 1", "tap GridBroadcast", "tap BoxRight", "wait 6"));
                 Assert.Equal("00070|NFFFF|WI106|00500", Registers(W, 102, 111, 112, 113));
             }
@@ -112,9 +92,9 @@ namespace Draderex.Tests
             {
                 App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[0].ListLampDrivers[0].ListDriverPowerOnTxCommands.Add(new PowerOnTxCommand(1, "10#ON#WHOLE NETWORK#L1"));
                 Open(phone, new PowerOnTxCommandListPage());
-                Run(phone, "wait 1", "tap BoxDelete", "wait 1", "tap CONFIRM", "wait 2");
+                phone.Run("wait 1", "tap BoxDelete", "wait 1", "tap CONFIRM", "wait 2");
                 Assert.Contains("Power-on command deleted.", phone.Screen);
-                Assert.DoesNotContain("powerontxcommand", Stored(phone));
+                Assert.DoesNotContain("powerontxcommand", phone.Stored());
             }
         }
 
@@ -125,7 +105,7 @@ namespace Draderex.Tests
             App.Settings.isUserChanged = true;
             var sample = SamplesDefinition.SamplesGroupedByCategory.SelectMany(g => g).Single(s => s.PageType == typeof(ForcedResetScanListPage));
             Open(phone, (Xamarin.Forms.Page)Activator.CreateInstance(sample.PageType));
-            return Run(phone, "wait 8", "tap L1", "wait 8");
+            return phone.Run("wait 8", "tap L1", "wait 8");
         }
 
         /// <summary>F1: the device of the network goes back to its factory identity and leaves the network
@@ -139,10 +119,10 @@ namespace Draderex.Tests
             {
                 SimulatedNodes.Find(W.Substring(8)).Registers[1] = firmware;
                 ForcedReset(phone);
-                Assert.Contains("Lamp restored.", Run(phone, "tap lblButton", "wait 1", "tap BoxOk", "wait 20"));
+                Assert.Contains("Lamp restored.", phone.Run("tap lblButton", "wait 1", "tap BoxOk", "wait 20"));
                 var node = SimulatedNodes.Find(W.Substring(8));
                 Assert.Equal(W + " 0000 0000000000", node.Name + " " + node.Address + " " + node.Password);
-                Assert.DoesNotContain("<cloud:lampname>L1<", Stored(phone));
+                Assert.DoesNotContain("<cloud:lampname>L1<", phone.Stored());
             }
         }
 
@@ -154,7 +134,7 @@ namespace Draderex.Tests
             {
                 typeof(SimulatedNode).GetProperty("Name").SetValue(SimulatedNodes.Find(W.Substring(8)), W);
                 ForcedReset(phone);
-                Assert.Contains("SName updated.", Run(phone, "tap btnChangeSName", "wait 1", "tap BoxOk", "wait 1", "type txtInputEntry BLL*2GO", "tap BoxImgOk", "wait 5"));
+                Assert.Contains("SName updated.", phone.Run("tap btnChangeSName", "wait 1", "tap BoxOk", "wait 1", "type txtInputEntry BLL*2GO", "tap BoxImgOk", "wait 5"));
                 Assert.Equal("BLL*2GO D0:4B:11:00:00:01", SimulatedNodes.Find(W.Substring(8)).Name);
             }
         }
@@ -168,7 +148,7 @@ namespace Draderex.Tests
             var dali = App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[0];
             dali.ListLampDrivers[0].BllDeviceType = "BUS DALI";
             Open(phone, new ConfigDaliBusInterfacePage(dali, false));
-            return Run(phone, "wait 2", "tap BoxDiscovery", "wait 14");
+            return phone.Run("wait 2", "tap BoxDiscovery", "wait 14");
         }
 
         /// <summary>L1.</summary>
@@ -193,13 +173,13 @@ namespace Draderex.Tests
                 var added = new SimulatedDaliDriver { DeviceTypes = { 6 } };
                 SimulatedNodes.Find(DA.Substring(8)).DaliDrivers.Add(added);
                 // A driver page was open in between.
-                Run(phone, "tap BoxOk", "wait 1", "tap DALI Driver (Address 00)", "wait 5", "back", "wait 3");
-                Assert.Contains("DALI drivers found 3", Run(phone, "tap btnConfigDevicesNoAddr", "wait 14"));
+                phone.Run("tap BoxOk", "wait 1", "tap DALI Driver (Address 00)", "wait 5", "back", "wait 3");
+                Assert.Contains("DALI drivers found 3", phone.Run("tap btnConfigDevicesNoAddr", "wait 14"));
                 Assert.Equal(2, added.ShortAddress);
                 Assert.Contains("Label \"DALI Driver (Address 02)\"", phone.Do("tap BoxOk"));
                 // Configure all: every driver is addressed again, from 00.
                 added.ShortAddress = 7;
-                Assert.Contains("DALI drivers found 3", Run(phone, "tap btnConfigAllDevices", "wait 1", "tap CONFIRM", "wait 14"));
+                Assert.Contains("DALI drivers found 3", phone.Run("tap btnConfigAllDevices", "wait 1", "tap CONFIRM", "wait 14"));
                 Assert.Equal(2, added.ShortAddress);
             }
         }
@@ -211,11 +191,11 @@ namespace Draderex.Tests
             using (var phone = Network(DA))
             {
                 Discovered(phone);
-                Assert.Contains("Lamp added to the network.", Run(phone, "tap BoxOk", "wait 1", "tap DALI Driver (Address 01)", "wait 5", "tap lblButton", "wait 1",
+                Assert.Contains("Lamp added to the network.", phone.Run("tap BoxOk", "wait 1", "tap DALI Driver (Address 01)", "wait 5", "tap lblButton", "wait 1",
                     "type txtInputEntry Desk", "tap BoxImgOk", "wait 20"));
                 Assert.Equal("DAa01,DAc032,DAaff,DAdtr255,DAc045,DCa01f0003,DCa01d254,DCa01t0000,DCa01s01,DCa01t0500,DCa01s02,DCa01t1000,DCa01s03",
                     string.Join(",", SimulatedNodes.Find(DA.Substring(8)).DaliCommands));
-                Assert.Matches("<cloud:lampname>Desk</cloud:lampname>.*<bll:blldevicetype>TW</bll:blldevicetype>.*<bll:blladdress>01</bll:blladdress><bll:bllsname>BLL DALI</bll:bllsname>", Stored(phone));
+                Assert.Matches("<cloud:lampname>Desk</cloud:lampname>.*<bll:blldevicetype>TW</bll:blldevicetype>.*<bll:blladdress>01</bll:blladdress><bll:bllsname>BLL DALI</bll:bllsname>", phone.Stored());
             }
         }
 
@@ -223,7 +203,7 @@ namespace Draderex.Tests
         static string MiniGateway(Phone phone)
         {
             Open(phone, new DeviceScanListPage());
-            return Run(phone, "wait 8", "tap L1", "wait 8");
+            return phone.Run("wait 8", "tap L1", "wait 8");
         }
 
         /// <summary>The gateway's state is polled every 30 s: lets time pass until the outcome is shown (at most 30 s more).</summary>
@@ -241,11 +221,11 @@ namespace Draderex.Tests
             using (var phone = Network(MGW))
             {
                 MiniGateway(phone);
-                Run(phone, "tap btnConfigDali", "wait 1", "type txtInputEntrySSID HomeWiFi", "type txtInputEntryPSW secret123", "tap BoxImgOk", "wait 30");
+                phone.Run("tap btnConfigDali", "wait 1", "type txtInputEntrySSID HomeWiFi", "type txtInputEntryPSW secret123", "tap BoxImgOk", "wait 30");
                 Assert.Contains("Configuration saved.", Alerted(phone));
                 Assert.Equal("HomeW|iFi  |     |     |secre|t123 |00000", Registers(MGW, 900, 901, 902, 906, 910, 911, 491));
                 Assert.Equal("127.0.0.2", App.Settings.IPAddressNewGateway);
-                Assert.Contains("<bll:blldhcpipaddress>127.0.0.2<", Stored(phone));
+                Assert.Contains("<bll:blldhcpipaddress>127.0.0.2<", phone.Stored());
             }
         }
 
@@ -261,10 +241,10 @@ namespace Draderex.Tests
                 SimulatedNodes.Find(MGW.Substring(8)).Registers[900] = "HomeW";
                 SimulatedNodes.Find(MGW.Substring(8)).Registers[901] = "iFi  ";
                 Assert.Contains("Label lblDhcpIpAddress \"127.0.0.3\"", MiniGateway(phone));
-                Run(phone, "tap btnUpdateIPAddress", "wait 1", "tap CONFIRM", "wait 30");
+                phone.Run("tap btnUpdateIPAddress", "wait 1", "tap CONFIRM", "wait 30");
                 Assert.Contains("Configuration saved.", Alerted(phone));
                 Assert.Equal("127.0.0.2", gateway.DCHPIpAddress);
-                Assert.Contains("<bll:blldhcpipaddress>127.0.0.2<", Stored(phone));
+                Assert.Contains("<bll:blldhcpipaddress>127.0.0.2<", phone.Stored());
             }
         }
     }

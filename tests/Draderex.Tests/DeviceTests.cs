@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using Plugin.BLE;
 using Plugin.BLE.Simulation;
 using Xunit;
 
@@ -19,14 +17,9 @@ namespace Draderex.Tests
         /// <summary>Basic mode, a first network "Home" (the static password, or Password), the scan list filled.</summary>
         static Phone ScanList(string password = null, string nodes = null)
         {
-            Environment.SetEnvironmentVariable("DRADEREX_BLE_NODES", nodes ?? SampleNodes());
-            // The pages of an earlier phone of this process still listen to the app's and the
-            // radio's static events, and its Ble holds the old scan.
-            typeof(App).GetField("EndOperation", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            var adapter = CrossBluetoothLE.Current.Adapter;
-            adapter.StopScanningForDevicesAsync().Wait();
-            foreach (var name in new[] { "DeviceDiscovered", "DeviceConnectionLost", "ScanTimeoutElapsed" })
-                adapter.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(adapter, null);
+            Environment.SetEnvironmentVariable("DRADEREX_BLE_NODES", nodes ?? Phone.NodesFile);
+            // The pages of an earlier phone of this process still listen to the radio, and its Ble holds the old scan.
+            Phone.QuietRadio();
             App.Bluetooth = null;
             SimulatedNodes.Reload();
             var phone = new Phone();
@@ -44,19 +37,11 @@ namespace Draderex.Tests
             return phone;
         }
 
-        static string SampleNodes()
-        {
-            var dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "stubs/Plugin.BLE/sample-nodes.json")))
-                dir = Path.GetDirectoryName(dir);
-            return Path.Combine(dir, "stubs/Plugin.BLE/sample-nodes.json");
-        }
-
         /// <summary>The sample nodes, the first LV1 driver belonging to another network (address 0005, its own password).</summary>
         static string OtherNetworkNodes()
         {
             var file = Path.Combine(Path.GetTempPath(), "draderex-nodes-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(file, File.ReadAllText(SampleNodes())
+            File.WriteAllText(file, File.ReadAllText(Phone.NodesFile)
                 .Replace("\"BLL LV1 D0:4B:11:00:00:04\",\n      \"Rssi\": -63,\n      \"Address\": \"0000\",\n      \"Password\": \"0000000000\"",
                          "\"BLL*LV1 D0:4B:11:00:00:04\",\n      \"Rssi\": -63,\n      \"Address\": \"0005\",\n      \"Password\": \"OTHERNWK!!\""));
             return file;

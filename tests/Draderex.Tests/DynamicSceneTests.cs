@@ -18,11 +18,10 @@ namespace Draderex.Tests
         /// </summary>
         static Phone Lamps(params (string node, string name, string type)[] lamps)
         {
-            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, NodesFile());
+            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
             SimulatedNodes.Reload();
             var phone = new Phone();
-            foreach (var command in new[] { "tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2" })
-                phone.Do(command);
+            phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");
             var network = App.CurrentConfiguration;
             var keys = typeof(BllNetworkDetails).GetProperties().Where(p => p.Name.StartsWith("BllKey_"))
                 .OrderBy(p => int.Parse(p.Name.Substring(7))).Select(p => (string)p.GetValue(network.AppBllNetworkDetails)).ToArray();
@@ -50,33 +49,13 @@ namespace Draderex.Tests
             App.Settings.SaveListNetworks();
         }
 
-        static string NodesFile([System.Runtime.CompilerServices.CallerFilePath] string here = null) =>
-            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../stubs/Plugin.BLE/sample-nodes.json"));
-
-        /// <summary>The network configuration as stored in the app's folder.</summary>
-        static string Stored(Phone phone)
-        {
-            var file = Directory.GetFiles(Path.Combine(phone.Home, "ApplicationData"), "network_*.cfg").Single();
-            using (var zip = new System.IO.Compression.GZipStream(new MemoryStream(Convert.FromBase64String(File.ReadAllText(file))), System.IO.Compression.CompressionMode.Decompress))
-            using (var text = new StreamReader(zip))
-                return text.ReadToEnd();
-        }
-
-        static string Run(Phone phone, params string[] commands)
-        {
-            string screen = null;
-            foreach (var command in commands)
-                screen = phone.Do(command);
-            return screen;
-        }
-
         /// <summary>From the menu: a new scene for the destination menu's entry, up to the page that follows the choice.</summary>
         static string Create(Phone phone, string name, int destination) =>
-            Run(phone, "tap imgHamburger", "tap Dynamic scenes", "tap BoxRight", "type txtInputEntry " + name, "tap BoxImgOk", "pick listViewOptionsMenu " + destination, "wait 1");
+            phone.Run("tap imgHamburger", "tap Dynamic scenes", "tap BoxRight", "type txtInputEntry " + name, "tap BoxImgOk", "pick listViewOptionsMenu " + destination, "wait 1");
 
         /// <summary>On the settings page: a step for the lamp tile with the lamp's present colour, back on the settings page.</summary>
         static string AddStep(Phone phone, string lamp) =>
-            Run(phone, "tap BoxAdd", "wait 3", "tap " + lamp, "wait 3", "tap btnConfirmScene", "wait 4", "tap BoxLeft");
+            phone.Run("tap BoxAdd", "wait 3", "tap " + lamp, "wait 3", "tap btnConfirmScene", "wait 4", "tap BoxLeft");
 
         /// <summary>Scene "Party" of lamp Kitchen with one step, saved.</summary>
         static void SavedScene(Phone phone)
@@ -84,7 +63,7 @@ namespace Draderex.Tests
             Create(phone, "Party", 0);
             phone.Do("tap BoxSceneConfig");
             AddStep(phone, "Kitchen");
-            Run(phone, "tap BoxRight", "wait 4", "tap BoxOk");
+            phone.Run("tap BoxRight", "wait 4", "tap BoxOk");
         }
 
         const string W = "BLL 2GO D0:4B:11:00:00:01", RGBW = "BLL LV4 D0:4B:11:00:00:03";
@@ -105,7 +84,7 @@ namespace Draderex.Tests
 
                 Assert.StartsWith("== DynamicSceneSettingsPage", settings);
                 Assert.Contains("Label lblTitle \"Party\"", settings);
-                Assert.DoesNotContain("Party", Stored(phone));
+                Assert.DoesNotContain("Party", phone.Stored());
             }
         }
 
@@ -119,20 +98,20 @@ namespace Draderex.Tests
                 Create(phone, "Party", 0);
                 phone.Do("tap BoxSceneConfig");
                 AddStep(phone, "Kitchen");
-                Assert.Contains("ListView listItemsScene (0 items)", Run(phone, "tap BoxDelete", "tap BoxAccept", "wait 1"));
+                Assert.Contains("ListView listItemsScene (0 items)", phone.Run("tap BoxDelete", "tap BoxAccept", "wait 1"));
                 AddStep(phone, "Kitchen");
                 AddStep(phone, "Kitchen");
-                Run(phone, "tap BoxLoop", "pick listViewOptionsMenu 2", "tap BoxTimer", "pick listViewOptionsMenu 2", "tap btnConfirm", "wait 2");
-                Run(phone, "tap BoxRight", "wait 4", "tap BoxOk");
+                phone.Run("tap BoxLoop", "pick listViewOptionsMenu 2", "tap BoxTimer", "pick listViewOptionsMenu 2", "tap btnConfirm", "wait 2");
+                phone.Run("tap BoxRight", "wait 4", "tap BoxOk");
 
                 // Steps 1 and 2 are scenes 11 and 12 (red registers 230, 231); fade 15 s x 5/10 = 7 s, sent doubled.
                 Assert.Equal(new[] { "01000", "01000", "00011", "00012", "00002", "00150", "00001", "00014", "00014" },
                     new[] { 230, 231, 130, 140, 150, 160, 170, 370, 371 }.Select(node.Register));
-                Assert.Contains(">Party#11#12#2#150#7#1#A001#Kitchen<", Stored(phone));
+                Assert.Contains(">Party#11#12#2#150#7#1#A001#Kitchen<", phone.Stored());
 
-                Run(phone, "tap BoxOther", "pick listViewOptionsMenu 0", "tap BoxAccept", "wait 2");
+                phone.Run("tap BoxOther", "pick listViewOptionsMenu 0", "tap BoxAccept", "wait 2");
                 Assert.Equal("00000", node.Register(170));
-                Assert.DoesNotContain("Party", Stored(phone));
+                Assert.DoesNotContain("Party", phone.Stored());
             }
         }
 
@@ -145,9 +124,9 @@ namespace Draderex.Tests
                 node.Registers[114] = "00255";
                 SavedScene(phone);
                 node.Registers[114] = "00000";
-                Run(phone, "tap BoxPlay", "wait 6");
+                phone.Run("tap BoxPlay", "wait 6");
                 Assert.Equal("00255", node.Register(114));
-                Assert.Contains("Label \"Party\" | Label \"Kitchen\"", Run(phone, "tap BoxLeft", "tap BoxLeft"));
+                Assert.Contains("Label \"Party\" | Label \"Kitchen\"", phone.Run("tap BoxLeft", "tap BoxLeft"));
                 node.Registers[114] = "00000";
                 node.Flags[100] = 0;
 
@@ -169,15 +148,15 @@ namespace Draderex.Tests
                 // The step page connects to the lamp; the settings are left unsaved for the demo.
                 phone.Do("tap BoxSceneConfig");
                 AddStep(phone, "Kitchen");
-                Run(phone, "tap BoxLeft", "tap BoxCancel");
-                var demo = Run(phone, "tap BoxDemoConfig", "wait 30");
+                phone.Run("tap BoxLeft", "tap BoxCancel");
+                var demo = phone.Run("tap BoxDemoConfig", "wait 30");
 
                 Assert.Contains("ListView listItemsScene (10 items)", demo);
                 // Step 1 takes default scene 1 (100, 1000, 0, 0), step 10 default scene 10 (1000 each).
                 Assert.Equal(new[] { "00100", "01000", "01000", "01000" }, new[] { 210, 230, 219, 279 }.Select(node.Register));
-                Run(phone, "tap BoxMenu_2", "wait 4");
+                phone.Run("tap BoxMenu_2", "wait 4");
                 Assert.Equal(new[] { "00011", "00020", "00000", "00500", "00001" }, new[] { 130, 140, 150, 160, 170 }.Select(node.Register));
-                Assert.Contains(">Demo#11#20#0#500#0#1#", Stored(phone));
+                Assert.Contains(">Demo#11#20#0#500#0#1#", phone.Stored());
             }
         }
 
@@ -192,7 +171,7 @@ namespace Draderex.Tests
                 App.EndOperation += picked;
                 App.Current.MainPage.Navigation.PushPopupAsync(new DynamicSceneSettingsPopup(true));
 
-                Run(phone, "wait 1", "pick listViewDynamicScene 0", "wait 1");
+                phone.Run("wait 1", "pick listViewDynamicScene 0", "wait 1");
                 App.EndOperation -= picked;
                 Assert.Equal("Party|12", answer);
             }
@@ -207,14 +186,14 @@ namespace Draderex.Tests
                 network.ListNwkLamps[1].ListLampDrivers[0].BllFwVersion = "103";
                 network.ListNwkLamps[0].ListLampDrivers[0].ListDriverDynamicScenes.Add(new DynamicScene(1, "Party#11#15#0#50#0#1"));
                 Save();
-                Run(phone, "tap imgHamburger", "tap Dynamic scenes");
-                var settings = Run(phone, "tap Party", "wait 1");
+                phone.Run("tap imgHamburger", "tap Dynamic scenes");
+                var settings = phone.Run("tap Party", "wait 1");
                 Assert.Contains("ListView listItemsScene (5 items)", settings);
                 Assert.Contains("Image btnAdd (plus_black.png) (disabled)", settings);
 
                 // The step page connects to the lamp.
-                Run(phone, "tap Step 1", "wait 3", "tap BoxLeft");
-                var alert = Run(phone, "tap BoxTimer", "pick listViewOptionsMenu 2", "tap btnConfirm", "wait 4");
+                phone.Run("tap Step 1", "wait 3", "tap BoxLeft");
+                var alert = phone.Run("tap BoxTimer", "pick listViewOptionsMenu 2", "tap btnConfirm", "wait 4");
                 Assert.Contains("8s.", alert);
                 Assert.Equal(new[] { "00016", "00016" }, new[] { 370, 374 }.Select(SimulatedNodes.Find(RGBW).Register));
             }

@@ -22,11 +22,11 @@ namespace Draderex.Tests
         /// </summary>
         static Phone EnOceanList(string node, string enOcean = null)
         {
-            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, NodesFile());
+            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
             Environment.SetEnvironmentVariable("DRADEREX_CAMERA_IMAGE", null);
             SimulatedNodes.Reload();
             var phone = new Phone();
-            Run(phone, "tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");
+            phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");
             var network = App.CurrentConfiguration;
             var driver = new LampDriverDetails { BllAddress = "A001", BllHwPassword = "PASSWORD01", BllSName = node, BllUnitId = "0010",
                 BllDeviceType = "W", BllFwVersion = "190", BllCmdType = "0" };
@@ -50,22 +50,11 @@ namespace Draderex.Tests
             return phone;
         }
 
-        static string NodesFile([System.Runtime.CompilerServices.CallerFilePath] string here = null) =>
-            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../stubs/Plugin.BLE/sample-nodes.json"));
-
-        static string Run(Phone phone, params string[] commands)
-        {
-            string screen = null;
-            foreach (var command in commands)
-                screen = phone.Do(command);
-            return screen;
-        }
-
         /// <summary>"+", the new switch's name, its brand (0 brand 1, 1 brand 4, 2 brand 2, 3 brand 3), master Kitchen (confirmed when it has a switch), connected.</summary>
         static string Add(Phone phone, string name, int brand) =>
-            Run(phone, "tap BoxRight", "type txtInputEntry " + name, "tap BoxImgOk", "pick listViewOptionsMenu " + brand, "tap Kitchen", "wait 1", "tap CONFIRM", "wait 3");
+            phone.Run("tap BoxRight", "type txtInputEntry " + name, "tap BoxImgOk", "pick listViewOptionsMenu " + brand, "tap Kitchen", "wait 1", "tap CONFIRM", "wait 3");
 
-        static string Typed(Phone phone, string key) => Run(phone, "tap Manually", "type txtInputEntry " + key, "tap BoxImgOk", "wait 4");
+        static string Typed(Phone phone, string key) => phone.Run("tap Manually", "type txtInputEntry " + key, "tap BoxImgOk", "wait 4");
 
         /// <summary>Once the app asks for it, the switch is pressed: the lamp's output changes, then the check goes on.</summary>
         static string Pressed(Phone phone)
@@ -74,7 +63,7 @@ namespace Draderex.Tests
                 phone.Do("wait 1");
             var node = SimulatedNodes.Find(W);
             node.Flags[100] = 1 - node.Flag(100);
-            return Run(phone, "tap BoxOk", "wait 3");
+            return phone.Run("tap BoxOk", "wait 3");
         }
 
         /// <summary>Puts a QR code of Text in front of the camera (DRADEREX_CAMERA_IMAGE).</summary>
@@ -91,13 +80,8 @@ namespace Draderex.Tests
         }
 
         /// <summary>The EnOcean records of the network configuration stored in the app's folder.</summary>
-        static string Stored(Phone phone)
-        {
-            var file = Directory.GetFiles(Path.Combine(phone.Home, "ApplicationData"), "network_*.cfg").Single();
-            using (var zip = new System.IO.Compression.GZipStream(new MemoryStream(Convert.FromBase64String(File.ReadAllText(file))), System.IO.Compression.CompressionMode.Decompress))
-            using (var text = new StreamReader(zip))
-                return System.Text.RegularExpressions.Regex.Match(text.ReadToEnd(), "<bll:bllenoceansconf>(.*)</bll:bllenoceansconf>").Groups[1].Value;
-        }
+        static string Stored(Phone phone) =>
+            System.Text.RegularExpressions.Regex.Match(phone.Stored(), "<bll:bllenoceansconf>(.*)</bll:bllenoceansconf>").Groups[1].Value;
 
         static string Registers(string node, params int[] numbers) => string.Join(" ", numbers.Select(n => SimulatedNodes.Find(node).Register(n)));
 
@@ -116,10 +100,10 @@ namespace Draderex.Tests
             {
                 Camera(phone, Key2);
                 Add(phone, "Sw1", 2);
-                Assert.Contains("was sent to the device", Run(phone, "tap Camera", "wait 4"));
+                Assert.Contains("was sent to the device", phone.Run("tap Camera", "wait 4"));
                 Pressed(phone);
 
-                Assert.StartsWith("== EnOceanSettingsPage", Run(phone, "pick listViewOptionsMenu 0", "wait 1"));
+                Assert.StartsWith("== EnOceanSettingsPage", phone.Run("pick listViewOptionsMenu 0", "wait 1"));
                 Assert.Equal(Hex, SimulatedNodes.Find(W).EnOceanKeys[0]);
                 Assert.Equal("00001 00001", Registers(W, 640, 641));
             }
@@ -133,7 +117,7 @@ namespace Draderex.Tests
                 Add(phone, "Sw1", 0);
                 Typed(phone, Key1);
                 Pressed(phone);
-                var screen = Run(phone, "pick listViewOptionsMenu 0", "wait 1", "tap GridMode1", "tap GridLocalAndGroups", "tap BoxRight", "wait 5");
+                var screen = phone.Run("pick listViewOptionsMenu 0", "wait 1", "tap GridMode1", "tap GridLocalAndGroups", "tap BoxRight", "wait 5");
 
                 Assert.Contains("EnOcean configuration saved.", screen);
                 Assert.Equal(Hex, SimulatedNodes.Find(W).EnOceanKeys[0]);
@@ -147,11 +131,11 @@ namespace Draderex.Tests
         {
             using (var phone = EnOceanList(W, "True#1#Local only#Kitchen#" + Key1 + "#Sw1#4"))
             {
-                Run(phone, "tap Sw1", "wait 3", "tap GridMode2", "tap imgEditMode2", "wait 1",
+                phone.Run("tap Sw1", "wait 3", "tap GridMode2", "tap imgEditMode2", "wait 1",
                     "tap GridOpt1Button1", "tap GridOpt2Button2", "tap imgEditOpt2Button2", "pick listViewStaticScene 2",
                     "tap GridOpt3Button3", "tap imgEditOpt3Button3", "pick listViewOptionsMenu 0", "tap boxMMPlus", "tap boxMMPlus", "tap btnConfirm",
                     "tap GridOpt1Button4", "tap BoxRight", "wait 2");
-                Assert.Contains("EnOcean configuration saved.", Run(phone, "tap BoxRight", "wait 6"));
+                Assert.Contains("EnOcean configuration saved.", phone.Run("tap BoxRight", "wait 6"));
 
                 Assert.Equal("00001 00002 00255 00003 00253 00255 00130", Registers(W, 640, 641, 642, 643, 644, 645, 551));
                 Assert.Equal("<bll:bllidenocean1>True#2#On / off#Recall scene|Scene 3#Timed on|Fixed duration: 130 seconds#On / off#Local only#Kitchen#"
@@ -173,11 +157,11 @@ namespace Draderex.Tests
                 }
                 Add(phone, "Sw1", 0);
                 Assert.Contains("EnOcean key sent to the device.", Typed(phone, Key1));
-                Run(phone, "tap BoxOk", "pick listViewOptionsMenu 1", "wait 6",
+                phone.Run("tap BoxOk", "pick listViewOptionsMenu 1", "wait 6",
                     "tap boxEditButton_A", "pick listViewOptionsMenu 0", "pick listViewOptionsMenu 2", "wait 3", "tap boxButtonCommand_A", "wait 3",
                     "pick listViewSwitchTable 1", "tap btnEdit", "tap boxEditCommandType", "pick listViewOptionsMenu 2", "tap boxEditCommandValue", "pick listViewOptionsMenu 4");
-                Assert.Contains("\"Click 2 - 50% (Dimmer)\"", Run(phone, "tap btnSave", "wait 4"));
-                Assert.Contains("EnOcean configuration saved.", Run(phone, "tap btnClose", "tap BoxRight", "wait 4"));
+                Assert.Contains("\"Click 2 - 50% (Dimmer)\"", phone.Run("tap btnSave", "wait 4"));
+                Assert.Contains("EnOcean configuration saved.", phone.Run("tap btnClose", "tap BoxRight", "wait 4"));
 
                 Assert.Equal("00001 00000 00002 WI106 00500", Registers(MGW, 640, 641, 800, 806, 807));
                 Assert.Equal(Hex, node.EnOceanKeys[0]);
@@ -193,8 +177,8 @@ namespace Draderex.Tests
                 Add(phone, "Sw1", 0);
                 Assert.StartsWith("== SwitchAlertPopup", Typed(phone, Key1));
                 SimulatedNodes.Find(PB3).PressButton(0);
-                Run(phone, "wait 3", "tap BoxOk");
-                Assert.Contains("EnOcean configuration saved.", Run(phone, "pick listViewOptionsMenu 1", "wait 4"));
+                phone.Run("wait 3", "tap BoxOk");
+                Assert.Contains("EnOcean configuration saved.", phone.Run("pick listViewOptionsMenu 1", "wait 4"));
 
                 Assert.Equal("00001 00000", Registers(PB3, 640, 641));
                 Assert.Equal(Hex, SimulatedNodes.Find(PB3).EnOceanKeys[0]);
@@ -208,7 +192,7 @@ namespace Draderex.Tests
             using (var phone = EnOceanList(W, "True#1#Local only#Kitchen#" + Key1 + "#Sw1#2"))
             {
                 SimulatedNodes.Find(W).EnOceanKeys[0] = Hex;
-                Assert.Contains("EnOcean configuration deleted.", Run(phone, "tap BoxDelete", "tap BoxAccept", "wait 4"));
+                Assert.Contains("EnOcean configuration deleted.", phone.Run("tap BoxDelete", "tap BoxAccept", "wait 4"));
 
                 Assert.Equal(new string('0', 32), SimulatedNodes.Find(W).EnOceanKeys[0]);
                 Assert.Equal("", Stored(phone));
@@ -225,7 +209,7 @@ namespace Draderex.Tests
                 Typed(phone, Key2.Replace("00112233", "44556677"));
                 Assert.StartsWith("== EnOceanSettingsPage", Pressed(phone));
                 Assert.Equal("00001 00001 00003", Registers(W, 640, 641, 124));
-                Assert.Contains("EnOcean configuration saved.", Run(phone, "tap BoxRight", "wait 5"));
+                Assert.Contains("EnOcean configuration saved.", phone.Run("tap BoxRight", "wait 5"));
 
                 Assert.Equal(new[] { Hex, Hex.Replace("00112233", "44556677"), null }, SimulatedNodes.Find(W).EnOceanKeys);
                 Assert.Equal("<bll:bllidenocean1>True#1#Local and broadcast#Kitchen#" + Key1 + "#Sw1#2</bll:bllidenocean1>"

@@ -43,14 +43,9 @@ namespace Draderex.Tests
         /// </summary>
         void Boot()
         {
-            // A new process on a phone: a radio with no scan running and none of the pages of
-            // earlier phones listening (they would answer a lost link with their own reconnects
-            // and popups, on top of this test's pages); the sample nodes in their first state.
-            var adapter = Plugin.BLE.CrossBluetoothLE.Current.Adapter;
-            adapter.StopScanningForDevicesAsync().Wait();
-            foreach (var name in new[] { "DeviceDiscovered", "DeviceConnectionLost", "ScanTimeoutElapsed" })
-                adapter.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(adapter, null);
-            Environment.SetEnvironmentVariable(Plugin.BLE.Simulation.SimulatedNodes.NodesFileVariable, Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Plugin.BLE/sample-nodes.json"));
+            // A new process on a phone: a quiet radio, the sample nodes in their first state.
+            Phone.QuietRadio();
+            Environment.SetEnvironmentVariable(Plugin.BLE.Simulation.SimulatedNodes.NodesFileVariable, Phone.NodesFile);
             Plugin.BLE.Simulation.SimulatedNodes.Reload();
             App.Bluetooth = null;
             App.Timersubscribers?.Clear();

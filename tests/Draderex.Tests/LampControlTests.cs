@@ -17,7 +17,7 @@ namespace Draderex.Tests
         /// </summary>
         static Phone Lamps(params (string node, string name, string type)[] lamps)
         {
-            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, NodesFile());
+            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
             SimulatedNodes.Reload();
             // A new process on a phone.
             App.Bluetooth = null;
@@ -25,8 +25,7 @@ namespace Draderex.Tests
             App.Timersubscribers?.Clear();
             App.bChangeSelectionMode = false;
             var phone = new Phone();
-            foreach (var command in new[] { "tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2" })
-                phone.Do(command);
+            phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");
             var network = App.CurrentConfiguration;
             var keys = typeof(BllNetworkDetails).GetProperties().Where(p => p.Name.StartsWith("BllKey_"))
                 .OrderBy(p => int.Parse(p.Name.Substring(7))).Select(p => (string)p.GetValue(network.AppBllNetworkDetails)).ToArray();
@@ -67,9 +66,6 @@ namespace Draderex.Tests
             }
             Save();
         }
-
-        static string NodesFile([System.Runtime.CompilerServices.CallerFilePath] string here = null) =>
-            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../stubs/Plugin.BLE/sample-nodes.json"));
 
         /// <summary>Opens the lamp (or group) tile from the dashboard of the current network.</summary>
         static string Open(Phone phone, string tile)
@@ -115,15 +111,6 @@ namespace Draderex.Tests
             phone.Do("touch canvasView moved" + at);
             phone.Do("touch canvasView released" + at);
             phone.Do("wait 2");
-        }
-
-        /// <summary>The network configuration as stored in the app's folder.</summary>
-        static string Stored(Phone phone)
-        {
-            var file = Directory.GetFiles(Path.Combine(phone.Home, "ApplicationData"), "network_*.cfg").Single();
-            using (var zip = new System.IO.Compression.GZipStream(new MemoryStream(Convert.FromBase64String(File.ReadAllText(file))), System.IO.Compression.CompressionMode.Decompress))
-            using (var text = new StreamReader(zip))
-                return text.ReadToEnd();
         }
 
         const string W = "BLL 2GO D0:4B:11:00:00:01", TW = "BLL LV2 D0:4B:11:00:00:02", RGBW = "BLL LV4 D0:4B:11:00:00:03",
@@ -240,7 +227,7 @@ namespace Draderex.Tests
                 phone.Do("type txtInputEntry Desk");
 
                 Assert.Contains("Label lblLampName \"Desk\"", phone.Do("tap BoxImgOk"));
-                Assert.Contains("<cloud:lampname>Desk</cloud:lampname>", Stored(phone));
+                Assert.Contains("<cloud:lampname>Desk</cloud:lampname>", phone.Stored());
             }
         }
 
@@ -270,8 +257,8 @@ namespace Draderex.Tests
                 var screen = phone.Do("wait 1");
 
                 Assert.DoesNotContain("LampsControl", screen);
-                Assert.DoesNotContain("Kitchen", Stored(phone));
-                Assert.Contains("Hall", Stored(phone));
+                Assert.DoesNotContain("Kitchen", phone.Stored());
+                Assert.Contains("Hall", phone.Stored());
             }
         }
 
@@ -325,7 +312,7 @@ namespace Draderex.Tests
 
                 // Scene 2's white, red, green and blue (0-1000) are registers 201, 221, 241, 261.
                 var levels = string.Join("#", new[] { 201, 221, 241, 261 }.Select(r => int.Parse(node.Register(r))));
-                Assert.Contains("<bll:bllidscene2>Dinner#" + levels + "</bll:bllidscene2>", Stored(phone));
+                Assert.Contains("<bll:bllidscene2>Dinner#" + levels + "</bll:bllidscene2>", phone.Stored());
             }
         }
 
@@ -340,7 +327,7 @@ namespace Draderex.Tests
                 phone.Do("pick listViewStaticScene 2");
                 phone.Do("type txtInputEntry Relax");
                 Assert.Contains("Label lblScene_3 \"Relax\"", phone.Do("tap BoxImgOk"));
-                Assert.Contains("<bll:bllidscene3>Relax#", Stored(phone));
+                Assert.Contains("<bll:bllidscene3>Relax#", phone.Stored());
             }
         }
 
@@ -415,7 +402,7 @@ namespace Draderex.Tests
                 phone.Do("tap BoxRight");
                 phone.Do("type txtInputEntry Living");
                 Assert.Contains("Label lblTitle \"Living\"", phone.Do("tap BoxImgOk"));
-                Assert.Contains("<cloud:groupname1>Living</cloud:groupname1>", Stored(phone));
+                Assert.Contains("<cloud:groupname1>Living</cloud:groupname1>", phone.Stored());
 
                 phone.Do("tap btnAddLamps");
                 phone.Do("wait 1");
@@ -424,7 +411,7 @@ namespace Draderex.Tests
                 phone.Do("wait 3");
 
                 Assert.Equal(("1111", "0000"), (SimulatedNodes.Find(W).Groups, SimulatedNodes.Find(TW).Groups));
-                Assert.Contains("<bll:bllfirstgroupid>1</bll:bllfirstgroupid>", Stored(phone));
+                Assert.Contains("<bll:bllfirstgroupid>1</bll:bllfirstgroupid>", phone.Stored());
             }
         }
 
@@ -467,7 +454,7 @@ namespace Draderex.Tests
                 phone.Do("wait 3");
 
                 Assert.Equal(("0000", "0000"), (SimulatedNodes.Find(W).Groups, SimulatedNodes.Find(TW).Groups));
-                Assert.Contains("<cloud:groupname1></cloud:groupname1>", Stored(phone));
+                Assert.Contains("<cloud:groupname1></cloud:groupname1>", phone.Stored());
             }
         }
     
@@ -524,7 +511,7 @@ namespace Draderex.Tests
                 phone.Do("type txtInputEntry Porch");
 
                 Assert.Contains("Label lblLampName \"Porch\"", phone.Do("tap BoxImgOk"));
-                Assert.Contains("<cloud:lampname>Porch</cloud:lampname>", Stored(phone));
+                Assert.Contains("<cloud:lampname>Porch</cloud:lampname>", phone.Stored());
             }
         }
 }

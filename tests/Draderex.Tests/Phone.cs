@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -43,6 +44,43 @@ namespace Draderex.Tests
         public string Screen => Device.Screen();
 
         public string Do(string command) => Device.Execute(command);
+
+        /// <summary>Runs the commands in turn; the last screen.</summary>
+        public string Run(params string[] commands)
+        {
+            string screen = null;
+            foreach (var command in commands)
+                screen = Do(command);
+            return screen;
+        }
+
+        /// <summary>The network configuration stored in the app's folder.</summary>
+        public string Stored()
+        {
+            var file = Directory.GetFiles(Path.Combine(Home, "ApplicationData"), "network_*.cfg").Single();
+            using (var zip = new System.IO.Compression.GZipStream(new MemoryStream(Convert.FromBase64String(File.ReadAllText(file))), System.IO.Compression.CompressionMode.Decompress))
+            using (var text = new StreamReader(zip))
+                return text.ReadToEnd();
+        }
+
+        /// <summary>
+        /// As a new process on a phone: a radio with no scan running and none of the pages of earlier
+        /// phones of this process listening to it (they would answer a lost link with their own
+        /// reconnects and popups).
+        /// </summary>
+        public static void QuietRadio()
+        {
+            var adapter = Plugin.BLE.CrossBluetoothLE.Current.Adapter;
+            adapter.StopScanningForDevicesAsync().Wait();
+            foreach (var name in new[] { "DeviceDiscovered", "DeviceConnectionLost", "ScanTimeoutElapsed" })
+                adapter.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(adapter, null);
+        }
+
+        /// <summary>The sample nodes of the radio stand-in (stubs/Plugin.BLE/sample-nodes.json).</summary>
+        public static string NodesFile => SampleNodes();
+
+        static string SampleNodes([System.Runtime.CompilerServices.CallerFilePath] string here = null) =>
+            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "../../stubs/Plugin.BLE/sample-nodes.json"));
 
         public void Dispose()
         {
