@@ -19,6 +19,7 @@ namespace Draderex.Tests
         static Phone Network(string name)
         {
             Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
+            Phone.QuietRadio();   // before the nodes drop the old links
             SimulatedNodes.Reload();
             App.Bluetooth = null;
             var phone = new Phone();

@@ -19,6 +19,7 @@ namespace Draderex.Tests
         static Phone Lamps(params (string node, string name, string type)[] lamps)
         {
             Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
+            Phone.QuietRadio();   // before the nodes drop the old links
             SimulatedNodes.Reload();
             var phone = new Phone();
             phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");

@@ -24,6 +24,7 @@ namespace Draderex.Tests
         {
             Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
             Environment.SetEnvironmentVariable("DRADEREX_CAMERA_IMAGE", null);
+            Phone.QuietRadio();   // before the nodes drop the old links
             SimulatedNodes.Reload();
             var phone = new Phone();
             phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");

@@ -18,6 +18,7 @@ namespace Draderex.Tests
         static Phone Lamps(params (string node, string name, string type)[] lamps)
         {
             Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
+            Phone.QuietRadio();   // before the nodes drop the old links
             SimulatedNodes.Reload();
             // A new process on a phone.
             App.Bluetooth = null;
