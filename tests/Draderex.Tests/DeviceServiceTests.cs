@@ -18,11 +18,7 @@ namespace Draderex.Tests
         /// </summary>
         static Phone Network(string name)
         {
-            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
-            Phone.QuietRadio();   // before the nodes drop the old links
-            SimulatedNodes.Reload();
-            App.Bluetooth = null;
-            var phone = new Phone();
+            var phone = Phone.OnRadio();
             phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");
             var network = App.CurrentConfiguration;
             // A device of a network advertises '*' at index 3.

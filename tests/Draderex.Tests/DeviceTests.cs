@@ -17,12 +17,7 @@ namespace Draderex.Tests
         /// <summary>Basic mode, a first network "Home" (the static password, or Password), the scan list filled.</summary>
         static Phone ScanList(string password = null, string nodes = null)
         {
-            Environment.SetEnvironmentVariable("DRADEREX_BLE_NODES", nodes ?? Phone.NodesFile);
-            // The pages of an earlier phone of this process still listen to the radio, and its Ble holds the old scan.
-            Phone.QuietRadio();
-            App.Bluetooth = null;
-            SimulatedNodes.Reload();
-            var phone = new Phone();
+            var phone = Phone.OnRadio(nodes);
             phone.Do("tap lblBasic");
             phone.Do("wait 1");
             phone.Do("type txtInputEntry Home");

@@ -18,13 +18,7 @@ namespace Draderex.Tests
         /// </summary>
         static Phone Lamps(params (string node, string name, string type)[] lamps)
         {
-            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
-            Phone.QuietRadio();   // before the nodes drop the old links
-            SimulatedNodes.Reload();
-            // A new process on a phone: no Ble and no timers of an earlier phone.
-            App.Bluetooth = null;
-            App.Timersubscribers?.Clear();
-            var phone = new Phone();
+            var phone = Phone.OnRadio();
             phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");
             var network = App.CurrentConfiguration;
             var keys = typeof(BllNetworkDetails).GetProperties().Where(p => p.Name.StartsWith("BllKey_"))

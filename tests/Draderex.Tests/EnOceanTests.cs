@@ -22,11 +22,8 @@ namespace Draderex.Tests
         /// </summary>
         static Phone EnOceanList(string node, string enOcean = null)
         {
-            Environment.SetEnvironmentVariable(SimulatedNodes.NodesFileVariable, Phone.NodesFile);
             Environment.SetEnvironmentVariable("DRADEREX_CAMERA_IMAGE", null);
-            Phone.QuietRadio();   // before the nodes drop the old links
-            SimulatedNodes.Reload();
-            var phone = new Phone();
+            var phone = Phone.OnRadio();
             phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");
             var network = App.CurrentConfiguration;
             var driver = new LampDriverDetails { BllAddress = "A001", BllHwPassword = "PASSWORD01", BllSName = node, BllUnitId = "0010",

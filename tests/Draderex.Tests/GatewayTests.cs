@@ -43,13 +43,7 @@ namespace Draderex.Tests
         /// </summary>
         void Boot()
         {
-            // A new process on a phone: a quiet radio, the sample nodes in their first state.
-            Phone.QuietRadio();
-            Environment.SetEnvironmentVariable(Plugin.BLE.Simulation.SimulatedNodes.NodesFileVariable, Phone.NodesFile);
-            Plugin.BLE.Simulation.SimulatedNodes.Reload();
-            App.Bluetooth = null;
-            App.Timersubscribers?.Clear();
-            phone = new Phone();
+            phone = Phone.OnRadio();
             phone.Do("tap lblBasic");
             phone.Do("wait 1");
             phone.Do("type txtInputEntry Home");
@@ -262,8 +256,15 @@ namespace Draderex.Tests
         string OpenMonday()
         {
             Open(typeof(SchedulesListPage));
-            Do("tap btnDaySelected", "Monday");
-            return Do("tap Monday", "\"Monday");
+            return ShowDay(0, "Monday");
+        }
+
+        /// <summary>Picks the day in the day menu (by place: today's reads "name ◄") and waits for its rules.</summary>
+        string ShowDay(int index, string name)
+        {
+            Do("tap btnDaySelected", "SELECT DAY");
+            phone.Do("pick listViewOptionsMenu " + index);
+            return Until(s => s.StartsWith("== SchedulesListPage") && s.Contains("btnDaySelected \"" + name));
         }
 
         [Fact]
@@ -307,8 +308,7 @@ namespace Draderex.Tests
             Do("tap btnSave", "lblWhat");
             Assert.Contains("Data sent to the gateway.", Do("tap BoxRight", "== AlertPopup"));
             Do("tap BoxOk", "== SchedulesListPage");
-            Do("tap btnDaySelected", "Wednesday");
-            var screen = Do("tap Wednesday", "\"Wednesday");
+            var screen = ShowDay(2, "Wednesday");
 
             Assert.Equal("00510", node.Register(106));
             Assert.Matches(@"^!#calendar:1#d18:30a18:31z126d051\[[-0-9a-f]{36}\]#!\|!#calendar:3#d18:30a18:31z126d051\[[-0-9a-f]{36}\]#!\|$", gw.Read("calendar.txt"));

@@ -64,11 +64,25 @@ namespace Draderex.Tests
         }
 
         /// <summary>
-        /// As a new process on a phone: a radio with no scan running and none of the pages of earlier
-        /// phones of this process listening to it (they would answer a lost link with their own
-        /// reconnects and popups).
+        /// Boots as a new process on a phone over the radio stand-in: the radio quiet, the nodes of the
+        /// file (the sample nodes) in their first state, no Ble, tile selection or timers of an earlier phone.
         /// </summary>
-        public static void QuietRadio()
+        public static Phone OnRadio(string nodes = null)
+        {
+            Environment.SetEnvironmentVariable(Plugin.BLE.Simulation.SimulatedNodes.NodesFileVariable, nodes ?? NodesFile);
+            QuietRadio();   // before the nodes drop the old links
+            Plugin.BLE.Simulation.SimulatedNodes.Reload();
+            App.Bluetooth = null;
+            App.lstItemsSelected?.Clear();
+            App.Timersubscribers?.Clear();
+            return new Phone();
+        }
+
+        /// <summary>
+        /// A radio with no scan running and none of the pages of earlier phones of this process listening
+        /// to it (they would answer a lost link with their own reconnects and popups).
+        /// </summary>
+        static void QuietRadio()
         {
             var adapter = Plugin.BLE.CrossBluetoothLE.Current.Adapter;
             adapter.StopScanningForDevicesAsync().Wait();
