@@ -209,14 +209,17 @@ namespace Draderex.Tests
             }
         }
 
-        [Fact]
-        public void RenamingALampStoresTheNewName()
+        /// <summary>A lamp from its page's options (LampsControl), a switch from the switch page's (DeviceControl).</summary>
+        [Theory]
+        [InlineData(W, "W", 2)]
+        [InlineData("BLL PB3 D0:4B:11:00:00:06", "SWITCH", 0)]
+        public void RenamingADeviceStoresTheNewName(string node, string type, int option)
         {
-            using (var phone = Lamps((W, "Kitchen", "W")))
+            using (var phone = Lamps((node, "Kitchen", type)))
             {
                 Open(phone, "Kitchen");
                 phone.Do("tap BoxOptions");
-                phone.Do("pick listViewOptionsMenu 2");
+                phone.Do("pick listViewOptionsMenu " + option);
                 phone.Do("type txtInputEntry Desk");
 
                 Assert.Contains("Label lblLampName \"Desk\"", phone.Do("tap BoxImgOk"));
@@ -492,20 +495,5 @@ namespace Draderex.Tests
                 Assert.Equal((204, 750, "DCa01c017"), (driver.Level, driver.ColourTemperature, node.DaliCommands.Last()));
             }
         }
-
-        [Fact]
-        public void TheSwitchPageRenamesTheSwitch()
-        {
-            using (var phone = Lamps(("BLL PB3 D0:4B:11:00:00:06", "Wall", "SWITCH")))
-            {
-                Open(phone, "Wall");
-                phone.Do("tap BoxOptions");
-                phone.Do("pick listViewOptionsMenu 0");
-                phone.Do("type txtInputEntry Porch");
-
-                Assert.Contains("Label lblLampName \"Porch\"", phone.Do("tap BoxImgOk"));
-                Assert.Contains("<cloud:lampname>Porch</cloud:lampname>", phone.Stored());
-            }
-        }
-}
+    }
 }
