@@ -603,6 +603,7 @@ namespace Draderex
                             {
                                 App.CurrentUser.Usertype = type;
                                 isUserChanged = true;
+                                App.RaiseEvent(this, new App.EndOperationEventArgs(App.EnumEventType.requestRefreshMainMenu));
                             }
                             if (App.CurrentUser.IsLogged)
                             {

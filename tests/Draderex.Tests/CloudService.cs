@@ -20,7 +20,7 @@ namespace Draderex.Tests
         public const string ServicePath = "/AppBLLPlus/ws/AxGenericWebService/AxGenericWebService.svc";
         public string Data { get; } = Path.Combine(Path.GetTempPath(), "draderex-cloud-" + Guid.NewGuid().ToString("N"));
         public string Url { get; }
-        readonly Process process;
+        Process process;
         readonly HttpClient http = new HttpClient();
 
         public CloudFixture()
@@ -29,6 +29,11 @@ namespace Draderex.Tests
             listener.Start();
             Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
+            Start();
+        }
+
+        void Start()
+        {
             var bin = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/'));   // tests/Draderex.Tests/bin/CONFIG/net10.0
             string dll = Path.Combine(bin.Parent.Parent.Parent.Parent.Parent.FullName, "stubs", "CloudService", "bin", bin.Parent.Name, "net10.0", "CloudService.dll");
             process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Url} --data \"{Data}\"") { RedirectStandardOutput = true });
@@ -52,6 +57,17 @@ namespace Draderex.Tests
         /// <summary>A validated account.</summary>
         public void Account(string mail, string password) =>
             Soap("XmlCreateAccount_v2", $"<userName>{mail}</userName><password>{password}</password><inviaEmailValidazione>false</inviaEmailValidazione>");
+
+        /// <summary>Gives the account a user type as the operator does: in cloud.json, the service stopped.</summary>
+        public void UserType(string mail, string type)
+        {
+            process.Kill(true);
+            process.WaitForExit();
+            var store = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Data, "cloud.json")));
+            store["Accounts"].AsArray().Single(a => (string)a["UserName"] == mail)["UserType"] = type;
+            File.WriteAllText(Path.Combine(Data, "cloud.json"), store.ToJsonString());
+            Start();
+        }
 
         /// <summary>The texts of the mails sent to the address, oldest first.</summary>
         public string[] Mails(string mail) =>

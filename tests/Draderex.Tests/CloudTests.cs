@@ -39,10 +39,12 @@ namespace Draderex.Tests
             return phone.Do("wait 2");
         }
 
-        /// <summary>A phone logged in (remember me on) as a new account of the service.</summary>
-        Phone LoggedIn(string mail)
+        /// <summary>A phone logged in (remember me on) as a new account of the service, of the given type.</summary>
+        Phone LoggedIn(string mail, string type = null)
         {
             cloud.Account(mail, "pw1");
+            if (type != null)
+                cloud.UserType(mail, type);
             var phone = NewPhone();
             phone.Do("tap lblAdvanced");
             phone.Do("wait 1");
@@ -184,6 +186,19 @@ namespace Draderex.Tests
             phone.Do("tap imgHamburger");
             phone.Do("tap " + entry);
             return phone.Do("wait 2");
+        }
+
+        /// <summary>At its first login the menu and pages follow the type the cloud gives the account.</summary>
+        [Fact]
+        public void TheFirstLoginBuildsTheMenuOfTheAccountsType()
+        {
+            using (var phone = LoggedIn("premium@example.com", "Premium"))
+            {
+                Assert.Contains("Image imgAdd", Menu(phone, "Networks list"));
+                Assert.StartsWith("== ProfileNetwork", Menu(phone, "Network profile"));
+            }
+            using (var phone = LoggedIn("master@example.com", "Master"))
+                Assert.StartsWith("== ForcedResetScanListPage", Menu(phone, "Forced reset"));
         }
 
         [Fact]
