@@ -6,7 +6,7 @@ namespace Draderex
 {
     /// <summary>
     /// The DALI interface (BLL DA): bus actions (register 700), the drivers found (701), a
-    /// driver's info (702 index, 703 "NN TT") and its supported device types (704 short address,
+    /// driver's info (702 index, 703 "NN TT") and its supported device types (704 index,
     /// 710-719 types).
     /// </summary>
     public partial class Ble
@@ -124,7 +124,7 @@ namespace Draderex
             return await ReadDaliDeviceTypes(Address, DriverNumber, 8, 2) != null;
         }
 
-        /// <summary>"NN " + device types First..First+Count-1 of driver NN, 2 digits each; null when unanswered.</summary>
+        /// <summary>"NN " + device types First..First+Count-1 of the NN-th driver found, 2 digits each; null when unanswered.</summary>
         private async Task<string> ReadDaliDeviceTypes(string Address, string DriverNumber, int First, int Count)
         {
             try

@@ -62,7 +62,7 @@
  *   640 EnOcean on/off   641 EnOcean mode   642-645 EnOcean buttons 1-4
  *   700 DALI bus action (write 1 discover, 2 configure drivers without address, 3 configure all)
  *   701 DALI drivers found (65535 while busy, 1000 bus error)   702 DALI driver index to report
- *   703 that driver's info "NN TT" (short address, device type)   704 DALI short address whose
+ *   703 that driver's info "NN TT" (short address, device type)   704 DALI driver index (as 702) whose
  *       device types to report   710-719 its device types (65535 = none)
  *   790 push-button input state (not 0 = a button was pressed)
  *   800-899 push buttons: button b (0-4) at 800 + 20 b: +0 function, +1 destination,

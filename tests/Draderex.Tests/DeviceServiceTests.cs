@@ -196,6 +196,21 @@ namespace Draderex.Tests
             }
         }
 
+        /// <summary>L3: driver 00 (DT6) shows W with no choice; driver 01 (DT8, DT6) offers W and TW, is added as W and shows W when opened again.</summary>
+        [Fact]
+        public void ADaliDriverOffersTheTypesItSupports()
+        {
+            using (var phone = Network(DA))
+            {
+                Discovered(phone);
+                Assert.Contains("Label lblType \"W\"\nBoxView boxType", phone.Run("tap BoxOk", "wait 1", "tap DALI Driver (Address 00)", "wait 5"));
+                Assert.Contains("0. \"W\"\n  1. \"TW\"", phone.Run("back", "wait 3", "tap DALI Driver (Address 01)", "wait 5", "tap imgType", "wait 1"));
+                phone.Run("pick listViewTypeMode 0", "wait 1", "tap lblButton", "wait 1", "type txtInputEntry Desk", "tap BoxImgOk", "wait 20");
+                Assert.Contains("DCa01f0003,DCa01d170,DCa01c033", string.Join(",", SimulatedNodes.Find(DA.Substring(8)).DaliCommands));
+                Assert.Contains("Label lblType \"W\"\nImage imgType", phone.Run("tap BoxOk", "wait 1", "back", "wait 3", "tap Desk", "wait 5"));
+            }
+        }
+
         /// <summary>The device page of L1, the mini gateway (it reports 127.0.0.2 once on Wi-Fi), opened from the scan list.</summary>
         static string MiniGateway(Phone phone)
         {

@@ -550,10 +550,10 @@ namespace Plugin.BLE.Simulation
             Store(REG_DALI_INFO, driver.ShortAddress.Value.ToString("D2") + " " + type.ToString("D2"));
         }
 
-        /// <summary>704 = short address: 710-719 = its device types (65535 = none).</summary>
-        private void ReportDaliDeviceTypes(int shortAddress)
+        /// <summary>704 = index (1..found), as 702: 710-719 = its device types (65535 = none).</summary>
+        private void ReportDaliDeviceTypes(int index)
         {
-            SimulatedDaliDriver driver = DaliDrivers.FirstOrDefault(d => d.ShortAddress == shortAddress);
+            SimulatedDaliDriver driver = index < 1 || index > daliFound.Count ? null : daliFound[index - 1];
             for (int i = 0; i < DALI_TYPES; i++)
             {
                 bool has = driver != null && i < driver.DeviceTypes.Count;
