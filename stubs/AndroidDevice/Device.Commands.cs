@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Rg.Plugins.Popup.Services;
 using SkiaSharp.Views.Forms;
+using SfCalendar = Syncfusion.SfCalendar.XForms.SfCalendar;
 using Xamarin.Forms;
 
 namespace AndroidDevice
@@ -120,12 +121,24 @@ namespace AndroidDevice
             });
         }
 
-        /// <summary>Chooses item INDEX (from 0): of a Picker (its selection), of a ListView (the row's tap: selection and ItemTapped), of a CollectionView or an items layout (the selection, and a tap inside the item).</summary>
+        /// <summary>Chooses item INDEX (from 0): of a calendar, the day INDEX of the month shown; of a Picker (its selection), of a ListView (the row's tap: selection and ItemTapped), of a CollectionView or an items layout (the selection, and a tap inside the item).</summary>
         public void Pick(string target, int index)
         {
             OnMain(() =>
             {
                 var entry = Find(target);
+                if (entry.Element is SfCalendar calendar)
+                {
+                    var shown = calendar.DisplayDate;
+                    if (index < 1 || index > DateTime.DaysInMonth(shown.Year, shown.Month))
+                    {
+                        throw new DeviceException($"'{target}' shows {shown:yyyy-MM}: days 1..{DateTime.DaysInMonth(shown.Year, shown.Month)}");
+                    }
+
+                    TapDay(calendar, target, new DateTime(shown.Year, shown.Month, index));
+                    return;
+                }
+
                 if (entry.Element is Picker picker)
                 {
                     if (!picker.IsEnabled)
@@ -301,6 +314,68 @@ namespace AndroidDevice
             }
 
             return entry;
+        }
+
+        /// <summary>Moves a finger along a slider to VALUE: drag started, the value (its ValueChanged handlers run), drag completed.</summary>
+        public void Slide(string target, double value)
+        {
+            OnMain(() =>
+            {
+                var entry = Find(target);
+                if (!(entry.Element is Slider slider))
+                {
+                    throw new DeviceException($"'{target}' is not a slider");
+                }
+
+                if (!slider.IsEnabled)
+                {
+                    throw new DeviceException($"'{target}' is disabled");
+                }
+
+                if (value < slider.Minimum || value > slider.Maximum)
+                {
+                    throw new DeviceException($"'{target}' goes from {slider.Minimum} to {slider.Maximum}");
+                }
+
+                RunApp(() =>
+                {
+                    ((ISliderController)slider).SendDragStarted();
+                    slider.Value = value;
+                    ((ISliderController)slider).SendDragCompleted();
+                });
+                Settle();
+            });
+        }
+
+        /// <summary>Taps a day of a calendar, in any month: the calendar's month navigation brings that month up first (TapDate shows the day's month).</summary>
+        public void PickDay(string target, DateTime day)
+        {
+            OnMain(() =>
+            {
+                var entry = Find(target);
+                if (!(entry.Element is SfCalendar calendar))
+                {
+                    throw new DeviceException($"'{target}' is not a calendar");
+                }
+
+                TapDay(calendar, target, day);
+            });
+        }
+
+        void TapDay(SfCalendar calendar, string target, DateTime day)
+        {
+            if (!calendar.IsEnabled)
+            {
+                throw new DeviceException($"'{target}' is disabled");
+            }
+
+            bool? tapped = null;
+            RunApp(() => tapped = calendar.TapDate(day));
+            Settle();
+            if (tapped == false)
+            {
+                throw new DeviceException($"{day:yyyy-MM-dd} cannot be chosen in '{target}'");
+            }
         }
     }
 }

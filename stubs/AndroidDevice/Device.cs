@@ -143,8 +143,8 @@ namespace AndroidDevice
         }
 
         /// <summary>
-        /// Runs one command line (tap NAME|TEXT, type NAME TEXT, toggle NAME, pick NAME INDEX,
-        /// touch NAME pressed|moved|released X Y, back, wait SECONDS, shot NAME FILE.png, screen, quit) and returns
+        /// Runs one command line (tap NAME|TEXT, type NAME TEXT, toggle NAME, pick NAME INDEX|DAY|YYYY-MM-DD,
+        /// slide NAME VALUE, touch NAME pressed|moved|released X Y, back, wait SECONDS, shot NAME FILE.png, screen, quit) and returns
         /// what the device prints: messages, then the screen. A command the device cannot carry out gives a line
         /// starting with "? ".
         /// </summary>
@@ -190,6 +190,12 @@ namespace AndroidDevice
                 case "pick":
                 {
                     var (name, index) = SplitLast(rest, "pick NAME INDEX");
+                    if (DateTime.TryParseExact(index, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
+                    {
+                        PickDay(name, date);
+                        break;
+                    }
+
                     if (!int.TryParse(index, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i))
                     {
                         throw new DeviceException("pick NAME INDEX: INDEX must be a number");
@@ -210,6 +216,18 @@ namespace AndroidDevice
                     }
 
                     Touch(string.Join(" ", parts.Take(parts.Length - 3)), parts[parts.Length - 3], x, y);
+                    break;
+                }
+
+                case "slide":
+                {
+                    var (name, value) = SplitLast(rest, "slide NAME VALUE");
+                    if (!double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var v))
+                    {
+                        throw new DeviceException("slide NAME VALUE: VALUE must be a number");
+                    }
+
+                    Slide(name, v);
                     break;
                 }
 
@@ -239,7 +257,7 @@ namespace AndroidDevice
                     HasQuit = true;
                     break;
                 default:
-                    throw new DeviceException($"unknown command '{verb}' (tap, type, toggle, pick, touch, back, wait, shot, screen, quit)");
+                    throw new DeviceException($"unknown command '{verb}' (tap, type, toggle, pick, slide, touch, back, wait, shot, screen, quit)");
             }
         }
 

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using SkiaSharp.Views.Forms;
+using SfCalendar = Syncfusion.SfCalendar.XForms.SfCalendar;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
@@ -366,6 +367,9 @@ namespace AndroidDevice
 
                     entry.Line = $"{element.GetType().Name}{n}";
                     break;
+                case SfCalendar calendar:
+                    entry.Line = $"SfCalendar{n} {Month(calendar)}";
+                    break;
                 case View view:
                     if (name == null && !Actions.IsTappable(element) && Actions.TouchEffectOf(element) == null)
                     {
@@ -516,6 +520,17 @@ namespace AndroidDevice
                 default:
                     return source.GetType().Name;
             }
+        }
+
+        /// <summary>The month shown and its days, the chosen ones in brackets, then the days chosen in other months.</summary>
+        static string Month(SfCalendar calendar)
+        {
+            var shown = calendar.DisplayDate;
+            var chosen = (calendar.SelectedDates ?? new List<DateTime>()).Select(d => d.Date).Distinct().OrderBy(d => d).ToList();
+            var days = Enumerable.Range(1, DateTime.DaysInMonth(shown.Year, shown.Month))
+                .Select(d => chosen.Contains(new DateTime(shown.Year, shown.Month, d)) ? $"[{d}]" : d.ToString(CultureInfo.InvariantCulture));
+            var others = chosen.Where(d => d.Year != shown.Year || d.Month != shown.Month).Select(d => d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)).ToList();
+            return shown.ToString("yyyy-MM", CultureInfo.InvariantCulture) + ": " + string.Join(" ", days) + (others.Count > 0 ? "; also chosen " + string.Join(" ", others) : string.Empty);
         }
 
         static string Number(double value) => value.ToString("0.##", CultureInfo.InvariantCulture);

@@ -352,9 +352,7 @@ namespace Draderex.Tests
                 phone.Do("pick listViewSensorMode 2");
                 phone.Do("wait 1");
                 phone.Do("tap boxLightSensorThreshold");
-                // The device has no command for a slider: the finger's move is this value.
-                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => ((Xamarin.Forms.Slider)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().FindByName("SliderThresholdValue")).Value = 450);
-                phone.Do("wait 0.5");
+                phone.Do("slide SliderThresholdValue 450");
                 phone.Do("tap btnConfirm");
                 Until(phone, "Label lblLightSensorThreshold \"450\"", 5);
 

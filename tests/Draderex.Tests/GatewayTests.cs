@@ -156,19 +156,6 @@ namespace Draderex.Tests
             Assert.Empty(App.CurrentConfiguration.ListCircadianCycles);
         }
 
-        /// <summary>The user's taps on days of the calendar popup on top.</summary>
-        void TapDays(params DateTime[] days)
-        {
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
-            {
-                var popup = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last();
-                var calendar = Xamarin.Forms.NameScopeExtensions.FindByName<Syncfusion.SfCalendar.XForms.SfCalendar>(popup, "calendar");
-                foreach (DateTime day in days)
-                    calendar.TapDate(day);
-            });
-            phone.Do("wait 0.2");
-        }
-
         [Fact]
         public void A2_NewCycleGoesToTheGatewayDayByDay()
         {
@@ -183,15 +170,16 @@ namespace Draderex.Tests
             phone.Do("type txtInputEntry2 6600");
             Do("tap BoxImgOk", "lblTCRange");
             Do("tap BoxView_SelectDays", "btnConfirm");
-            int year = DateTime.Today.Year;
-            TapDays(new DateTime(year, 3, 5), new DateTime(year, 3, 6));
+            phone.Do("pick calendar " + DateTime.Today.Year + "-03-05");
+            phone.Do("pick calendar 6");
+            Assert.Contains("[5] [6] [7] 8", phone.Do("pick calendar 7"));
             Do("tap btnConfirm", "== CircadianSettingsPage");
             Do("tap BoxRight", "Save circadian cycle");
             Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
             var screen = Do("tap BoxOk", "== CircadianConfigurationListPage");
 
             string id = App.CurrentConfiguration.ListCircadianCycles.Single(c => c.CircadianName == "Office").IDCircardian;
-            foreach (string day in new[] { "03-05", "03-06" })
+            foreach (string day in new[] { "03-05", "03-06", "03-07" })
                 Assert.Equal("!#circadia|001|" + day + "|" + id + "|2500-6600|" + DefaultSlots, gw.Read("circadian/001/" + day + ".txt"));
             Assert.Contains("Label \"Office\"", screen);
         }
@@ -221,18 +209,20 @@ namespace Draderex.Tests
         {
             gw.Write("circadian/001/03-05.txt", Cycle);
             gw.Write("circadian/001/03-06.txt", Cycle.Replace("03-05", "03-06"));
+            gw.Write("circadian/001/03-07.txt", Cycle.Replace("03-05", "03-07"));
             Boot();
             LocalCycle("G");
             Open(typeof(CircadianConfigurationListPage));
             Do("tap Office", "== CircadianSettingsPage");
             Do("tap BoxView_SelectDays", "btnConfirm");
-            TapDays(new DateTime(DateTime.Today.Year, 3, 6));
+            phone.Do("pick calendar " + DateTime.Today.Year + "-03-06");
             Do("tap btnConfirm", "== CircadianSettingsPage");
             Do("tap BoxRight", "Save circadian cycle");
             Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
 
             Assert.Null(gw.Read("circadian/001/03-06.txt"));
             Assert.Equal(Cycle, gw.Read("circadian/001/03-05.txt"));
+            Assert.Equal(Cycle.Replace("03-05", "03-07"), gw.Read("circadian/001/03-07.txt"));
         }
 
         [Fact]
@@ -489,7 +479,7 @@ namespace Draderex.Tests
             Do("tap BoxView_GridTCRange", "txtInputEntry2");
             Do("tap BoxImgOk", "lblTCRange");
             Do("tap BoxView_SelectDays", "btnConfirm");
-            TapDays(new DateTime(DateTime.Today.Year, 3, 5));
+            phone.Do("pick calendar " + DateTime.Today.Year + "-03-05");
             Do("tap btnConfirm", "== CircadianSettingsPage");
             Do("tap BoxRight", "Create new slot");
             Do("tap Create new slot", "entTimeStart");
