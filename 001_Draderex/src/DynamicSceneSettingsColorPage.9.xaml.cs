@@ -206,7 +206,7 @@ namespace Draderex
                     {
                         Style = SKPaintStyle.Fill,
                         Color = OvalControlExtStyleFillColor,
-                        BlendMode = SKBlendMode.Src,
+                        BlendMode = SKBlendMode.SrcOver,
                         IsAntialias = true
                     };
                     OvalControlExtStyleFramePaint = new SKPaint
@@ -250,7 +250,7 @@ namespace Draderex
                     {
                         Style = SKPaintStyle.Fill,
                         Color = OvalControlInternStyleFillColor,
-                        BlendMode = SKBlendMode.Src,
+                        BlendMode = SKBlendMode.SrcOver,
                         IsAntialias = true
                     };
                     OvalControlInternStyleFramePaint = new SKPaint

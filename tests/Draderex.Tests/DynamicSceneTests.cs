@@ -95,7 +95,14 @@ namespace Draderex.Tests
                 node.Registers[114] = "00255";
                 Create(phone, "Party", 0);
                 phone.Do("tap BoxSceneConfig");
-                AddStep(phone, "Kitchen");
+                var shot = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+                phone.Run("tap BoxAdd", "wait 3", "tap Kitchen", "wait 3", "shot canvasView " + shot);
+                // The step's colour page shows the palette disc: its pure red, green and blue.
+                using (var bitmap = SkiaSharp.SKBitmap.Decode(shot))
+                    Assert.All(new Func<SkiaSharp.SKColor, bool>[] { p => p.Green < 40 && p.Blue < 40, p => p.Red < 40 && p.Blue < 40, p => p.Red < 40 && p.Green < 40 },
+                        hue => Assert.Contains(bitmap.Pixels, p => p.Alpha == 255 && p.Red + p.Green + p.Blue > 230 && hue(p)));
+                File.Delete(shot);
+                phone.Run("tap btnConfirmScene", "wait 4", "tap BoxLeft");
                 Assert.Contains("ListView listItemsScene (0 items)", phone.Run("tap BoxDelete", "tap BoxAccept", "wait 1"));
                 AddStep(phone, "Kitchen");
                 AddStep(phone, "Kitchen");
