@@ -246,7 +246,8 @@ namespace Draderex
                 if (device == null)
                 {
                     await StartScanForDevices(false);
-                    device = FindDeviceByName(SName);
+                    // Not seen under SName: the device of the same MAC (from index 8) that advertises another name.
+                    device = FindDeviceByName(SName) ?? DeviceList.FirstOrDefault(d => d.Name.Substring(8) == SName.Substring(8));
                 }
 
                 if (device == null)

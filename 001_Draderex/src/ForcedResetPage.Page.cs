@@ -216,6 +216,8 @@ namespace Draderex
                             Alert = null;
                         }
                     }
+                    else
+                        ChangeSNameClicked = false;
                 }
                 else if (e.Type == App.EnumEventType.EventCloseInputPopup)
                 {

@@ -14,9 +14,9 @@ namespace Draderex.Tests
         const string W = "BLL 2GO D0:4B:11:00:00:01", DA = "BLL DA  D0:4B:11:00:00:08", MGW = "BLL MGW D0:4B:11:00:00:09";
         /// <summary>
         /// Basic mode, network "Home" whose one device is the simulated node Name: lamp "L1" at address A001 (hex),
-        /// firmware 190, the node given that identity; the dashboard connects.
+        /// firmware 190, the node given that identity; the dashboard connects, unless not connected (a fresh start: no link).
         /// </summary>
-        static Phone Network(string name)
+        static Phone Network(string name, bool connected = true)
         {
             var phone = Phone.OnRadio();
             phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 2");
@@ -36,6 +36,8 @@ namespace Draderex.Tests
             network.UpdateConfigurationString();
             App.Settings.SaveCompressionConfigurationFile(network.IDNetwork, network.ConfigurationString).Wait();
             App.Settings.SaveListNetworks();
+            if (!connected)
+                return phone;
             // The dashboard connects to a node of the network (refreshed when the first try fails).
             phone.Run("tap imgHamburger", "tap Current network");
             for (int i = 0; i < 20 && App.Bluetooth?.ConnectedDevice == null; i++)
@@ -123,16 +125,23 @@ namespace Draderex.Tests
             }
         }
 
-        /// <summary>F2: a device saved in the network (BLL*) that advertises its factory name is given its network name back.</summary>
+        /// <summary>F2, from a fresh start: a device saved in the network (BLL*) that advertises its factory name is given
+        /// its network name back; an empty name sends nothing.</summary>
         [Fact]
         public void ADeviceIsGivenANewNamePrefix()
         {
-            using (var phone = Network(W))
+            using (var phone = Network(W, false))
             {
-                typeof(SimulatedNode).GetProperty("Name").SetValue(SimulatedNodes.Find(W.Substring(8)), W);
+                var node = SimulatedNodes.Find(W.Substring(8));
+                typeof(SimulatedNode).GetProperty("Name").SetValue(node, W);
                 ForcedReset(phone);
-                Assert.Contains("SName updated.", phone.Run("tap btnChangeSName", "wait 1", "tap BoxOk", "wait 1", "type txtInputEntry BLL*2GO", "tap BoxImgOk", "wait 5"));
-                Assert.Equal("BLL*2GO D0:4B:11:00:00:01", SimulatedNodes.Find(W.Substring(8)).Name);
+                // An empty name sends nothing; the button asks again.
+                Assert.Contains("== InputPopup", phone.Run("tap btnChangeSName", "wait 1", "tap BoxOk", "wait 1", "tap BoxImgOk", "wait 2", "tap btnChangeSName", "wait 1", "tap BoxOk", "wait 1"));
+                Assert.Equal(W, node.Name);
+                Assert.Contains("SName updated.", phone.Run("type txtInputEntry BLL*2GO", "tap BoxImgOk", "wait 5"));
+                Assert.Equal("BLL*2GO D0:4B:11:00:00:01", node.Name);
+                Assert.Contains("Label \"L1\" | Label lblAddress \"BLL*2GO D0:4B:11:00:00:01\" | Image (bluetooth_icon1.png)", phone.Run("tap BoxOk", "wait 1", "back", "wait 8"));
+                Assert.DoesNotContain(W, phone.Screen);
             }
         }
 
