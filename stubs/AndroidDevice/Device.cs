@@ -144,7 +144,8 @@ namespace AndroidDevice
 
         /// <summary>
         /// Runs one command line (tap NAME|TEXT, type NAME TEXT, toggle NAME, pick NAME INDEX,
-        /// touch NAME pressed|moved|released X Y, back, wait SECONDS, shot NAME FILE.png, screen, quit) and returns
+        /// touch NAME pressed|moved|released X Y, back, wait SECONDS, shot NAME FILE.png, press NODE BUTTON, enocean NODE,
+        /// away NODE, mute NODE, near NODE, screen, quit) and returns
         /// what the device prints: messages, then the screen. A command the device cannot carry out gives a line
         /// starting with "? ".
         /// </summary>
@@ -235,11 +236,18 @@ namespace AndroidDevice
                 case "":
                     OnMain(Settle);
                     break;
+                case "press":
+                case "enocean":
+                case "away":
+                case "mute":
+                case "near":
+                    NodeCommand(verb, rest);
+                    break;
                 case "quit":
                     HasQuit = true;
                     break;
                 default:
-                    throw new DeviceException($"unknown command '{verb}' (tap, type, toggle, pick, touch, back, wait, shot, screen, quit)");
+                    throw new DeviceException($"unknown command '{verb}' (tap, type, toggle, pick, touch, back, wait, shot, press, enocean, away, mute, near, screen, quit)");
             }
         }
 

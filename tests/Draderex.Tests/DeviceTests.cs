@@ -187,7 +187,7 @@ namespace Draderex.Tests
             phone.Do("tap lblButton");
             Until(phone, "== SwitchAlertPopup");
             var node = SimulatedNodes.Find("D0:4B:11:00:00:06");
-            node.PressButton(0);
+            phone.Do("press D0:4B:11:00:00:06 1");
             Until(phone, "Entry txtInputEntry", 5);
             phone.Do("type txtInputEntry Door");
             phone.Do("tap BoxImgOk");
@@ -394,13 +394,13 @@ namespace Draderex.Tests
             {
                 Open(phone, Lamp);
                 var node = SimulatedNodes.Find("D0:4B:11:00:00:01");
-                node.Mute = true;
+                phone.Do("mute " + Lamp);
                 phone.Do("tap lblButton");
                 phone.Do("tap BoxOk");
                 phone.Do("type txtInputEntry Kitchen");
                 phone.Do("tap BoxImgOk");
                 Until(phone, "== AlertForcedPopup", 60);
-                node.Mute = false;
+                phone.Do("near " + Lamp);
                 phone.Do("tap Reset");
                 Until(phone, "Lamp deleted.", 60);
 
@@ -415,11 +415,10 @@ namespace Draderex.Tests
         {
             using (var phone = ScanList())
             {
-                var node = SimulatedNodes.Find("D0:4B:11:00:00:01");
-                node.Mute = true;
+                phone.Do("away " + Lamp);
                 phone.Do("tap " + Lamp);
                 Until(phone, "Label lblAccept \"Retry\"", 60);
-                node.Mute = false;
+                phone.Do("near " + Lamp);
                 phone.Do("tap Retry");
 
                 Assert.Contains("Label lblModel \"2GO W\"", Until(phone, "Button lblButton \" ADD"));

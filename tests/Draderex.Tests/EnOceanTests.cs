@@ -59,9 +59,7 @@ namespace Draderex.Tests
         {
             for (int i = 0; i < 15 && !phone.Screen.Contains("Checking that the EnOcean key was sent"); i++)
                 phone.Do("wait 1");
-            var node = SimulatedNodes.Find(W);
-            node.Flags[100] = 1 - node.Flag(100);
-            return phone.Run("tap BoxOk", "wait 3");
+            return phone.Run("enocean " + W, "tap BoxOk", "wait 3");
         }
 
         /// <summary>Puts a QR code of Text in front of the camera (DRADEREX_CAMERA_IMAGE).</summary>
@@ -174,8 +172,7 @@ namespace Draderex.Tests
             {
                 Add(phone, "Sw1", 0);
                 Assert.StartsWith("== SwitchAlertPopup", Typed(phone, Key1));
-                SimulatedNodes.Find(PB3).PressButton(0);
-                phone.Run("wait 3", "tap BoxOk");
+                phone.Run("press " + PB3 + " 1", "wait 3", "tap BoxOk");
                 Assert.Contains("EnOcean configuration saved.", phone.Run("pick listViewOptionsMenu 1", "wait 4"));
 
                 Assert.Equal("00001 00000", Registers(PB3, 640, 641));

@@ -169,6 +169,15 @@ namespace Plugin.BLE.Simulation
             }
         }
 
+        /// <summary>An EnOcean switch paired with the node is pressed: the output (F100) turns over.</summary>
+        public void PressEnOceanSwitch()
+        {
+            lock (SimulatedNodes.SyncRoot)
+            {
+                Flags[FLAG_OUTPUT] = 1 - Flag(FLAG_OUTPUT);
+            }
+        }
+
         #endregion
 
         #region -----Link-----
