@@ -66,6 +66,7 @@ namespace AndroidDevice
             // The app blocks pool threads on its waits; on a two-core machine the pool's few
             // threads would hold the radio's replies past the app's reply timeouts.
             System.Threading.ThreadPool.SetMinThreads(32, 32);
+            Plugin.BLE.Simulation.SimulatedNodes.Restore();   // the nodes keep what an earlier run wrote to them
             OnMain(() =>
             {
                 MainLoop.Attach();
@@ -299,6 +300,8 @@ namespace AndroidDevice
             {
                 _thread.Join(TimeSpan.FromSeconds(5));
             }
+
+            Plugin.BLE.Simulation.SimulatedNodes.Save();
         }
 
         void ThreadMain()

@@ -332,10 +332,8 @@ namespace Draderex.Tests
         {
             using (var phone = Lamps(("BLL PB3 D0:4B:11:00:00:06", "Wall", "SWITCH")))
             {
-                // Button A (registers 800-819): multi-click, whole network.
+                // Button A (registers 800-819) as the sample PB3 leaves the factory: multi-click, whole network.
                 var node = SimulatedNodes.Find("BLL PB3 D0:4B:11:00:00:06");
-                node.Registers[800] = "00002";
-                node.Registers[801] = "00000";
                 var screen = Open(phone, "Wall");
                 Assert.Contains("Label lblButtonFunction_A \"Multi-click\"", screen);
                 Assert.Contains("Label lblButtonDestination_A \"Whole network\"", screen);
@@ -354,8 +352,6 @@ namespace Draderex.Tests
             {
                 Living();
                 var node = SimulatedNodes.Find("BLL PB3 D0:4B:11:00:00:06");
-                node.Registers[800] = "00002";
-                node.Registers[801] = "00000";
                 Open(phone, "Wall");
                 phone.Do("tap boxEditButton_A");
                 phone.Do("pick listViewOptionsMenu 1");

@@ -128,6 +128,22 @@ namespace Draderex.Tests
         }
 
         [Fact]
+        public void LampsAddedBeforeARestartAreReachedAfterIt()
+        {
+            using (var phone = Phone.OnRadio())
+            {
+                phone.Run("tap lblBasic", "wait 1", "type txtInputEntry Home", "tap BoxImgOk", "wait 1", "tap BoxImgOk", "wait 5",
+                    "tap BLL 2GO D0:4B:11:00:00:01", "wait 5", "tap lblButton", "tap BoxOk", "type txtInputEntry Kitchen", "tap BoxImgOk", "wait 8", "tap BoxOk");
+                phone.Restart();
+                var screen = phone.Run("wait 1", "tap imgHomePage", "tap lblBasic", "wait 2", "tap Home", "wait 6", "tap Kitchen", "wait 3");
+
+                Assert.True(screen.Contains("== LampsControl \"Kitchen\""), screen);
+                phone.Run("tap BoxScene_4", "wait 1");
+                Assert.Equal(0, Plugin.BLE.Simulation.SimulatedNodes.Find("D0:4B:11:00:00:01").Flag(100));
+            }
+        }
+
+        [Fact]
         public void AnEmptyNetworkIsDeletedAfterConfirmationAndPassword()
         {
             using (var phone = LocalUser("Home"))

@@ -35,9 +35,11 @@ namespace Draderex.Tests
             Device.Start();
         }
 
+        /// <summary>Stops and starts again as a new process with the same app folder (the nodes keep what the stop saved there).</summary>
         public void Restart()
         {
             Device.Dispose();
+            NewProcess();
             Start();
         }
 
@@ -70,12 +72,18 @@ namespace Draderex.Tests
         public static Phone OnRadio(string nodes = null)
         {
             Environment.SetEnvironmentVariable(Plugin.BLE.Simulation.SimulatedNodes.NodesFileVariable, nodes ?? NodesFile);
+            NewProcess();
+            return new Phone();
+        }
+
+        /// <summary>What a new process starts from: the nodes of the file, no Ble, tile selection or timers of an earlier phone.</summary>
+        static void NewProcess()
+        {
             QuietRadio();   // before the nodes drop the old links
             Plugin.BLE.Simulation.SimulatedNodes.Reload();
             App.Bluetooth = null;
             App.lstItemsSelected?.Clear();
             App.Timersubscribers?.Clear();
-            return new Phone();
         }
 
         /// <summary>

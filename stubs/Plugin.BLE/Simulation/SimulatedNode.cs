@@ -11,7 +11,8 @@ namespace Plugin.BLE.Simulation
     /// One simulated BLL node: its advertised name, register store, network keys, EnOcean key slots
     /// and (DALI interface) bus. It runs the protocol of the app's Ble (Ble.cs): the commands of the
     /// phone linked to it, and the mesh commands it relays to the nodes of its mesh. Its state lives
-    /// as long as the process (or until SimulatedNodes.Load replaces the nodes).
+    /// as long as the process (or until SimulatedNodes.Load replaces the nodes); SimulatedNodes.Save
+    /// keeps it for the next start.
     /// </summary>
     public sealed class SimulatedNode
     {

@@ -1,4 +1,5 @@
-// Stand-in for the BLL nodes around the phone (hardware behind Plugin.BLE here), read from the file named by DRADEREX_BLE_NODES.
+// Stand-in for the BLL nodes around the phone (hardware behind Plugin.BLE here), read from the file named by DRADEREX_BLE_NODES
+// or, once the device has stopped, from the state they were left in (ble-nodes.json in $DRADEREX_HOME).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,8 +11,8 @@ namespace Plugin.BLE.Simulation
 {
     /// <summary>
     /// The simulated BLL nodes, loaded once from the JSON file named by DRADEREX_BLE_NODES (none
-    /// when it is unset) and kept in memory for the life of the process. Tests find a node here to
-    /// read or set its state.
+    /// when it is unset), or from StateFile when an earlier run kept their state there, and kept in
+    /// memory for the life of the process. Tests find a node here to read or set its state.
     /// <code>
     /// { "ProximityResetPassword": "STATIC_PAS",
     ///   "Nodes": [ { "Name": "BLL LV4 D0:4B:11:00:00:03", "Rssi": -58, "Address": "0000", "Unit": "",
@@ -23,10 +24,21 @@ namespace Plugin.BLE.Simulation
     /// </code>
     /// A register given a number holds it as 5 digits; a string fills 5 characters a register,
     /// running on into the next ones ("004": 20 characters fills 004-007).
+    /// Save writes the nodes as they are, in the same shape, to StateFile; Restore loads them back.
     /// </summary>
     public static class SimulatedNodes
     {
         public const string NodesFileVariable = "DRADEREX_BLE_NODES";
+
+        /// <summary>The nodes' state kept across starts: ble-nodes.json in the app's folder ($DRADEREX_HOME, default ~/.draderex).</summary>
+        public static string StateFile
+        {
+            get
+            {
+                string home = Environment.GetEnvironmentVariable("DRADEREX_HOME");
+                return Path.Combine(string.IsNullOrEmpty(home) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".draderex") : home, "ble-nodes.json");
+            }
+        }
 
         // Timing of the simulated hardware, in milliseconds.
         internal const int REPLY_MS = 20;
@@ -114,6 +126,27 @@ namespace Plugin.BLE.Simulation
             Load(Environment.GetEnvironmentVariable(NodesFileVariable));
         }
 
+        /// <summary>At the device's start: the nodes as the last stop left them, when it kept them.</summary>
+        public static void Restore()
+        {
+            if (File.Exists(StateFile))
+                Load(StateFile);
+        }
+
+        /// <summary>At the device's stop: the nodes' state (when they were used) to StateFile.</summary>
+        public static void Save()
+        {
+            JObject file;
+            lock (SyncRoot)
+            {
+                if (nodes == null)
+                    return;
+                file = new JObject(new JProperty("ProximityResetPassword", ProximityResetPassword), new JProperty("Nodes", new JArray(nodes.Select(WriteNode))));
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(StateFile));
+            File.WriteAllText(StateFile, file.ToString());
+        }
+
         /// <summary>The nodes, loaded on first use; callers hold SyncRoot.</summary>
         internal static List<SimulatedNode> Nodes
         {
@@ -188,6 +221,17 @@ namespace Plugin.BLE.Simulation
             }
 
             return node;
+        }
+
+        private static JObject WriteNode(SimulatedNode node)
+        {
+            return new JObject(
+                new JProperty("Name", node.Name), new JProperty("Rssi", node.Rssi), new JProperty("InRange", node.InRange), new JProperty("Mute", node.Mute),
+                new JProperty("ProximityReset", node.ProximityReset), new JProperty("MiniGateway", node.MiniGateway), new JProperty("DaliBusError", node.DaliBusError),
+                new JProperty("Registers", new JObject(node.Registers.Select(r => new JProperty(r.Key.ToString("D3"), r.Value)))),
+                new JProperty("Flags", new JObject(node.Flags.Select(f => new JProperty(f.Key.ToString("D3"), f.Value)))),
+                new JProperty("Keys", new JArray(node.Keys)), new JProperty("EnOceanKeys", new JArray(node.EnOceanKeys)),
+                new JProperty("DaliDrivers", new JArray(node.DaliDrivers.Select(d => new JObject(new JProperty("ShortAddress", d.ShortAddress), new JProperty("DeviceTypes", new JArray(d.DeviceTypes)))))));
         }
 
         private static void ReadStrings(JToken json, string[] into)
