@@ -133,13 +133,13 @@ namespace Plugin.BLE.Simulation
                 Load(StateFile);
         }
 
-        /// <summary>At the device's stop: the nodes' state (when they were used) to StateFile.</summary>
+        /// <summary>At the device's stop: the nodes' state (when there were any) to StateFile.</summary>
         public static void Save()
         {
             JObject file;
             lock (SyncRoot)
             {
-                if (nodes == null)
+                if (nodes == null || nodes.Count == 0)
                     return;
                 file = new JObject(new JProperty("ProximityResetPassword", ProximityResetPassword), new JProperty("Nodes", new JArray(nodes.Select(WriteNode))));
             }
