@@ -14,6 +14,7 @@ namespace Draderex
         #region -------Attributes-------
 
         App.EndOperationEventArgs Event;
+        bool choiceHandled;
         #endregion
 
         #region------Constructor------
@@ -76,6 +77,9 @@ namespace Draderex
         #endregion
         private async void BoxAccept_Tapped(object sender, EventArgs e)
         {
+            if (choiceHandled)
+                return;
+            choiceHandled = true;
             try
             {
                 // Pulse lasts about 200 ms (50 up, 100 hold, 50 back) before the choice is
@@ -102,8 +106,9 @@ namespace Draderex
             try
             {
                 // An empty Cancel string makes this option inert.
-                if(lblCancel.Text != "")
+                if(lblCancel.Text != "" && !choiceHandled)
                 {
+                    choiceHandled = true;
                     await lblCancel.ScaleTo(1.3, 50, Easing.Linear);
                     await Task.Delay(100);
                     await lblCancel.ScaleTo(1, 50, Easing.Linear);
