@@ -276,6 +276,7 @@ namespace Draderex
                                 {
                                     if (false == DeleteAlexaConfigurationFileOnLocal())
                                     {
+                                        await CloseLoadingPopup();
                                         OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingAlexaConfLocally, false);
                                     }
                                     else
@@ -285,11 +286,13 @@ namespace Draderex
                                 }
                                 else
                                 {
+                                    await CloseLoadingPopup();
                                     OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingDataOnDB, false);
                                 }
                             }
                             else
                             {
+                                await CloseLoadingPopup();
                                 OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingDataOnDB, false);
                             }
                         }
@@ -306,11 +309,13 @@ namespace Draderex
                                 }
                                 else
                                 {
+                                    await CloseLoadingPopup();
                                     OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingDataOnDB, false);
                                 }
                             }
                             else
                             {
+                                await CloseLoadingPopup();
                                 OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingDataOnDB, false);
                             }
                         }
@@ -326,11 +331,13 @@ namespace Draderex
                                 }
                                 else
                                 {
+                                    await CloseLoadingPopup();
                                     OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingDataOnDB, false);
                                 }
                             }
                             else
                             {
+                                await CloseLoadingPopup();
                                 OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorDeletingDataOnDB, false);
                             }
                         }
@@ -1126,7 +1133,7 @@ namespace Draderex
                 {
                     // The rewritten file replaces the local copy that
                     // UploadOnGatewayNewFileZeroTier sends to /etc/config/.
-                    RemoveLocalZeroTierFileAndSaveNew(strNewFileZeroTier);
+                    await RemoveLocalZeroTierFileAndSaveNew(strNewFileZeroTier);
 
                     if (await UploadOnGatewayNewFileZeroTier())
                     {
@@ -1251,7 +1258,7 @@ namespace Draderex
                 return "";
             }
         }
-        private async void RemoveLocalZeroTierFileAndSaveNew(string strNewFileZeroTier)
+        private async Task RemoveLocalZeroTierFileAndSaveNew(string strNewFileZeroTier)
         {
             try
             {
