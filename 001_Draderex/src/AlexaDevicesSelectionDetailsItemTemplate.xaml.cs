@@ -169,7 +169,7 @@ namespace Draderex
             {
                 if ((App.CurrentUser.Usertype != AppUser.Typeusr.Limited) && (App.CurrentConfiguration.PermissionType != NetworkInfo.Typeusr.Limited) && (!App.Bluetooth.DashboardScanning) && (App.lstItemsSelected.Count == 0))
                 {
-                    var o = (DashboardVariantItemTemplate)sender;
+                    var o = (AlexaDevicesSelectionDetailsItemTemplate)sender;
 
                     Detail = (LampDetails)o.BindingContext;
 
