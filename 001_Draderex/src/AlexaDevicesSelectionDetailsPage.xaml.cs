@@ -301,6 +301,11 @@ namespace Draderex
                     {
                         UpdateAlexaConfigurationFileOnDatabase();
                     }
+                    else
+                    {
+                        await CloseLoadingPopup();
+                        await OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorSavingAlexaConfLocally);
+                    }
                 }
             }
             catch (Exception)
