@@ -212,7 +212,7 @@ namespace Draderex
                     (App.lstItemsSelected.Count == 0))
                 {
 
-                    Detail = (LampDetails)((DashboardVariantItemTemplate)sender).BindingContext;
+                    Detail = (LampDetails)((AlexaDevicesSelectionItemTemplate)sender).BindingContext;
 
                     if (App.bChangeSelectionMode == false)
                     {
@@ -256,8 +256,9 @@ namespace Draderex
 
         public void Refresh()
         {
-            foreach (View ItemView in App.lstItemsSelected)
-                ItemView.BackgroundColor = Color.FromRgba(1, 1, 1, 0);
+            foreach (object Item in App.lstItemsSelected)
+                if (Item is View ItemView)
+                    ItemView.BackgroundColor = Color.FromRgba(1, 1, 1, 0);
 
             App.lstItemsSelected.Clear();
         }
