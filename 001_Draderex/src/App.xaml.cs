@@ -304,7 +304,7 @@ namespace Draderex
                 {
                     // Handlers always run on the UI thread. An event raised while nobody is
                     // subscribed is kept for retry only when relaunchable; otherwise it is lost.
-                    Device.BeginInvokeOnMainThread(() => EndOperation.Invoke(sender, e));//la invoco nei delegati
+                    Device.BeginInvokeOnMainThread(() => EndOperation?.Invoke(sender, e));//la invoco nei delegati
                 }
                 else if (e.relaunchable)
                 {
