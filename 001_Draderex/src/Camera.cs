@@ -160,7 +160,7 @@ namespace Draderex
 					this.file = file;
 					if (this.file == null)
                     {
-						return;
+						iserror = true;
                     }
 
 
