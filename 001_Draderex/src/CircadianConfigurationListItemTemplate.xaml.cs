@@ -32,6 +32,7 @@ namespace Draderex
         ////*************************************
         private async void OnTileTappeded(object sender, EventArgs e)
         {
+            if (WaitTouchItem) return;
             try
             {
                 if (!WaitTouchItem)
@@ -64,6 +65,7 @@ namespace Draderex
         }
         private async void btnDelete_Tapped(object sender, EventArgs e)
         {
+            if (WaitTouchItem) return;
             try
             {
                 if (!WaitTouchItem)
@@ -95,6 +97,7 @@ namespace Draderex
         }
         private async void btnOptions_Tapped(object sender, EventArgs e)
         {
+            if (WaitTouchItem) return;
             try
             {
                 if (!WaitTouchItem)
