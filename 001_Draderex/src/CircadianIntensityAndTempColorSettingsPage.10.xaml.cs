@@ -687,12 +687,11 @@ namespace Draderex
                 // Rounding is half away from zero, so 49.5 becomes 50.
                 double tmpv = (Math.Round(GetIntensityfromcoordinate(CursorLocationAbsolute), 0, MidpointRounding.AwayFromZero));
                 bool b3 = true;
-                if (cntrlDragging != CurrentControlManagement.Tw)
+                if (cntrlDragging != CurrentControlManagement.Tw && cntrTapped != CurrentControlManagement.Tw)
                 {
                     b3 = false;
                 }
-                // valueTw follows the cursor only while dragging. A single tap moves the cursor
-                // but leaves valueTw unchanged.
+                // valueTw follows the cursor while the bar is dragged or tapped.
                 if (b3)
                 {
                     valueTw = (float)tmpv;
@@ -752,7 +751,6 @@ namespace Draderex
                         // The location is stored unclamped; DrawTWControl clamps it when
                         // positioning the cursor.
                         LastTWLocation = location;
-                        canvasView.InvalidateSurface();
                         if (isdragging)
                         {
                             cntrlDragging = CurrentControlManagement.Tw;
@@ -763,6 +761,7 @@ namespace Draderex
                             cntrlDragging = CurrentControlManagement.Nothing;
                             cntrTapped = CurrentControlManagement.Tw;
                         }
+                        canvasView.InvalidateSurface();
                         OnLocationChanged(this, null);
 
                     }
