@@ -396,7 +396,7 @@ namespace Draderex
                 // and IsValidDirect are cleared, so neither side takes moves until the next press.
                 if (cntrlDragging == CurrentControlManagement.wwIndirect)
                 {
-                    if (CurrentDriver.lastvalueInDirect < 10 && valueRedAngle < -90 + wwangle && valueRedAngle > -180)
+                    if (CurrentDriverIndirect.lastvalueInDirect < 10 && valueRedAngle < -90 + wwangle && valueRedAngle > -180)
                     {
                         changevalue = false;
                         valueDimmerIndirect = 0;
@@ -406,7 +406,7 @@ namespace Draderex
                         valueRedAngle = -90;
                         angle = (float)getRadianToDegree(-90);
                     }
-                    if (CurrentDriver.lastvalueInDirect > 90 && valueRedAngle > 90 - wwangle && valueRedAngle < 180)
+                    if (CurrentDriverIndirect.lastvalueInDirect > 90 && valueRedAngle > 90 - wwangle && valueRedAngle < 180)
                     {
                         changevalue = false;
                         valueDimmerIndirect = 100;
