@@ -245,10 +245,9 @@ namespace Draderex
 				// Rounding away from zero shows 49.5 as 50.
 				var valuedimmerTemp = (float)Math.Round(GetIntensityfromcoordinate(point), 0, MidpointRounding.AwayFromZero);
 				var callscreenactions = true;
-				// valuedimmer follows the cursor only while the bar is dragged. After a tap the
-				// label shows the new value, but valuedimmer, and so
-				// CurrentDriver.lastvaluedimmer, keep the previous one.
-				if (cntrlDragging != CurrentControlManagement.White)
+				// valuedimmer follows the cursor only while the bar is dragged or tapped, and
+				// CurrentDriver.lastvaluedimmer takes the same value.
+				if (cntrlDragging != CurrentControlManagement.White && cntrTapped != CurrentControlManagement.White)
 				{
 					callscreenactions = false;
 				}
