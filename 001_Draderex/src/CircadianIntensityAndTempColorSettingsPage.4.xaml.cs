@@ -465,7 +465,7 @@ namespace Draderex
                     isStrartIntialization = false;
                 }
             }
-            catch (Exception e) { }
+            catch (Exception e) { isStrartIntialization = false; }
         }
 
     
@@ -705,7 +705,7 @@ namespace Draderex
                     if (SelectedLamp.ListLampDrivers.Count > 1)
                     {
                         if (currentdrivertype == ControlDriver.WWDirect || currentdrivertype == ControlDriver.WWIndirect
-                            || SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWIndirect || SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWIndirect)
+                            || (currentdriver2 > -1 && (SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWIndirect || SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWIndirect)))
                         {
                             if (Device.Idiom == TargetIdiom.Tablet)
                             {
