@@ -56,8 +56,8 @@ namespace Draderex
                 // Connect to the lamp
 
                 RetryConnectionCount = 0;
-                // The loop repeats while the last pass set bRetryConnection and the count differs
-                // from CONNECTION_ATTEMPTS_MAX. A pass that sets no retry flag ends the loop at
+                // The loop repeats while the last pass set bRetryConnection and the count is below
+                // CONNECTION_ATTEMPTS_MAX. A pass that sets no retry flag ends the loop at
                 // once.
                 do
                 {
@@ -359,7 +359,7 @@ namespace Draderex
 
                     }
 
-                } while ((RetryConnectionCount != CONNECTION_ATTEMPTS_MAX) && (bRetryConnection == true));
+                } while ((RetryConnectionCount < CONNECTION_ATTEMPTS_MAX) && (bRetryConnection == true));
 
                 // Success means the final pass needed no retry. Otherwise the loop stopped because
                 // the attempt limit was reached.
