@@ -30,6 +30,9 @@ namespace Draderex
 
         async void OnTileTappeded(object sender, EventArgs e)
         {
+            if (WaitTouchItem)
+                return;
+
             try
             {
                 if (!WaitTouchItem)
@@ -68,6 +71,9 @@ namespace Draderex
 
         async void btnDelete_Tapped(object sender, EventArgs e)
         {
+            if (WaitTouchItem)
+                return;
+
             try
             {
                 if (!WaitTouchItem)
