@@ -30,9 +30,8 @@ namespace Draderex
                 {
                     if (lamps.IdLamp == ItemSelected.IdLamp)
                     {
-                        // The lamp is added once per driver whose short name differs from the
-                        // selected lamp's first driver. With three drivers and one match, the same
-                        // object appears twice.
+                        // The lamp is added once if any of its drivers has a short name that
+                        // differs from the selected lamp's first driver.
                         foreach (var driver in lamps.ListLampDrivers)
                         {
                             if (driver.BllSName != ItemSelected.ListLampDrivers[0].BllSName)
@@ -52,6 +51,7 @@ namespace Draderex
                                 lamps.IsNotification = false;
                                 lamps.isNotReachable = false;
                                 ListDaliDriver.Add(lamps);
+                                break;
 							}
 						}
 					}
