@@ -1231,6 +1231,7 @@ namespace Draderex
                 return true;
             }
             catch (Exception) {
+                await AlertErrorBLE();
                 return false;
             }
         }
@@ -1441,9 +1442,10 @@ namespace Draderex
             try
             {
                 // Only the FirstThree reply is parsed. Its first three characters are skipped, and
-                // the rest is searched for "06" (W) and "08" (TW). Each call appends to the same
+                // the rest is searched for "06" (W) and "08" (TW). Each call refills the same
                 // ListOptions field. A reply shorter than three characters makes Substring throw,
                 // and null is returned.
+                ListOptions.Clear();
                 if (App.Bluetooth.strDaliSupportedDeviceTypeFirstThree.Trim() != "")
                 {
                     string Type = App.Bluetooth.strDaliSupportedDeviceTypeFirstThree.Substring(3);
