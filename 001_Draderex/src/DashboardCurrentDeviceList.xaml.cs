@@ -414,7 +414,10 @@ namespace Draderex
                         }
                         else
                         {
-                            TryToConnect(App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps);
+                            if (!App.Bluetooth.Adapter.IsScanning)
+                            {
+                                TryToConnect(App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps);
+                            }
                         }
                     }
                 }
