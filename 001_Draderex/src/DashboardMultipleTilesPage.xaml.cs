@@ -252,7 +252,7 @@ namespace Draderex
                             await App.Bluetooth.SendCommand("SMS LNFFFFGS" + ReproduceStaticScene.BllIdScene.ToString("D3"), true);
                             // Spaces the two commands sent back to back.
                             await Task.Delay(500);
-                            await App.Bluetooth.SendCommand("SMS LGFFFFWI99900000", true);
+                            await App.Bluetooth.SendCommand("SMS LNFFFFWI99900000", true);
                         }
                         else
                         {
@@ -589,12 +589,20 @@ namespace Draderex
                         if (App.Bluetooth.BluetoothLE.Adapter.ConnectedDevices.Count > 1)
                         {
 
-                            foreach (Plugin.BLE.Abstractions.Contracts.IDevice ble in App.Bluetooth.BluetoothLE.Adapter.ConnectedDevices)
+                            foreach (Plugin.BLE.Abstractions.Contracts.IDevice ble in App.Bluetooth.BluetoothLE.Adapter.ConnectedDevices.ToList())
                             {
-                                TryToDisconnect(ble);
+                                await App.Bluetooth.DisconnectToKnownDeviceAsync(ble);
+                                await Task.Delay(250);
                             }
 
-                            InitApplication();
+                            if (App.Bluetooth.BluetoothLE.Adapter.ConnectedDevices.Count > 1)
+                            {
+                                AlertErrorBLE();
+                            }
+                            else
+                            {
+                                InitApplication();
+                            }
 
                         }
                         else
