@@ -144,8 +144,9 @@ namespace Draderex
         /// <param name="e">Event</param>
         private async void OnTileTappeded(object sender, EventArgs e)
         {
-            // The finally block clears waitLampsControl on every exit, including the early return
-            // during a dashboard scan and any swallowed exception.
+            // The finally block clears waitLampsControl on every exit of the tap that set it,
+            // including any swallowed exception.
+            bool ownsLampsControl = false;
             try
             {
                 // Detail
@@ -170,14 +171,15 @@ namespace Draderex
                         // Se la modalità non è quella di editing
                         if (App.bChangeSelectionMode == false)
                         {
-                            // Anima
-                            await AnimateItem(this, 400);
-
                             // Se si può fare un evento di touch
                             if (waitLampsControl == false)
                             {
                                 // Blocco looop
                                 waitLampsControl = true;
+                                ownsLampsControl = true;
+
+                                // Anima
+                                await AnimateItem(this, 400);
 
                                 // Chiamo evento
                                 Event = new App.EndOperationEventArgs(App.EnumEventType.EventTouchItem);
@@ -231,7 +233,8 @@ namespace Draderex
             finally
             {
                 // Sblocco
-                waitLampsControl = false;
+                if (ownsLampsControl)
+                    waitLampsControl = false;
             }
         }
         /// <summary>
