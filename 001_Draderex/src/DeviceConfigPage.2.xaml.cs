@@ -15,9 +15,9 @@ namespace Draderex
         /// <summary>
         /// Handles every App.EndOperation event for this page and branches on e.Type. Several
         /// branches cast e.Data straight to string, bool or int. Any exception, such as a failed
-        /// cast, a failed Convert or a null reference, lands in the empty catch below, so that
-        /// event is dropped without any message to the user. Because the method is async void,
-        /// nothing can await it.
+        /// cast, a failed Convert or a null reference, lands in the catch below, which drops the
+        /// request id, closes the loading popup and shows an alert. Because the method is async
+        /// void, nothing can await it.
         /// </summary>
         private async void App_EndOperation(object sender, App.EndOperationEventArgs e)
 
@@ -1440,7 +1440,7 @@ namespace Draderex
                 }
 
                 // The handled request id is dropped, so a repeated reply with the same id is
-                // ignored. If the handler throws before this point, the id stays in lstIdRequest.
+                // ignored.
                 if(removekey)
                 {
                     if (lstIdRequest.ContainsKey(e.IDRequest.ToString()))
@@ -1455,6 +1455,23 @@ namespace Draderex
             catch (Exception _e)
 
             {
+
+                lstIdRequest.Remove(e.IDRequest.ToString());
+
+                try
+                {
+                    if (LoadingWaitIndicatorPage != null || bLoadingPopupEnabled)
+                    {
+                        this.LoadingWaitIndicatorPage = null;
+                        bLoadingPopupEnabled = false;
+                        await Navigation.PopPopupAsync(true);
+                    }
+                }
+                catch (Exception) { }
+
+                this.Alert = null;
+
+                OpenAlertPopup(AppResources.txtAttention, AppResources.txtInternalError, false, false);
 
             }
 
