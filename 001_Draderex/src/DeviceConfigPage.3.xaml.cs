@@ -569,13 +569,13 @@ namespace Draderex
                                     }
                                     else
                                     {
-                                        GridPowerOnLevel.IsVisible = false;
+                                        GridPushDestination.IsVisible = false;
                                     }
 
                                 }
                                 else
                                 {
-                                    GridPowerOnLevel.IsVisible = false;
+                                    GridPushDestination.IsVisible = false;
                                 }
 
                             }
@@ -637,13 +637,13 @@ namespace Draderex
                                         }
                                         else
                                         {
-                                            GridPowerOnLevel.IsVisible = false;
+                                            GridPushDestination.IsVisible = false;
                                         }
 
                                     }
                                     else
                                     {
-                                        GridPowerOnLevel.IsVisible = false;
+                                        GridPushDestination.IsVisible = false;
                                     }
                                 }
                                 else
@@ -699,13 +699,13 @@ namespace Draderex
                                         }
                                         else
                                         {
-                                            GridPowerOnLevel.IsVisible = false;
+                                            GridPushDestination.IsVisible = false;
                                         }
 
                                     }
                                     else
                                     {
-                                        GridPowerOnLevel.IsVisible = false;
+                                        GridPushDestination.IsVisible = false;
                                     }
                                 }
 
