@@ -571,8 +571,8 @@ namespace Draderex
         /// <summary>
         /// Order matters here: parse the file, replace the local copy, upload it, restart the
         /// service, read the config, authorize the member, wait, then poll for the address. Each
-        /// step runs only if the one before it succeeded. Failures show an alert, and all
-        /// exceptions are swallowed.
+        /// step runs only if the one before it succeeded. Failures, exceptions included, show an
+        /// alert.
         /// </summary>
         private async Task GetIPZeroTier(String strFileZeroTier)
         {
@@ -613,6 +613,7 @@ namespace Draderex
                             int nOfTries = 0;
                             int nTimeToWait = 1;
                             Boolean Manyloop = false;
+                            Boolean Found = false;
 
                             do
                             {
@@ -624,7 +625,8 @@ namespace Draderex
                                 nTimeToWait = 7500;
                                 nOfTries++;
 
-                                Manyloop = GetAndSetMiniGwIPAddressZeroTier(strIDZeroTier);
+                                Found = GetAndSetMiniGwIPAddressZeroTier(strIDZeroTier);
+                                Manyloop = Found;
 
                                 if (nOfTries > 3)
                                     Manyloop = true;
@@ -632,7 +634,7 @@ namespace Draderex
                             } while (Manyloop == false);
 
                             // nOfTries above 3 means four reads were made.
-                            if (nOfTries > 3)
+                            if (nOfTries > 3 && Found == false)
                                 OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorRetrievingIpZeroTier, false, false);
                             else
                             {
@@ -652,7 +654,15 @@ namespace Draderex
                 else
                     OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorParsingZeroTierFile, false, false);
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                if (LoadingPopup != null)
+                {
+                    LoadingPopup = null;
+                    try { await Navigation.PopPopupAsync(true); } catch (Exception) { }
+                }
+                OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorRetrievingIpZeroTier, false, false);
+            }
         }
 
         /// <summary>
