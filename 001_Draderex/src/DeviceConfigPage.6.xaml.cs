@@ -400,6 +400,7 @@ namespace Draderex
                     }
                     else
                     {
+                        await CloseLoadingPopup();
                         if (Alert == null)
                         {
                             Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtScannedQrCodeNotValid, false, false, false);
@@ -903,6 +904,8 @@ namespace Draderex
             try
             {
                 string strFileZeroTier = "";
+                if (fManager.FileExists("zerotier", FolderType.ApplicationData))
+                    fManager.Deletefile("zerotier", FolderType.ApplicationData);
                 await App.SshManager.DownloadFile("zerotier", "/etc/config/", FolderType.ApplicationData);
                 // The text is read from the local file named zerotier after the download call. It
                 // returns "" only when no such file exists.
