@@ -60,9 +60,10 @@ namespace Draderex
 
 								// Firmware above 185 takes a single RST with a carriage return.
 								// Older firmware gets the SMS LN reset three times, 200 ms apart.
-								// A strFwVer that is not numeric throws here and ends in the catch
+								// An empty strFwVer falls back to the SMS LN form. Any other
+								// strFwVer that is not numeric throws here and ends in the catch
 								// with an error alert.
-								if (Convert.ToInt32(strFwVer) > 185)
+								if (strFwVer != "" && Convert.ToInt32(strFwVer) > 185)
 								{
 									await Task.Delay(100);
 									await App.Bluetooth.SendCommand("RST" + "\r", true);
@@ -112,7 +113,7 @@ namespace Draderex
 										TimeoutConnectCounter = 0;
 										App.StartTimer(tick_TimeoutConnectRequest, ClassId);
 
-										if (Convert.ToInt32(strFwVer) > 185)
+										if (strFwVer != "" && Convert.ToInt32(strFwVer) > 185)
 										{
 											await Task.Delay(100);
 											await App.Bluetooth.SendCommand("RST" + "\r", true);
@@ -203,11 +204,7 @@ namespace Draderex
 					bRetryResetOperation = false;
 					for (int i = (SelectedLamp.SamplesList.Count - 1); i >= 0; i--)
 					{
-						if (SelectedLamp.SamplesList[i].StateCmdSent == 3)
-						{
-							await DeleteLampFromConfig(PrioritySName);
-						}
-						else
+						if (SelectedLamp.SamplesList[i].StateCmdSent != 3)
 						{
 							bRetryResetOperation = true;
 						}
@@ -228,6 +225,7 @@ namespace Draderex
 					else
 					{
 						Debug.WriteLine("BLE-ResetLampConfiguration - ResetLampConfiguration - DeleteLampFromConfig - lamp reset with success");
+						await DeleteLampFromConfig(PrioritySName);
 
 						// Drivers whose PrioritySName type field (characters 4 to 6) is "DA " stay
 						// connected after success.
@@ -493,11 +491,7 @@ namespace Draderex
 				bRetryDeleteOperation = false;
 				for (int i = (SelectedLamp.SamplesList.Count - 1); i >= 0; i--)
 				{
-					if (SelectedLamp.SamplesList[i].IsNew)
-					{
-						await DeleteLampFromConfig(PrioritySName);
-					}
-					else
+					if (!SelectedLamp.SamplesList[i].IsNew)
 					{
 						bRetryDeleteOperation = true;
 					}
@@ -515,6 +509,7 @@ namespace Draderex
 				else
 				{
 					Debug.WriteLine("BLE-DeleteLampConfiguration - DeleteLampConfiguration - DeleteLampFromConfig - lamp delete with success");
+					await DeleteLampFromConfig(PrioritySName);
 
                     if (PrioritySName.Substring(4, 3) != "DA " && App.Bluetooth.ConnectedDevice != null)
                     {
