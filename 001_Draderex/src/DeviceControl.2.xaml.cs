@@ -343,7 +343,12 @@ namespace Draderex
             }
             catch (Exception ex)
             {
-
+                if (WaitingPage != null)
+                {
+                    await Navigation.RemovePopupPageAsync(WaitingPage, true);
+                    WaitingPage = null;
+                }
+                AlertErrorBLE();
             }
         }
 
