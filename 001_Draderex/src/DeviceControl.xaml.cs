@@ -660,7 +660,13 @@ namespace Draderex
                 }
             }
             catch (Exception ex)
-            { }
+            {
+                if (WaitingPage != null)
+                {
+                    await Navigation.RemovePopupPageAsync(WaitingPage);
+                    WaitingPage = null;
+                }
+            }
         }
 
         private async Task TryToSetDestination(Group DestinationGroup = null)
@@ -749,7 +755,13 @@ namespace Draderex
                 }
             }
             catch (Exception ex)
-            { }
+            {
+                if (WaitingPage != null)
+                {
+                    await Navigation.RemovePopupPageAsync(WaitingPage);
+                    WaitingPage = null;
+                }
+            }
         }
 
         private async Task TryToSetCommand(int IdButton, string NewCommand)
@@ -807,19 +819,19 @@ namespace Draderex
                     Command_1 = "WF100";
                     Command_2 = "0    ";
                 }
-                else if (AppResources.txtCommandType_StaticScene.ToUpper().Contains(returnparse[1]))
+                else if (AppResources.txtCommandType_StaticScene.ToUpper().Contains(returnparse[1].ToUpper()))
                 {
                     // Scene ids are padded to three digits, so id 7 is sent as "GS007". Each
                     // command half is five characters wide.
                     Command_1 = "GS" + GetSceneIdFromName(returnparse[2]).ToString("D3");
                     Command_2 = "     ";
                 }
-                else if (AppResources.txtCommandType_DynamicScene.ToUpper().Contains(returnparse[1]))
+                else if (AppResources.txtCommandType_DynamicScene.ToUpper().Contains(returnparse[1].ToUpper()))
                 {
                     Command_1 = "GS" + GetDynamicSceneIdFromName(returnparse[2]).ToString("D3");
                     Command_2 = "     ";
                 }
-                else if (AppResources.txtCommandType_Dimmer.ToUpper().Contains(returnparse[1]))
+                else if (AppResources.txtCommandType_Dimmer.ToUpper().Contains(returnparse[1].ToUpper()))
                 {
                     Command_1 = "WI106";
                     // The value loses its last character before the rest is scaled by ten and
@@ -846,6 +858,11 @@ namespace Draderex
             }
             catch (Exception ex)
             {
+                if (WaitingPage != null)
+                {
+                    await Navigation.RemovePopupPageAsync(WaitingPage);
+                    WaitingPage = null;
+                }
             }
         }
         #endregion
