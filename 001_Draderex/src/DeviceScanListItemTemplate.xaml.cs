@@ -24,8 +24,6 @@ namespace Draderex
 		public DeviceScanListItemTemplate ()
 		{
 			InitializeComponent ();
-
-            bItemToDeleteSelected=false;
         }
                        
         #region ANIMATION AND INTERACTION
