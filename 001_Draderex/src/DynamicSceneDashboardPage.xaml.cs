@@ -448,12 +448,27 @@ namespace Draderex
                         // the whole initialisation runs again.
                         if (App.Bluetooth.BluetoothLE.Adapter.ConnectedDevices.Count > 1)
                         {
-                            foreach (IDevice MyBleDevice in App.Bluetooth.BluetoothLE.Adapter.ConnectedDevices)
+                            bool bDisconnectionOk = true;
+                            foreach (IDevice MyBleDevice in App.Bluetooth.BluetoothLE.Adapter.ConnectedDevices.ToList())
                             {
-                                TryToDisconnect(MyBleDevice);
+                                if (await App.Bluetooth.DisconnectToKnownDeviceAsync(MyBleDevice))
+                                {
+                                    await Task.Delay(250);
+                                }
+                                else
+                                {
+                                    bDisconnectionOk = false;
+                                }
                             }
                             //Reconnect
-                            InitDraderex();
+                            if (bDisconnectionOk)
+                            {
+                                InitDraderex();
+                            }
+                            else
+                            {
+                                AlertErrorBLE();
+                            }
                         }
                         else
                         {
