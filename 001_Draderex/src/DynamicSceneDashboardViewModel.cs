@@ -83,8 +83,8 @@ namespace Draderex
                                 {
                                     AddDashboardList(LampDetails);
                                     // The break leaves only the driver loop, so a destination-1
-                                    // lamp is added once. Destinations 2 and 3 have no break and
-                                    // add a lamp once per qualifying driver.
+                                    // lamp is added once. Destinations 2 and 3 break the same
+                                    // way, so each lamp is added once.
                                     break;
                                 }
                             }
@@ -97,11 +97,13 @@ namespace Draderex
                                     || App.CurrentConfiguration.GetGroupId(CurrentMaster) == LampDetails.ListLampDrivers[0].BllFourthGroupId[0])
                                 {
                                     AddDashboardList(LampDetails);
+                                    break;
                                 }
                             }
                             else if (CurrentSceneDest == 3)
                             {
                                 AddDashboardList(LampDetails);
+                                break;
                             }
                         }
                     }
