@@ -761,6 +761,7 @@ namespace Draderex
                         await Navigation.PushPopupAsync(Alert, true);
                         Alert = null;
                     }
+                    return;
                 }
                 // Once set, Previous closes the page without asking again.
                 SavedScene = true;
