@@ -106,6 +106,10 @@ namespace Draderex
                     {
                         NavigationBar.IsAddVisible = true;
                     }
+                    else
+                    {
+                        NavigationBar.IsAddVisible = false;
+                    }
                 }
                 BindingContext = MyDynamicScenesList;
             }
