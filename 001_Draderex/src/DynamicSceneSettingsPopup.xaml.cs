@@ -75,7 +75,7 @@ namespace Draderex
             btnStoredScenes.Text = AppResources.txtStoredScene;
             ListScene = new List<string>();
             StoredSceneAvaiable = false;
-            foreach (var pDynamicScene in GetDynamicSceneFromFileConfig())
+            foreach (var pDynamicScene in GetDynamicSceneFromFileConfig() ?? new List<Draderex.DynamicScene>())
             {
                 if (pDynamicScene.IsPlayableScene && pDynamicScene.BllNameScene != "" && pDynamicScene.BllNameScene != null)
                     ListScene.Add(pDynamicScene.BllNameScene);
