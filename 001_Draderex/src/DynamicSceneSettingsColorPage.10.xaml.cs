@@ -454,7 +454,7 @@ namespace Draderex
                     // 20. With 255 it is exactly 100, and the cap below keeps every result at or
                     // under 100.
                     decimal mod100 = new decimal(quantitydimmer) * 100 % 255;
-                    quantitydimmer = (quantitydimmer * 100 / 255);
+                    quantitydimmer = (float)Math.Floor(quantitydimmer * 100 / 255);
                     if (mod100 > 0)
                     {
                         quantitydimmer = quantitydimmer + 1;
