@@ -421,7 +421,7 @@ namespace Draderex
                 {
                     // The same jump guard, covering the top gap and the left side. It clears both
                     // valid flags, so neither dimmer takes moves until the next press.
-                    if (CurrentDriver.lastvalueInDirect < 10 && angleFromDimmer < -90 + wwangle && angleFromDimmer > -180)
+                    if (CurrentDriverIndirect.lastvalueInDirect < 10 && angleFromDimmer < -90 + wwangle && angleFromDimmer > -180)
                     {//turn off
                         isvalidinput = false;
                         valueDimmerIndirect = 0;
@@ -431,7 +431,7 @@ namespace Draderex
                         angleFromDimmer = -90;
                         angle = (float)getRadianToDegree(-90);
                     }
-                    if (CurrentDriver.lastvalueInDirect > 90 && angleFromDimmer > 90 - wwangle && angleFromDimmer < 180)
+                    if (CurrentDriverIndirect.lastvalueInDirect > 90 && angleFromDimmer > 90 - wwangle && angleFromDimmer < 180)
                     {
                         isvalidinput = false;
                         valueDimmerIndirect = 100;
