@@ -256,18 +256,9 @@ namespace Draderex
                 }
                 var WCntrlPoint = new SKPoint(XPosWTapped, rectBorder.Top + rectBorder.Height / 2);
                 var val1 = (float)Math.Round(GetIntensityfromcoordinate(WCntrlPoint), 0, MidpointRounding.AwayFromZero);
-                bool IsValidToPrintWVal = true;
-                // The stored dimmer changes only while the white slider is dragged. A tap moves
-                // the cursor, but this.valuedimmer keeps its previous value.
-                if(cntrlDragging!=CurrentControlManagement.White)
-                {
-                    IsValidToPrintWVal = false;
-                }
-
-                if (IsValidToPrintWVal)
-                {
-                    this.valuedimmer = val1;
-                }
+                // The stored dimmer follows the cursor shown, whether it was dragged, tapped or
+                // loaded from the driver.
+                this.valuedimmer = val1;
                
                 // The driver keeps the last dimmer value and cursor point so another control can
                 // restore them.
