@@ -449,6 +449,7 @@ namespace Draderex
 					isStrartIntialization = false;
 				}
 			} catch (Exception) {
+				isStrartIntialization = false;
 			}
 		}
 
@@ -745,8 +746,8 @@ namespace Draderex
 					if (SelectedLamp.ListLampDrivers.Count > 1)
 					{
 						if ((currentdrivertype == ControlDriver.WWDirect) || (currentdrivertype == ControlDriver.WWIndirect) ||
-						    (SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWDirect) || 
-						    (SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWIndirect))
+						    ((currentdriver2 > -1) && ((SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWDirect) || 
+						    (SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWIndirect))))
 						{
 							if (Device.Idiom == TargetIdiom.Tablet)
 							{
@@ -918,6 +919,10 @@ namespace Draderex
 				    case ControlDriver.W:
 				    	tmpcntrl = new BaseControl(maxradius, cntrlcenter, CircleDistance, canvasView, maxangle, arccolor, SelectedLamp.ListLampDrivers[cntrldriver], txtdivisor, lbldivisor);
 				    	break;
+				}
+				if (tmpcntrl == null)
+				{
+					return;
 				}
 				lstCustomControls.Add(tmpcntrl);
 				tmpcntrl.LocationChanged += Cntrl_LocationChanged;
