@@ -290,7 +290,7 @@ namespace Draderex
                             }
                         }
                     }
-                } while ((RetryConnectionCount != CONNECTION_ATTEMPTS_MAX) && (bRetryConnection));
+                } while ((RetryConnectionCount < CONNECTION_ATTEMPTS_MAX) && (bRetryConnection));
 				if (!bRetryConnection)
 				{
 					WaitIndicator.IsRunning = false;
