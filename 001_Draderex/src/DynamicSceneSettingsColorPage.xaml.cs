@@ -569,13 +569,16 @@ namespace Draderex
 
                 lblOptions.GestureRecognizers.Clear();
 
-                if (App.IosModel == App.ModelsIos.Iphone_X)
+                if (Device.RuntimePlatform == Device.Android)
                 {
-                    BoxXOptions.GestureRecognizers.Clear();
-                }
-                else
-                {
-                    BoxOptions.GestureRecognizers.Clear();
+                    if (App.IosModel == App.ModelsIos.Iphone_X)
+                    {
+                        BoxXOptions.GestureRecognizers.Clear();
+                    }
+                    else
+                    {
+                        BoxOptions.GestureRecognizers.Clear();
+                    }
                 }
             }
             catch (Exception ex)
