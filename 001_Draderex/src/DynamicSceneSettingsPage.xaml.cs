@@ -892,6 +892,8 @@ namespace Draderex
 						}
 
 						//Write the scene parameters on the driver that stored the scene
+						if (i < App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Count)
+						{
 						await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].
 							ListLampDrivers[IndexTemp].BllAddress + "WI130" + SelectedDynamicScene.BllIdSceneStart.ToString("D5"), true);
 						await Task.Delay(500);
@@ -910,6 +912,7 @@ namespace Draderex
 
 						await App.Bluetooth.SendCommand("SMS LN" + App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].
 							ListLampDrivers[IndexTemp].BllAddress + "WI170" + SelectedDynamicScene.BllSceneDestionation.ToString("D5"), true);
+						}
 					}
 
 					//Update json configuration strings, save config file for this network, and update Cloud if requested
@@ -987,9 +990,9 @@ namespace Draderex
 
 									while (IndexTemp < App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers.Count && sceneUpdated == false)
 									{
-										// int.Parse throws on an empty or non-numeric firmware
-										// string, and the catch then returns false.
-										if (SelectedDynamicScene.BllMasterName == App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].LampName && int.Parse(App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[IndexTemp].BllFwVersion) >= 110) //Is enought to check the element 0
+										// An empty firmware string is skipped; int.Parse throws on a
+										// non-numeric one, and the catch then returns false.
+										if (SelectedDynamicScene.BllMasterName == App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].LampName && App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[IndexTemp].BllFwVersion != "" && int.Parse(App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[IndexTemp].BllFwVersion) >= 110) //Is enought to check the element 0
 										{
 											// j runs through the scene ids from start to end while
 											// A counts from 0, so start 11 and end 13 give A = 0,
