@@ -66,19 +66,19 @@ namespace Draderex
                     Command_1 = "WF100";
                     Command_2 = "0    ";
                 }
-                else if (AppResources.txtCommandType_StaticScene.ToUpper().Contains(array[1]))  // Static Scenes
+                else if (AppResources.txtCommandType_StaticScene.ToUpper().Contains(array[1].ToUpper()))  // Static Scenes
                 {
                     // GetSceneIdFromName returns 0 when no name matches, which gives "GS000". A
                     // matched id such as 4 gives "GS004".
                     Command_1 = "GS" + GetSceneIdFromName(array[2]).ToString("D3");
                     Command_2 = "     ";
                 }
-                else if (AppResources.txtCommandType_DynamicScene.ToUpper().Contains(array[1]))  // Dynamic Scenes
+                else if (AppResources.txtCommandType_DynamicScene.ToUpper().Contains(array[1].ToUpper()))  // Dynamic Scenes
                 {
                     Command_1 = "GS" + GetDynamicSceneIdFromName(array[2]).ToString("D3");
                     Command_2 = "     ";
                 }
-                else if (AppResources.txtCommandType_Dimmer.ToUpper().Contains(array[1]))   // Dimmer
+                else if (AppResources.txtCommandType_Dimmer.ToUpper().Contains(array[1].ToUpper()))   // Dimmer
                 {
                     Command_1 = "WI106";
                     // The last character of the detail is dropped and the rest is scaled by ten
