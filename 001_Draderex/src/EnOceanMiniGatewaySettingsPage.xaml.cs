@@ -193,7 +193,7 @@ namespace Draderex
                     isStrartIntialization = false;
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { isStrartIntialization = false; }
         }
         /// <summary>
         /// This function check if the connected device is already connected or not
@@ -790,7 +790,7 @@ namespace Draderex
                     await Navigation.PushPopupAsync(MultiClickView, true);
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { await CloseLoadingPopup(); }
         }
         /// <summary>
         /// This functions cerate a pup-up menu with options (main option)
@@ -946,7 +946,7 @@ namespace Draderex
 
                 await CloseLoadingPopup();
             }
-            catch (Exception) { }
+            catch (Exception) { await CloseLoadingPopup(); }
         }
         /// <summary>
         /// This function tries to set the destination to the selected button
