@@ -27,6 +27,7 @@ namespace Draderex
                 {
                     // Find values are reset once before the loop, not before each attempt.
                     App.Bluetooth.ResetFindValues();
+                    RetryFindOperationCount = 0;
 
                     do
                     {
@@ -65,8 +66,8 @@ namespace Draderex
 
                         // The counter grows only on failed attempts, so the loop gives up after
                         // FIND_ATTEMPTS_MAX + 1 failures. With a maximum of 3, the fourth failure
-                        // breaks out. The counter is zeroed only here, not on entry, so failures
-                        // from an earlier call that ended in success carry over.
+                        // breaks out. The counter is zeroed here and on entry, so each call
+                        // starts counting from zero.
                         if (RetryFindOperationCount > FIND_ATTEMPTS_MAX)
                         {
                             RetryFindOperationCount = 0;
@@ -407,12 +408,12 @@ namespace Draderex
                                         }
                                         else
                                         {
-                                            GridPowerOnLevel.IsVisible = false;
+                                            GridPushDestination.IsVisible = false;
                                         }
                                     }
                                     else
                                     {
-                                        GridPowerOnLevel.IsVisible = false;
+                                        GridPushDestination.IsVisible = false;
                                     }
                                     #endregion
                                 }
@@ -453,12 +454,12 @@ namespace Draderex
                                             }
                                             else
                                             {
-                                                GridPowerOnLevel.IsVisible = false;
+                                                GridPushDestination.IsVisible = false;
                                             }
                                         }
                                         else
                                         {
-                                            GridPowerOnLevel.IsVisible = false;
+                                            GridPushDestination.IsVisible = false;
                                         }
                                         #endregion
                                     }
@@ -494,12 +495,12 @@ namespace Draderex
                                             }
                                             else
                                             {
-                                                GridPowerOnLevel.IsVisible = false;
+                                                GridPushDestination.IsVisible = false;
                                             }
                                         }
                                         else
                                         {
-                                            GridPowerOnLevel.IsVisible = false;
+                                            GridPushDestination.IsVisible = false;
                                         }
 
                                         #endregion
@@ -606,7 +607,6 @@ namespace Draderex
             {
                 if (App.Bluetooth.ConnectedDevice != null)
                 {
-                    // Unlike TryToReadInfo, the counter is zeroed on entry.
                     RetryCheckResetCount = 0;
                     do
                     {
