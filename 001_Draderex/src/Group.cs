@@ -51,11 +51,13 @@ namespace Draderex
                     List<ControlDriver> lstControlDriver = new List<ControlDriver>();
                     string currentdevice = "";
                     int daliccounter = 0;
+                    int drivercounter = 0;
                     _cntrlDisplayed = new List<LampDriverDetails>();
                     foreach (LampDetails lamp in DevicesInGroup)
                     {
                         foreach (LampDriverDetails lampDriver in lamp.ListLampDrivers)
                         {
+                            drivercounter++;
                             // HasGroupDaliDriver is only ever set to true here, never back to
                             // false.
                             if (lampDriver.BllSName.ToUpper() == "BLL DALI")
@@ -112,7 +114,7 @@ namespace Draderex
                     }
 
                     //check if only dali bll connected
-                    if (daliccounter == DevicesInGroup.Count)
+                    if (daliccounter == drivercounter)
                         HasGroupOnlyDaliDriver = true;
                     else
                         HasGroupOnlyDaliDriver = false;
