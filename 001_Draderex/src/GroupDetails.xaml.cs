@@ -811,6 +811,20 @@ namespace Draderex
             }
             catch (Exception)
             {
+                try
+                {
+                    if (WaitingPage != null)
+                    {
+                        await Navigation.RemovePopupPageAsync(WaitingPage, true);
+                        WaitingPage = null;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+                btnAddLamps.IsEnabled = true;
+                btnRemoveLamps.IsEnabled = true;
+                btnDeleteGroup.IsEnabled = true;
             }
         }
 
@@ -866,7 +880,7 @@ namespace Draderex
                         {
                             if (Lamp.ListLampDrivers[0].BllSName == "BLL DALI")
                             {
-                                await App.Bluetooth.SendCommand("SMS LN" + GetAddressBllDaliInterface(Lamp.IdLamp) + "DCa" + Lamp.ListLampDrivers[0].BllAddress + "c" + CurrentGroup.GetDaliDeleteGroupValue(Driver.BllFirstGroupId[0]), true);
+                                await App.Bluetooth.SendCommand("SMS LN" + GetAddressBllDaliInterface(Lamp.IdLamp) + "DCa" + Lamp.ListLampDrivers[0].BllAddress + "c" + CurrentGroup.GetDaliDeleteGroupValue(CurrentGroup.Id), true);
                             }
                             else
                             {
@@ -970,6 +984,17 @@ namespace Draderex
             }
             catch (Exception)
             {
+                try
+                {
+                    if (WaitingPage != null)
+                    {
+                        await Navigation.RemovePopupPageAsync(WaitingPage, true);
+                        WaitingPage = null;
+                    }
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
