@@ -54,12 +54,12 @@ namespace Draderex
                     {
                         if (LampDriverDetails.IsButton == false)
                         {
-                            // An empty group slot throws on [0], and the list becomes null.
-                            if (LampDriverDetails.BllFirstGroupId[0] == IdGroup || LampDriverDetails.BllSecondGroupId[0] == IdGroup || LampDriverDetails.BllThirdGroupId[0] == IdGroup || LampDriverDetails.BllFourthGroupId[0] == IdGroup)
+                            // An empty group slot matches no group.
+                            if (LampDriverDetails.BllFirstGroupId?.FirstOrDefault() == IdGroup || LampDriverDetails.BllSecondGroupId?.FirstOrDefault() == IdGroup || LampDriverDetails.BllThirdGroupId?.FirstOrDefault() == IdGroup || LampDriverDetails.BllFourthGroupId?.FirstOrDefault() == IdGroup)
                             {
 								// Besides lamps and sensors, drivers whose short name contains
 								// "MGW" also qualify outside popup mode.
-								if (LampDriverDetails.IsLamp || LampDriverDetails.IsSensor || LampDriverDetails.BllSName.Contains("MGW"))
+								if (LampDriverDetails.IsLamp || LampDriverDetails.IsSensor || LampDriverDetails.BllSName?.Contains("MGW") == true)
                                 {
                                     Lamp = new LampDetails();
                                     Lamp = LampDetails;
