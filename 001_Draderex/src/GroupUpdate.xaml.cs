@@ -1007,7 +1007,20 @@ namespace Draderex
             }
             catch (Exception)
             {
+                btnAddLamps.IsEnabled = true;
+                NavigationBar.IsCancelVisible = true;
+                try
+                {
+                    if (WaitingPage != null)
+                    {
+                        await Navigation.RemovePopupPageAsync(WaitingPage);
+                        WaitingPage = null;
+                    }
+                }
+                catch (Exception)
+                {
 
+                }
             }
         }
 
