@@ -240,7 +240,7 @@ namespace Draderex
                             {
                                 foreach (LampDetails lamp in App.GroupSelected.DevicesInGroup)
                                 {
-                                    if (lamp.ListLampDrivers[0].IsLamp && lamp.ListLampDrivers[0].BllSName.ToUpper() == "DALI")
+                                    if (lamp.ListLampDrivers[0].IsLamp && lamp.ListLampDrivers[0].BllSName.ToUpper() == "BLL DALI")
                                     {
                                         if (detail.ListLampDrivers[0].BllDeviceType != lamp.ListLampDrivers[0].BllDeviceType && lamp.ListLampDrivers[0].BllDeviceType !="")
                                         {
