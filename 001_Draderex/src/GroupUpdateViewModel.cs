@@ -213,7 +213,7 @@ namespace Draderex
                                 Lamp = new LampDetails();
                                 Lamp = _itemlamp;
                                 ListLampsInfo.Add(Lamp);
-
+                                break;
                             }
                         }
                     }
