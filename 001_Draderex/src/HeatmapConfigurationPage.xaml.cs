@@ -1111,6 +1111,8 @@ namespace Draderex
                             {
                                 if (e.Message != AppResources.txtError_007)
                                 {
+                                    await CloseLoadingPopUp();
+
                                     if (e.Data != null)
                                     {
                                         // The cloud replies with the count of lamps it saved, and
@@ -1845,9 +1847,9 @@ namespace Draderex
                         att.IDRelatedTo = App.CurrentConfiguration.IDNetwork;
                         att.FileType = "png";
                         att.FileName = "map.png";
-                        // Attachemnt holds the camera tag here. The image bytes are saved
-                        // separately under att.IDAttachment.
-                        att.Attachemnt = App.MyCamera.tag;
+                        // Attachemnt holds the image bytes, which are also saved separately
+                        // under att.IDAttachment.
+                        att.Attachemnt = byteArr;
 
                         //Update the property of the attachment, it will save on local.
                         App.CurrentConfiguration.ImageAttachment = att;
@@ -2649,8 +2651,6 @@ namespace Draderex
 
                     }
                 }
-                // Closethis runs after the search whether or not any lamp matched.
-                Closethis();
             }
             catch (Exception ex)
             {
