@@ -18,9 +18,9 @@ namespace Draderex
             InitializeComponent();
 
             if (Device.Idiom == TargetIdiom.Tablet){
-                Popup.Margin = new Thickness(50, 0, 50, 0);
-            }else{
                 Popup.Margin = new Thickness(150, 0, 150, 0);
+            }else{
+                Popup.Margin = new Thickness(50, 0, 50, 0);
             }
  
             lblTitle.Text = AppResources.txtNewNwkPasswd;
