@@ -681,11 +681,11 @@ namespace Draderex
                 float intensity = (float)Math.Round(GetIntensityfromcoordinate(puntoselezionato), 0, MidpointRounding.AwayFromZero);
 
                 bool isdragging = true;
-                if(this.cntrlDragging != CurrentControlManagement.Tw)
+                if(this.cntrlDragging != CurrentControlManagement.Tw && this.cntrTapped != CurrentControlManagement.Tw)
                 {
                     isdragging = false;
                 }
-                // valueTw follows the cursor only while dragging.
+                // valueTw follows the cursor only while the slider is tapped or dragged.
                 if (isdragging)
                 {
                     valueTw = intensity;
