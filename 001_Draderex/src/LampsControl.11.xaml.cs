@@ -677,7 +677,7 @@ namespace Draderex
                     // Pins the indirect value at its ends the same way as the direct side. Both
                     // valid flags are cleared, so neither side accepts further moves in this
                     // gesture.
-                    if (CurrentDriver.lastvalueInDirect < 10 && angle < -90 + wwangle && angle > -180) //blocca angle <-90°
+                    if (CurrentDriverIndirect.lastvalueInDirect < 10 && angle < -90 + wwangle && angle > -180) //blocca angle <-90°
                     {
                         IsLowerDimmerexcluded = false;
                         valueDimmerIndirect = 0;
@@ -687,7 +687,7 @@ namespace Draderex
                         angle = -90f;
                         altangle = (float)getRadianToDegree(-90);
                     }
-                    if (CurrentDriver.lastvalueInDirect > 90 && angle > 90 - wwangle && angle < 180) //blocca angle<90°
+                    if (CurrentDriverIndirect.lastvalueInDirect > 90 && angle > 90 - wwangle && angle < 180) //blocca angle<90°
                     {
                         IsLowerDimmerexcluded = false;
                         valueDimmerIndirect = 100;
