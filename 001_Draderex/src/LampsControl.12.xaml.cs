@@ -754,10 +754,9 @@ namespace Draderex
                 SKPoint inicial = new SKPoint(XPosWTapped, rectBorder.Top + (rectBorder.Height / 2));
                 var result = (float)Math.Round(GetIntensityfromcoordinate(inicial), 0, MidpointRounding.AwayFromZero);
                 bool valid = true;
-                // The stored dimmer follows only a drag on this slider. On a tap, or while the
-                // other slider is active, valuedimmer keeps its previous value even though the
-                // cursor and the label move.
-                if (cntrlDragging != CurrentControlManagement.White)
+                // The stored dimmer follows the cursor, except while the colour-temperature
+                // slider is active, when valuedimmer keeps its previous value.
+                if (cntrlDragging == CurrentControlManagement.Tw || cntrTapped == CurrentControlManagement.Tw)
                 {
                     valid = false;
                 }
