@@ -516,6 +516,7 @@ namespace Draderex
             }
             catch (Exception ex)
             {
+                isStrartIntialization = false;
             }
         }
 
@@ -561,8 +562,8 @@ namespace Draderex
                     }
                     else if (SelectedLamp.ListLampDrivers[0].BllDeviceType == AppResources.txtType_RGB)
                     {
-                        // Takes the largest of the stored value and the red, green and blue
-                        // channels.
+                        // Takes the largest of the red, green and blue channels.
+                        SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = 0;
                         if (SelectedLamp.ListLampDrivers[0].RedValue > SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff)
                         {
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = SelectedLamp.ListLampDrivers[0].RedValue;
@@ -600,6 +601,7 @@ namespace Draderex
                     }
                     else if (SelectedLamp.ListLampDrivers[0].BllDeviceType == AppResources.txtType_RGBW)
                     {
+                        SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = 0;
                         if (SelectedLamp.ListLampDrivers[0].RedValue > SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff)
                         {
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = SelectedLamp.ListLampDrivers[0].RedValue;
@@ -1034,8 +1036,11 @@ namespace Draderex
                     default:
                         break;
                 }
-                lstCustomControls.Add(cntrl);
-                cntrl.LocationChanged += Cntrl_LocationChanged;
+                if (cntrl != null)
+                {
+                    lstCustomControls.Add(cntrl);
+                    cntrl.LocationChanged += Cntrl_LocationChanged;
+                }
             }
             catch (Exception ex)
             {
