@@ -397,7 +397,7 @@ namespace Draderex
                         }
                     }
                     #endregion
-                } while (RetryConnectionCount != CONNECTION_ATTEMPTS_MAX && bRetryConnection);
+                } while (RetryConnectionCount < CONNECTION_ATTEMPTS_MAX && bRetryConnection);
                 #endregion
 
                 //If the connection succeds then display the values
