@@ -348,13 +348,16 @@ namespace Draderex
                 App.Bluetooth.Adapter.DeviceConnectionLost -= OnDeviceConnectionLost;
                 App.EndOperation -= App_EndOperation;
                 // Clears only the box that this device model uses for options.
-                if (App.IosModel == App.ModelsIos.Iphone_X)
+                if (Device.RuntimePlatform != "iOS")
                 {
-                    BoxXOptions.GestureRecognizers.Clear();
-                }
-                else
-                {
-                    BoxOptions.GestureRecognizers.Clear();
+                    if (App.IosModel == App.ModelsIos.Iphone_X)
+                    {
+                        BoxXOptions.GestureRecognizers.Clear();
+                    }
+                    else
+                    {
+                        BoxOptions.GestureRecognizers.Clear();
+                    }
                 }
             }
             catch (Exception ex)
@@ -545,11 +548,13 @@ namespace Draderex
             }
             else if (MenuMode == AppResources.txtMenuRenameLamp)
             {
+                IsUpdateScene = false;
                 InputPopup popup = new InputPopup(AppResources.txtMenuRenameLamp, SelectedLamp.LampName, false);
                 await Navigation.PushPopupAsync(popup, true);
             }
             else if (MenuMode == AppResources.txtMenuRenameGroup)
             {
+                IsUpdateScene = false;
                 InputPopup popup = new InputPopup(AppResources.txtMenuRenameGroup, SelectedLamp.LampName, false);
                 await Navigation.PushPopupAsync(popup, true);
             }
