@@ -102,6 +102,7 @@ namespace Draderex
         /// <param name="e">Dati dell'evento.</param>
         private async void OnTileTappeded(object sender, EventArgs e)
         {
+            bool setWait = false;
             try
             {
                 // This assumes the recognizer sits on the template itself and its BindingContext
@@ -118,10 +119,11 @@ namespace Draderex
                         {
                             if (!App.bChangeSelectionMode)
                             {
-                                await AnimateItem(this, 400);
                                 if (!waitLampsControl)
                                 {
                                     waitLampsControl = true;
+                                    setWait = true;
+                                    await AnimateItem(this, 400);
                                     Event = new App.EndOperationEventArgs(App.EnumEventType.EventTouchItem);
                                     Event.Data = Detail;
                                     App.RaiseEvent(this, Event);
@@ -165,9 +167,10 @@ namespace Draderex
             catch (Exception)
             {
             }
-            // This runs after the catch, so the wait flag is cleared after every tap, even a
-            // failed one.
-            waitLampsControl = false;
+            // This runs after the catch, so the wait flag is cleared after every tap that set it,
+            // even a failed one.
+            if (setWait)
+                waitLampsControl = false;
         }
         /// <summary>
         /// <c>Evento di doppia pressione in una sezione del tile.</c>
