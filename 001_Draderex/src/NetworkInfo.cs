@@ -1484,7 +1484,7 @@ namespace Draderex
                     foreach (var ccItem in this.ListCircadianCycles)
                     {
                         XmlData +=
-                        "<cloud:circadian>" + ccItem.CircadianName + "#" + ccItem.IDCircardian + "#" +
+                        "<cloud:circadian>" + xmlLib.CorrectXmlOnCreate(ccItem.CircadianName) + "#" + ccItem.IDCircardian + "#" +
                          ccItem.IsEnabled.ToString() +
                         "</cloud:circadian>";
                     }
