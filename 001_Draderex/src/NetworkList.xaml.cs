@@ -2,6 +2,7 @@ using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -398,6 +399,7 @@ namespace Draderex
         {
             try
             {
+                isPasswdSet = false;
                 if (App.CurrentUser.IsLogged)
                 {
                     Popup = new InputPopup(title, msg, false);
@@ -584,13 +586,13 @@ namespace Draderex
             try
             {
                 Byte[] SecurityKey = new Byte[16];
-                Random rnd = new Random();
+                RandomNumberGenerator rnd = RandomNumberGenerator.Create();
 
                 await Task.Delay(50);
 
                 for (int i = 0; i < SecurityKey.Length; i++)
                 {
-                    SecurityKey[i] = (Byte)rnd.Next(33, 126);
+                    SecurityKey[i] = (Byte)NextSecureInt(rnd, 33, 126);
                     if ((SecurityKey[i] == 60) || (SecurityKey[i] == 62) || (SecurityKey[i] == 34) || (SecurityKey[i] == 38))
                     {
                         SecurityKey[i] = (Byte)(++SecurityKey[i]);
@@ -606,6 +608,20 @@ namespace Draderex
             }
 
 
+        }
+
+        private static int NextSecureInt(RandomNumberGenerator rng, int min, int max)
+        {
+            byte[] b = new byte[4];
+            uint range = (uint)(max - min);
+            uint limit = uint.MaxValue - (uint.MaxValue % range);
+            uint v;
+            do
+            {
+                rng.GetBytes(b);
+                v = BitConverter.ToUInt32(b, 0);
+            } while (v >= limit);
+            return (int)(min + v % range);
         }
 
         public String ConvertKeyToString(byte[] Bytes)
