@@ -378,6 +378,28 @@ namespace Draderex
             }
             catch (Exception)
             {
+                try
+                {
+                    if (LoadingPopup != null)
+                    {
+                        LoadingPopup = null;
+                        await Navigation.PopPopupAsync(true);
+
+                    }
+
+                    if (Alert == null)
+                    {
+                        Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtInternalError, false, false, false);
+
+                        await Navigation.PushPopupAsync(Alert);
+                        Alert = null;
+
+                    }
+                }
+                catch (Exception)
+                {
+                    Alert = null;
+                }
             }
         }
 
