@@ -34,7 +34,7 @@ namespace Draderex
         {
             this.IsResetPage = IsForceResetOperation;
 
-            // Null when GetDiscoveredDevices fails. CountDevice then throws.
+            // Null when GetDiscoveredDevices fails.
             this.BleDeviceDiscovered = GetDiscoveredDevices();
         }
 
@@ -228,7 +228,8 @@ namespace Draderex
                 {
                     for (int j = 0; j < App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers.Count; j++)
                     {
-                        if (!ListBindingDevices.Exists(x => x.SName == App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllSName)
+                        if (!ListBindingDevices.Exists(x => x.SName == App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllSName
+                                || (x.isConnected && x.SName == UpdateSName(App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllSName)))
                             && App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[i].ListLampDrivers[j].BllSName != "BLL DALI")
                         {
                             TempDevice = new SampleCategory();
@@ -274,7 +275,7 @@ namespace Draderex
         //!</summary>
         public int CountDevice()
         {
-            return BleDeviceDiscovered.Count();
+            return BleDeviceDiscovered == null ? 0 : BleDeviceDiscovered.Count();
         }
 
         //! <summary>
