@@ -732,9 +732,8 @@ namespace Draderex
 
                 bool recolhervalor = true;
 
-                // Only a drag writes the cursor position into valueTw. A tap moves the cursor but
-                // leaves valueTw as it was.
-                if (cntrlDragging != CurrentControlManagement.Tw)
+                // A drag or a tap on the slider writes the cursor position into valueTw.
+                if (cntrlDragging != CurrentControlManagement.Tw && cntrTapped != CurrentControlManagement.Tw)
                 {
                     recolhervalor = false;
                 }
@@ -810,8 +809,6 @@ namespace Draderex
                     {
                         LastTWLocation = location;
 
-                        canvasView.InvalidateSurface();
-
                         if (isdragging)
                         {
                             cntrlDragging = CurrentControlManagement.Tw;
@@ -823,6 +820,7 @@ namespace Draderex
                             cntrTapped = CurrentControlManagement.Tw;
                         }
 
+                        canvasView.InvalidateSurface();
                         OnLocationChanged(this, null);
                     }
                 }
