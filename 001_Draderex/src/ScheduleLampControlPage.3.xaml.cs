@@ -584,8 +584,10 @@ namespace Draderex
                     else if (SelectedLamp.ListLampDrivers[0].BllDeviceType == AppResources.txtType_RGB)
                     {
 
-                        // The current DimmerValueBeforeSwitchOff takes part in the maximum, so the
-                        // result is never below the value held on entry.
+                        // The maximum is taken over the colour channels only. The level held on
+                        // entry is kept when every channel and the white channel are zero.
+                        var StoredLevel = SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff;
+                        SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = 0;
                         if (SelectedLamp.ListLampDrivers[0].RedValue > SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff)
                         {
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = SelectedLamp.ListLampDrivers[0].RedValue;
@@ -621,9 +623,15 @@ namespace Draderex
                         {
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = SelectedLamp.ListLampDrivers[0].WhiteValue * 100 / 255;
                         }
+                        if (SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff == 0)
+                        {
+                            SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = StoredLevel;
+                        }
                     }
                     else if (SelectedLamp.ListLampDrivers[0].BllDeviceType == AppResources.txtType_RGBW)
                     {
+                        var StoredLevel = SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff;
+                        SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = 0;
                         if (SelectedLamp.ListLampDrivers[0].RedValue > SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff)
                         {
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = SelectedLamp.ListLampDrivers[0].RedValue;
@@ -655,6 +663,10 @@ namespace Draderex
                         if (SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff == 0)
                         {
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = SelectedLamp.ListLampDrivers[0].WhiteValue * 100 / 255;
+                        }
+                        if (SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff == 0)
+                        {
+                            SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = StoredLevel;
                         }
                     }
 
@@ -859,7 +871,7 @@ namespace Draderex
                     
                     if (SelectedLamp.ListLampDrivers.Count > 1)
                     {
-                        if (currentdrivertype == ControlDriver.WWDirect || currentdrivertype == ControlDriver.WWIndirect || SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWIndirect || SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWIndirect)
+                        if (currentdrivertype == ControlDriver.WWDirect || currentdrivertype == ControlDriver.WWIndirect || (currentdriver2 > -1 && (SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWIndirect || SelectedLamp.ListLampDrivers[currentdriver2].ControlType == ControlDriver.WWIndirect)))
                         {
                             if (Device.Idiom == TargetIdiom.Tablet)
                             {
@@ -1045,8 +1057,11 @@ namespace Draderex
 
                         break;
                 }
-                lstCustomControls.Add(currentctrl);
-                currentctrl.LocationChanged += Cntrl_LocationChanged;
+                if (currentctrl != null)
+                {
+                    lstCustomControls.Add(currentctrl);
+                    currentctrl.LocationChanged += Cntrl_LocationChanged;
+                }
             }
             catch (Exception)
             {
