@@ -230,8 +230,8 @@ namespace Draderex
             try
             {
                 // Length counts every cell of the two-column table, so Length/2 is the row count.
-                // The last row is never compared. Column 0 must be ascending.
-                for (int i = 0; i < (this.DaliLinearTable.Length/2)-1; i++)//0..158
+                // Every row is compared. Column 0 must be ascending.
+                for (int i = 0; i < this.DaliLinearTable.Length/2; i++)//0..159
                 {
                     if (ControlValue == this.DaliLinearTable[i, 0])
                     {
@@ -246,10 +246,12 @@ namespace Draderex
                     }
 
                 }
+
+                // A value above every entry falls back to the last row.
+                return this.DaliLinearTable[(this.DaliLinearTable.Length/2)-1, 1];
             }
             catch (Exception) { }
 
-            // Also returned when the value is above every compared entry.
             return -1;
         }
 
