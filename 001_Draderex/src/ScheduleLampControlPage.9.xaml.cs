@@ -427,7 +427,7 @@ namespace Draderex
                     // Moving past an end while the last value is near it pins the value to 0 or
                     // 100. It also clears the IsValid flags, so moves are ignored until the next
                     // press.
-                    if (CurrentDriver.lastvalueInDirect < 10 && YPosArc < -90 + wwangle && YPosArc > -180)
+                    if (CurrentDriverIndirect.lastvalueInDirect < 10 && YPosArc < -90 + wwangle && YPosArc > -180)
                     {
                         action = false;
                         valueDimmerIndirect = 0;
@@ -437,7 +437,7 @@ namespace Draderex
                         YPosArc = -90;
                         IndirectAngle = (float)getRadianToDegree(-90);
                     }
-                    if (CurrentDriver.lastvalueInDirect > 90 && YPosArc > 90 - wwangle && YPosArc < 180)
+                    if (CurrentDriverIndirect.lastvalueInDirect > 90 && YPosArc > 90 - wwangle && YPosArc < 180)
                     {
                         action = false;
                         valueDimmerIndirect = 100;
