@@ -813,6 +813,7 @@ namespace Draderex
                             {
                                 IsTimeEndPresent = true;
                                 OffSlot = new SlotScheduler();
+                                OffSlot.SpecificDate = App.NewSlotScheduler.SpecificDate.AddDays(1);
                                 OffSlot.TimeStart = "00:00";
                                 OffSlot.TimeEnd = "00:01";
                                 OffSlot.IsTimeEndVisible = true;
@@ -1118,7 +1119,8 @@ namespace Draderex
             }
             catch (Exception)
             {
-
+                await CloseLoadingPopup();
+                OpenAlertPopup(AppResources.txtAttention, AppResources.txtMqttSendingError, false);
             }
         }
 
@@ -1712,6 +1714,7 @@ namespace Draderex
                                 TempNewConfigurationStringSlot = TempNewConfigurationStringSlot + "[" + guidString + "]";
                                 TempNewConfigurationStringSlot = TempNewConfigurationStringSlot + "#!";
                                 bool IsCalendarPresent = false;
+                                DateTime SlotDate = Slot.SpecificDate != DateTime.MinValue ? Slot.SpecificDate : App.NewSlotScheduler.SpecificDate;
 
                                 SplitedString = null;
                                 //Split current data with Cloud one to uniform it
@@ -1721,7 +1724,7 @@ namespace Draderex
                                     // A specific-date rule goes to the holiday string, keyed
                                     // yyyyMMdd. Month and day are padded to two digits, so month
                                     // 3, day 5 gives "0305" after the year.
-                                    if (SplitedString[index].Contains("holidays:" + App.NewSlotScheduler.SpecificDate.Year + PutZeroInFrontOfNumber(App.NewSlotScheduler.SpecificDate.Month.ToString()) + PutZeroInFrontOfNumber(App.NewSlotScheduler.SpecificDate.Day.ToString())))
+                                    if (SplitedString[index].Contains("holidays:" + SlotDate.Year + PutZeroInFrontOfNumber(SlotDate.Month.ToString()) + PutZeroInFrontOfNumber(SlotDate.Day.ToString())))
                                     {
                                         IsCalendarPresent = true;
                                         SplitedString[index] = SplitedString[index].Substring(0, SplitedString[index].Length - 2) + TempNewConfigurationStringSlot;
@@ -1730,7 +1733,7 @@ namespace Draderex
                                 }
                                 if (IsCalendarPresent == false)
                                 {
-                                    TempNewConfigurationStringSlot = "!#holidays:" + App.NewSlotScheduler.SpecificDate.Year + PutZeroInFrontOfNumber(App.NewSlotScheduler.SpecificDate.Month.ToString()) + PutZeroInFrontOfNumber(App.NewSlotScheduler.SpecificDate.Day.ToString()) + TempNewConfigurationStringSlot + "|";
+                                    TempNewConfigurationStringSlot = "!#holidays:" + SlotDate.Year + PutZeroInFrontOfNumber(SlotDate.Month.ToString()) + PutZeroInFrontOfNumber(SlotDate.Day.ToString()) + TempNewConfigurationStringSlot + "|";
                                     ListCommands = App.Networks.GetNetworkInfo(App.CurrentConfiguration.IDNetwork).NetworkScheduler.ConfigurationStringHolidays = App.Networks.GetNetworkInfo(App.CurrentConfiguration.IDNetwork).NetworkScheduler.ConfigurationStringHolidays + TempNewConfigurationStringSlot;
                                 }
                                 else
