@@ -35,6 +35,7 @@ namespace Draderex
                     Event.Data = SlotSelected;
                     App.RaiseEvent(this, Event);
                 }
+                else return;
             }
             catch (Exception) { }
             WaitTouchItem = false;
@@ -69,6 +70,7 @@ namespace Draderex
                         App.RaiseEvent(this, Event);
                     }
                 }
+                else return;
             }
             catch (Exception) { }
             WaitTouchItem = false;
@@ -93,6 +95,7 @@ namespace Draderex
                         App.RaiseEvent(this, Event);
                     }
                 }
+                else return;
 
             }
             catch (Exception) { }
