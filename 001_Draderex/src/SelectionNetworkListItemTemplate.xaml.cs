@@ -47,11 +47,12 @@ namespace Draderex
 					}
 					else { WaitTouchItem = false; }
 				}
+				else { return; }
 			}
 			catch (System.Exception)
 			{
 			}
-			// Runs after every path, even a swallowed exception, so the guard always reopens.
+			// Runs after every accepted tap, even a swallowed exception, so the guard always reopens.
 			WaitTouchItem = false;
 		}
 	}
