@@ -259,7 +259,7 @@ namespace Draderex
                                     if (Slot.DayCode == "6")
                                         ListDaysWeekTmp.Add(GetDay(0));
                                     else
-                                        ListDaysWeekTmp.Add(GetDay(Convert.ToInt32(TemporarySlotEnd.DayCode)));
+                                        ListDaysWeekTmp.Add(GetDay(Convert.ToInt32(Slot.DayCode) + 1));
 
                                     bAddDay = false;
                                 }
@@ -335,6 +335,19 @@ namespace Draderex
             catch (Exception excp)
             {
                 string test = excp.Message;
+                try
+                {
+                    if (bLoadingPopupEnabled == true)
+                    {
+                        bLoadingPopupEnabled = false;
+                        await Navigation.PopAllPopupAsync(true);
+                    }
+                    Alert = new AlertPopup(AppResources.txtAttention, AppResources.txtMqttSendingError, false, true);
+                    await Navigation.PushPopupAsync(Alert);
+                }
+                catch (Exception)
+                {
+                }
             }
         }
         #endregion
