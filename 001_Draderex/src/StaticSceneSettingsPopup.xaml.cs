@@ -114,7 +114,7 @@ namespace Draderex
                          // name is skipped too. Only lamps whose first driver has the same device
                          // type are included. Each entry reads "name [lamp]", e.g. "Relax
                          // [Kitchen]".
-                         if (lamp.LampName != CurrentLamp.LampName && lamp.ListLampDrivers[0].BllDeviceType == CurrentLamp.ListLampDrivers[0].BllDeviceType)
+                         if (lamp.LampName != CurrentLamp.LampName && lamp.ListLampDrivers.Count != 0 && CurrentLamp.ListLampDrivers.Count != 0 && lamp.ListLampDrivers[0].BllDeviceType == CurrentLamp.ListLampDrivers[0].BllDeviceType)
                          {
                               foreach (var scene in lamp.ListLampDrivers[0].ListDriverScenes)
                               {
@@ -133,6 +133,7 @@ namespace Draderex
                     foreach (var lamp in App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps)
                     {
                          if (lamp.LampName != CurrentLamp.LampName
+                             && lamp.ListLampDrivers.Count != 0 && CurrentLamp.ListLampDrivers.Count != 0
                              && lamp.ListLampDrivers[0].BllDeviceType == CurrentLamp.ListLampDrivers[0].BllDeviceType
                              && CurrentLamp.ListLampDrivers[0].BllDeviceModel != "DALI")
                          {
