@@ -49,11 +49,11 @@ namespace Draderex
                     await App.Bluetooth.GetDeviceReadSwitchTapped(SwitchAddress);
                     await Task.Delay(200);
 
-                    // An empty or five-space reading counts as not pressed. Any other reading must
-                    // parse as an integer, and only a nonzero one ends polling.
+                    // An empty, five-space or unreadable reading counts as not pressed. Only a
+                    // nonzero integer ends polling.
                     if (App.Bluetooth.strButtonInputState != "" && App.Bluetooth.strButtonInputState != "     ")
                     {
-                        ButtonState = Convert.ToInt32(App.Bluetooth.strButtonInputState);
+                        int.TryParse(App.Bluetooth.strButtonInputState, out ButtonState);
                     }
                 } while (IsClose == false && ButtonState == 0);
 
