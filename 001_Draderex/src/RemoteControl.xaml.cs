@@ -186,7 +186,7 @@ namespace Draderex
                             string strNewFilezerotier = ParseZeroTierFile(strFilezerotier);
                             if (strNewFilezerotier != "")
                             {
-                                RemoveLocalZeroTierFileAndSaveNew(strNewFilezerotier);
+                                await RemoveLocalZeroTierFileAndSaveNew(strNewFilezerotier);
 
                                 if (await UploadOnGatewayNewFileZeroTier())
                                 {
@@ -336,7 +336,7 @@ namespace Draderex
             }
         }
 
-        async void RemoveLocalZeroTierFileAndSaveNew(string strNewFileZeroTier)
+        async Task RemoveLocalZeroTierFileAndSaveNew(string strNewFileZeroTier)
         {
             try
             {
