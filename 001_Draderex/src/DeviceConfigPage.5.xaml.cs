@@ -587,7 +587,7 @@ namespace Draderex
                 if (strFile != "")
                 {
                     //----Updates file and Save in the mini gw----//
-                    RemoveLocalZeroTierFileAndSaveNew(strFile);
+                    await RemoveLocalZeroTierFileAndSaveNew(strFile);
 
                     if (await UploadOnGatewayNewFileZeroTier() == true)
                     {

@@ -1004,7 +1004,7 @@ namespace Draderex
         /// Being async void, callers cannot wait for the save to finish, and any failure is
         /// swallowed.
         /// </summary>
-        async void RemoveLocalZeroTierFileAndSaveNew(string strNewFileZeroTier)
+        async Task RemoveLocalZeroTierFileAndSaveNew(string strNewFileZeroTier)
         {
             try
             {
