@@ -206,8 +206,9 @@ namespace Draderex
         /// </summary>
         public void Refresh()
         {
-            foreach (View v in App.lstItemsSelected)
-                v.BackgroundColor = Color.FromRgba(1, 1, 1, 0);
+            foreach (object Item in App.lstItemsSelected)
+                if (Item is View v)
+                    v.BackgroundColor = Color.FromRgba(1, 1, 1, 0);
 
             App.lstItemsSelected.Clear();
         }
