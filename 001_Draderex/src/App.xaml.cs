@@ -340,7 +340,7 @@ namespace Draderex
 
                     if (EndOperation != null)
                     {
-                        Device.BeginInvokeOnMainThread(() => EndOperation.Invoke(null, e));//la invoco nei delegati
+                        Device.BeginInvokeOnMainThread(() => EndOperation?.Invoke(null, e));//la invoco nei delegati
                         // e is captured before the removal, so the posted invoke still gets this
                         // event after it leaves the queue.
                         standbyEvents.RemoveAt(0);
