@@ -149,6 +149,20 @@ namespace Draderex.Tests
         }
 
         [Fact]
+        public void D4_DisablingAlexaWithoutTheCloudTellsItAndFreesThePage()
+        {
+            Boot("d4off@example.com");
+            ConfigureAlexa("Kitchen");
+            App.Settings.WsAddress = "http://127.0.0.1:9" + CloudFixture.ServicePath;   // the phone offline
+            App.Ws = new WsCentral();
+            phone.Do("tap BoxDelete");
+            phone.Do("tap CONFIRM");
+            Until("Error deleting the data on the server.");
+
+            Assert.StartsWith("== AlexaConfigurationListPage", Steps("tap BoxOk"));
+        }
+
+        [Fact]
         public void D3_ChangeWhichDevicesAlexaControls()
         {
             var network = Boot("d3@example.com");
