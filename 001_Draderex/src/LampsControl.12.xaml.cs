@@ -879,9 +879,9 @@ namespace Draderex
                 SKPoint inicial = new SKPoint(XPosTwTapped, rectTWBorder.Top + (rectTWBorder.Height / 2));
                 var result = (float)Math.Round(GetIntensityfromcoordinate(inicial), 0, MidpointRounding.AwayFromZero);
                 bool valid = true;
-                // valueTw is updated only while the colour-temperature slider is being dragged. At
-                // any other time the last value is kept and written to the driver.
-                if (cntrlDragging != CurrentControlManagement.Tw)
+                // valueTw is updated only while the colour-temperature slider is tapped or dragged.
+                // At any other time the last value is kept and written to the driver.
+                if (cntrlDragging != CurrentControlManagement.Tw && cntrTapped != CurrentControlManagement.Tw)
                 {
                     valid = false;
                 }
