@@ -70,6 +70,7 @@ namespace Draderex
         }
         private async void OnTileTappeded(object sender, EventArgs e)
         {
+            bool setWait = false;
             try
             {
                 detail = (LampSceneDetails)((DynamicSceneDashboardItemTemplate)sender).BindingContext;
@@ -82,10 +83,11 @@ namespace Draderex
                     {
                         if (!App.bChangeSelectionMode)
                         {
-                            await AnimateItem(this, 400);
                             if (!waitLampsControl)
                             {
                                 waitLampsControl = true;
+                                setWait = true;
+                                await AnimateItem(this, 400);
                                 Event = new App.EndOperationEventArgs(App.EnumEventType.EventTouchItem);
                                 Event.Data = detail;
                                 App.RaiseEvent(this, Event);
@@ -108,9 +110,10 @@ namespace Draderex
             catch (Exception)
             {
             }
-            // Runs after any exception too, since the catch swallows it, so the guard is always
-            // released.
-            waitLampsControl = false;
+            // Runs after any exception too, since the catch swallows it, so the guard set by
+            // this tap is always released.
+            if (setWait)
+                waitLampsControl = false;
             return;
         }
 
