@@ -228,6 +228,23 @@ namespace Draderex.Tests
         }
 
         [Fact]
+        public void RenamingALampAfterACancelledSceneSaveRenamesTheLamp()
+        {
+            using (var phone = Lamps((W, "Kitchen", "W")))
+            {
+                Open(phone, "Kitchen");
+                phone.Do("tap BoxOptions");
+                phone.Do("pick listViewOptionsMenu 0");
+                phone.Do("tap btnClose");
+                phone.Do("tap BoxOptions");
+                phone.Do("pick listViewOptionsMenu 2");
+                phone.Do("type txtInputEntry Desk");
+
+                Assert.Contains("Label lblLampName \"Desk\"", phone.Do("tap BoxImgOk"));
+            }
+        }
+
+        [Fact]
         public void TheSwitchButtonMovesToTheLampsNextDriver()
         {
             using (var phone = Lamps((Track1, "Track", "W"), (Track2, "Track", "W")))
