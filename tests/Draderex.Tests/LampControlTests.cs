@@ -482,6 +482,21 @@ namespace Draderex.Tests
         }
 
         [Fact]
+        public void ALampWhoseFourDriversDoNotAnswerShowsTheConnectionError()
+        {
+            using (var phone = Lamps((Track1, "Track", "B"), (Track2, "Track", "C"), (W, "Track", "W"), (TW, "Track", "TW")))
+            {
+                foreach (var node in new[] { Track1, Track2, W, TW })
+                    phone.Do("mute " + node);
+                Open(phone, "Track");
+                for (int i = 0; i < 60 && !phone.Screen.Contains("Label lblMsgError \"Connection to the device failed.\""); i++)
+                    phone.Do("wait 1");
+
+                Assert.Contains("Image btnRefresh", phone.Screen);
+            }
+        }
+
+        [Fact]
         public void ADaliLampIsDrivenThroughItsInterface()
         {
             const string DA = "BLL DA  D0:4B:11:00:00:08";
