@@ -183,6 +183,18 @@ namespace Draderex.Tests
         }
 
         [Fact]
+        public void ThePickerOpensWhenALampHasNoDriver()
+        {
+            using (var phone = Lamps((RGBW, "Kitchen", "RGBW")))
+            {
+                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Add(new LampDetails { IdLamp = Guid.NewGuid().ToString(), LampName = "Porch", Title = "Porch" });
+                App.Current.MainPage.Navigation.PushPopupAsync(new DynamicSceneSettingsPopup(true));
+
+                Assert.StartsWith("== DynamicSceneSettingsPopup", phone.Do("wait 1"));
+            }
+        }
+
+        [Fact]
         public void WithDaliLampsAtMostFiveStepsAndTheFadeIsRoundedToADaliTime()
         {
             using (var phone = Lamps((RGBW, "Kitchen", "RGBW"), (W, "Hall", "W")))
@@ -201,6 +213,18 @@ namespace Draderex.Tests
                 var alert = phone.Run("tap BoxTimer", "pick listViewOptionsMenu 2", "tap btnConfirm", "wait 4");
                 Assert.Contains("8s.", alert);
                 Assert.Equal(new[] { "00016", "00016" }, new[] { 370, 374 }.Select(SimulatedNodes.Find(RGBW).Register));
+            }
+        }
+
+        [Fact]
+        public void AFadeChangeWithALampOfUnknownFirmwareLeavesNoWaitingPopup()
+        {
+            using (var phone = Lamps((RGBW, "Kitchen", "RGBW")))
+            {
+                SavedScene(phone);
+                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[0].ListLampDrivers[0].BllFwVersion = "";
+
+                Assert.StartsWith("== DynamicSceneSettingsPage", phone.Run("tap BoxTimer", "pick listViewOptionsMenu 2", "tap btnConfirm", "wait 4"));
             }
         }
 
