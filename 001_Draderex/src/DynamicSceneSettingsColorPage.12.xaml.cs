@@ -846,7 +846,7 @@ namespace Draderex
                     }
 
                     decimal remainder = ((decimal)currentvalue * 100) % 255;
-                    currentvalue = (currentvalue * 100) / 255;
+                    currentvalue = (float)Math.Floor((currentvalue * 100) / 255);
                     if (remainder > 0)
                     {
                         currentvalue++;
