@@ -672,20 +672,17 @@ namespace Draderex
                         vdim = CurrentDriver.BlueValue;
                     }
                     // The percentage is rounded up: the remainder test adds 1 whenever max·100 is
-                    // not a multiple of 255. The division itself is in float, so a channel maximum
-                    // of 128 gives 12800/255 ≈ 50.2, then 51.2. A maximum of 255 gives exactly 100
-                    // with no bump.
+                    // not a multiple of 255, so a channel maximum of 128 gives 12800/255 ≈ 50.2,
+                    // floored to 50, then 51. A maximum of 255 gives exactly 100 with no bump.
                     decimal dum = ((decimal)vdim * 100) % 255;
 
-                    vdim = (vdim * 100) / 255;
+                    vdim = (float)Math.Floor((vdim * 100) / 255);
                     if (dum > 0)
                     {
                         vdim++;
                     }
 
 
-                    // The +1 bump can overshoot near full scale: 254 gives about 99.6 + 1 = 100.6,
-                    // which is clamped here to 100.
                     if (vdim > 100)
                     {
                         vdim = 100;
