@@ -448,8 +448,7 @@ namespace Draderex
         {
             try
             {
-                // Guards against a second run while the awaits below are pending. An exception
-                // skips the reset at the end, and later calls then do nothing.
+                // Guards against a second run while the awaits below are pending.
                 if (!isStrartIntialization)
                 {
                     isStrartIntialization = true;
@@ -536,7 +535,7 @@ namespace Draderex
             }
             catch (Exception)
             {
-
+                isStrartIntialization = false;
             }
         }
 
