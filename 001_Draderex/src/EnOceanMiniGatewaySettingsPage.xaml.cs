@@ -1034,7 +1034,7 @@ namespace Draderex
 
                 await CloseLoadingPopup();
             }
-            catch (Exception) { }
+            catch (Exception) { await CloseLoadingPopup(); }
         }
 
         #endregion
