@@ -466,6 +466,34 @@ namespace Draderex.Tests
                 Assert.Contains("<cloud:groupname1></cloud:groupname1>", phone.Stored());
             }
         }
+
+        [Fact]
+        public void DeletingAGroupTakesADaliLampOutOfThatGroup()
+        {
+            const string DA = "BLL DA  D0:4B:11:00:00:08";
+            using (var phone = Lamps((W, "Kitchen", "W"), (DA, "Bus", "BUS DALI")))
+            {
+                Living();
+                // Driver 01 of the interface's bus is the lamp "Desk", in group 2 (first slot) and group 1.
+                var bus = App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[1];
+                bus.ListLampDrivers[0].BllMac = "D04B11000008";
+                var desk = new LampDetails { IdLamp = bus.IdLamp, LampName = "Desk", Title = "Desk" };
+                desk.ListLampDrivers.Add(new LampDriverDetails { BllSName = "BLL DALI", BllAddress = "01", BllDeviceType = "TW", BllFwVersion = "112", BllCmdType = "0",
+                    BllFirstGroupId = "2", BllSecondGroupId = "1", BllThirdGroupId = "1", BllFourthGroupId = "1" });
+                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.Add(desk);
+                Save();
+                phone.Do("tap imgHamburger");
+                phone.Do("tap Groups");
+                phone.Do("tap Living");
+                Until(phone, "\"Delete group\"\n");
+                phone.Do("tap btnDeleteGroup");
+                phone.Do("tap lblAccept");
+                phone.Do("wait 3");
+
+                // DALI command 113 removes the driver from group 1.
+                Assert.Contains("DCa01c113", SimulatedNodes.Find(DA).DaliCommands);
+            }
+        }
     
         [Fact]
         public void AWarmWhiteLampsRingSetsItsDirectAndIndirectDrivers()
