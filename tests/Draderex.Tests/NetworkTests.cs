@@ -78,6 +78,28 @@ namespace Draderex.Tests
             }
         }
 
+        [Fact]
+        public void AfterACancelledPasswordTheNextNetworkTakesItsTypedName()
+        {
+            using (var phone = LocalUser("Home"))
+            {
+                phone.Do("back");
+                phone.Do("tap BoxRight");
+                phone.Do("wait 1");
+                phone.Do("type txtInputEntry Office");
+                phone.Do("tap BoxImgOk");
+                phone.Do("wait 1");
+                phone.Do("tap imgClose");
+                phone.Do("wait 1");
+                phone.Do("tap BoxRight");
+                phone.Do("wait 1");
+                Create(phone, "Garage");
+
+                Assert.Equal(new[] { "Home", "Garage" }, App.Networks.ListNetwork.Select(n => n.NetworkName));
+                Assert.Equal("pw1", App.CurrentUser.pwd);
+            }
+        }
+
         /// <summary>Home, then Office from the list's "+"; back on the list.</summary>
         static Phone TwoNetworks()
         {
