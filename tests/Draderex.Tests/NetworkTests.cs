@@ -335,5 +335,19 @@ namespace Draderex.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ACircadianCycleNamedWithAnAmpersandLeavesTheNetworkReadable()
+        {
+            using (var phone = LocalUser("Home"))
+            {
+                Network("Home").ListCircadianCycles.Add(new CircadianCycle { CircadianName = "Day & night", IDCircardian = "3", IsEnabled = true });
+                Seed("Home", false, "LV4");
+
+                var read = Reload("Home");
+                Assert.Equal("Day & night", read.ListCircadianCycles.Single().CircadianName);
+                Assert.Single(read.AppBllNetworkDetails.ListNwkLamps);
+            }
+        }
     }
 }
