@@ -34,6 +34,7 @@ namespace Draderex
                 if (App.Bluetooth.ConnectedDevice != null)
                 {
                     App.Bluetooth.ResetFindValues();
+                    RetryFindOperationCount = 0;
 
                     //Check if we have to receive all characteristics
                     do
