@@ -301,6 +301,20 @@ namespace Draderex.Tests
         }
 
         [Fact]
+        public void FirmwareWithoutPushInputKeepsThePowerOnLevel()
+        {
+            var nodes = Path.Combine(Path.GetTempPath(), "draderex-nodes-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(nodes, File.ReadAllText(Phone.NodesFile).Replace("\"001\": 190", "\"001\": 185"));
+            using (var phone = ScanList(nodes: nodes))
+            {
+                Open(phone, Lamp);
+
+                Assert.Contains("Label lblPowerOnLevel", phone.Screen);
+                Assert.DoesNotContain("Label lblPushDestination", phone.Screen);
+            }
+        }
+
+        [Fact]
         public void SetThePushButtonModeAndDestination()
         {
             using (var phone = ScanList())
