@@ -1181,9 +1181,8 @@ namespace Draderex
 
                             } while (!retryCheckIP);
 
-                            // Having run the fourth probe is reported as failure regardless of
-                            // what that probe returned.
-                            if (nOfTries > 3)
+                            // The fourth probe without a usable address is reported as failure.
+                            if (nOfTries > 3 && !GetAndSetMiniGwIPAddressZeroTier(strResponse))
                             {
                                 await CloseLoadingPopup();
                                 OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorRetrievingIpZeroTier, false);
