@@ -503,8 +503,10 @@ namespace Draderex
                     //RGB.
                     else if (SelectedLamp.ListLampDrivers[0].BllDeviceType == AppResources.txtType_RGB)
                     {
-                        // The running maximum starts from the previous DimmerValueBeforeSwitchOff,
-                        // so an older, higher value survives when all channels are lower.
+                        // The maximum is taken over the colour channels only. The level held on
+                        // entry is kept when every channel and the white channel are zero.
+                        int StoredLevel = SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff;
+                        SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = 0;
                         if (SelectedLamp.ListLampDrivers[0].RedValue > SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff)
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = SelectedLamp.ListLampDrivers[0].RedValue;
                         if (SelectedLamp.ListLampDrivers[0].GreenValue > SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff)
@@ -524,10 +526,14 @@ namespace Draderex
                         // scaled to percent, without rounding up.
                         if (SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff == 0)
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = SelectedLamp.ListLampDrivers[0].WhiteValue * 100 / 255;
+                        if (SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff == 0)
+                            SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = StoredLevel;
 
                     }
                     else if (SelectedLamp.ListLampDrivers[0].BllDeviceType == AppResources.txtType_RGBW)
                     {
+                        int StoredLevel = SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff;
+                        SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = 0;
                         if (SelectedLamp.ListLampDrivers[0].RedValue > SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff)
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = SelectedLamp.ListLampDrivers[0].RedValue;
                         if (SelectedLamp.ListLampDrivers[0].GreenValue > SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff)
@@ -542,6 +548,8 @@ namespace Draderex
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = 100;
                         if (SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff == 0)
                             SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = SelectedLamp.ListLampDrivers[0].WhiteValue * 100 / 255;
+                        if (SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff == 0)
+                            SelectedLamp.ListLampDrivers[0].DimmerValueBeforeSwitchOff = StoredLevel;
 
                     }
 
