@@ -495,6 +495,48 @@ namespace Draderex.Tests
             Assert.Contains("(13 items)", screen);
         }
 
+        /// <summary>
+        /// A4 with a tap (no drag) a quarter along the colour temperature bar: the slot takes the
+        /// tapped temperature, not the one the bar showed before.
+        /// </summary>
+        [Fact]
+        public void A4_TappedTemperatureJoinsTheSlot()
+        {
+            Boot();
+            var node = Simulated("Kitchen", "BLL 2GO D0:4B:11:00:00:01", "001A", "0011");
+            App.Bluetooth = new Ble();
+            Open(typeof(CircadianConfigurationListPage));
+            Do("tap BoxRight", "txtInputEntry");
+            phone.Do("type txtInputEntry Office");
+            Do("tap BoxImgOk", "== CircadianSettingsPage");
+            Do("tap BoxView_GridWhere", "Single lamp");
+            Do("tap Single lamp", "Kitchen");
+            Do("tap Kitchen", "lblWhere");
+            Do("tap BoxView_GridTCRange", "txtInputEntry2");
+            Do("tap BoxImgOk", "lblTCRange");
+            Do("tap BoxView_SelectDays", "btnConfirm");
+            phone.Do("pick calendar " + DateTime.Today.Year + "-03-05");
+            Do("tap btnConfirm", "== CircadianSettingsPage");
+            Do("tap BoxRight", "Create new slot");
+            Do("tap Create new slot", "entTimeStart");
+            phone.Do("type entTimeStart 20:00");
+            Do("tap btnIntensityAndTC", "== CircadianIntensityAndTempColorSettingsPage");
+            Until(s => node.IsConnected);
+            RingBottom();
+            var page = App.Current.MainPage.Navigation.ModalStack.Last();
+            var bar = (SkiaSharp.SKRect)Field(((System.Collections.IList)Field(page, "lstCustomControls"))[0], "rectTWBorder");
+            var canvas = (SkiaSharp.Views.Forms.SKCanvasView)Field(page, "canvasView");
+            double scale = canvas.Width / canvas.CanvasSize.Width;
+            string at = $" {(bar.Left + bar.Width / 4) * scale:0.##} {bar.MidY * scale:0.##}";
+            phone.Do("touch canvasView pressed" + at);
+            phone.Do("touch canvasView released" + at);
+            phone.Do("wait 2");
+            Do("tap btnConfirmScene", "== CircadianSlotSettingsPage");
+            Do("tap btnSave", "== CircadianSettingsPage");
+
+            Assert.Equal("750", App.CircadianToSave.SlotList.Single(x => x.TimeStart == "20:00").BlueChannelValue);
+        }
+
         static object Field(object owner, string name) =>
             owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
     }
