@@ -12,7 +12,7 @@ using Xunit;
 namespace Draderex.Tests
 {
     /// <summary>
-    /// Issue "Cloud account and sync": the account jobs against the replacement service.
+    /// Cloud account and sync: the account jobs against the replacement service.
     /// </summary>
     public class CloudTests : IClassFixture<CloudFixture>
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace Draderex.Tests
 {
     /// <summary>
-    /// Issue "Device services": power-on TX commands, DALI bus, forced reset, mini gateway Wi-Fi.
+    /// Device services: power-on TX commands, DALI bus, forced reset, mini gateway Wi-Fi.
     /// </summary>
     public class DeviceServiceTests
     {

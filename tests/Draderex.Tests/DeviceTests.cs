@@ -7,7 +7,7 @@ using Xunit;
 namespace Draderex.Tests
 {
     /// <summary>
-    /// Issue "Bluetooth": scanning, adding and configuring BLL devices of the current network and
+    /// Bluetooth: scanning, adding and configuring BLL devices of the current network and
     /// the dashboard, against the simulated nodes of stubs/Plugin.BLE/sample-nodes.json.
     /// </summary>
     public class DeviceTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace Draderex.Tests
 {
     /// <summary>
-    /// Issue "Dynamic scenes": create, edit, save, play and stop a dynamic scene; the demo scene; the scene picker.
+    /// Dynamic scenes: create, edit, save, play and stop a dynamic scene; the demo scene; the scene picker.
     /// </summary>
     public class DynamicSceneTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace Draderex.Tests
 {
     /// <summary>
-    /// Issue "EnOcean switches": pair a switch with a master device, configure, edit and delete it.
+    /// EnOcean switches: pair a switch with a master device, configure, edit and delete it.
     /// </summary>
     public class EnOceanTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Draderex.Tests
 {
     /// <summary>
-    /// Issue "Circadian cycles and schedules on the gateway": the circadian and scheduler pages
+    /// Circadian cycles and schedules on the gateway: the circadian and scheduler pages
     /// against the gateway stand-in over MQTT and SSH.
     /// </summary>
     public class GatewayTests : IClassFixture<GatewayFixture>, IDisposable

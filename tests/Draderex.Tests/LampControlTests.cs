@@ -7,7 +7,7 @@ using Xunit;
 namespace Draderex.Tests
 {
     /// <summary>
-    /// Issue "Lamp control": a lamp opened from the dashboard, its colour, scenes, name and groups.
+    /// Lamp control: a lamp opened from the dashboard, its colour, scenes, name and groups.
     /// </summary>
     public class LampControlTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace Draderex.Tests
 {
     /// <summary>
-    /// Issue "Networks of the current user": the local (basic-mode) user's networks, their store,
+    /// Networks of the current user: the local (basic-mode) user's networks, their store,
     /// the network list, gateway address, profiling and cloning.
     /// </summary>
     public class NetworkTests

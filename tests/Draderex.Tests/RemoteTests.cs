@@ -6,7 +6,7 @@ using Xunit;
 namespace Draderex.Tests
 {
     /// <summary>
-    /// Issue "Alexa, remote access and the heat map": the Alexa, remote access and heat map jobs
+    /// Alexa, remote access and the heat map: the Alexa, remote access and heat map jobs
     /// against the cloud service and the gateway stand-in.
     /// </summary>
     public class RemoteTests : IClassFixture<CloudFixture>, IClassFixture<GatewayFixture>, IDisposable

@@ -3,7 +3,7 @@ using Xunit;
 namespace Draderex.Tests
 {
     /// <summary>
-    /// Issue "Build, start and CI": the app starts through the head to its first page.
+    /// Build, start and CI: the app starts through the head to its first page.
     /// </summary>
     public class StartTests
     {
