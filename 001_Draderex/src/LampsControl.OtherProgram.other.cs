@@ -10,7 +10,7 @@ namespace Draderex
     public partial class LampsControl : ContentPage
     {
         // Members of another program (its PageModel / UpdateScene / LampsControlCircleCanvasViewViewModel),
-        // cut unchanged from LampsControl.8.xaml.cs; the page uses the .5/.6 handlers of the same names.
+        // cut unchanged from LampsControl.View.cs; the page uses the handlers of the same names in .Buttons.cs and .Bluetooth.cs.
 
         public LampsControl(PageModel mCurrentPage)
         {
