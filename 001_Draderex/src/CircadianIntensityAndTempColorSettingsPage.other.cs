@@ -15,7 +15,7 @@ namespace Draderex
     public partial class CircadianIntensityAndTempColorSettingsPage : ContentPage
     {
         // A second ICUstomControl (drawing / PointF contract) that no control class implements; the controls
-        // implement the one in CircadianIntensityAndTempColorSettingsPage.13.xaml.cs. Cut unchanged from
+        // implement the one in CircadianIntensityAndTempColorSettingsPage.ControlTypes.cs. Cut unchanged from
         // CircadianIntensityAndTempColorSettingsPage.xaml.cs.
 
         /// <summary>

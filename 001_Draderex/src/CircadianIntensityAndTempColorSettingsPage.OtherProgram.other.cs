@@ -16,8 +16,8 @@ namespace Draderex
     public partial class CircadianIntensityAndTempColorSettingsPage : ContentPage
     {
         // Members of another program (a REST/business layer: DraderexRestManager, Business.*, DeviceController,
-        // DraderexApp, PClass ...), cut unchanged from CircadianIntensityAndTempColorSettingsPage.8.xaml.cs;
-        // the page uses the handlers of the same names in .5/.6.
+        // DraderexApp, PClass ...), cut unchanged from CircadianIntensityAndTempColorSettingsPage.View.cs;
+        // the page uses the handlers of the same names in .Buttons.cs and .Bluetooth.cs.
 
         #region variables
 

@@ -10,8 +10,8 @@ namespace Draderex
     {
         private partial class RGBWSlideControl : BaseControl
         {
-            // Fields repeated in CircadianIntensityAndTempColorSettingsPage.12.xaml.cs, whose constructor assigns them;
-            // cut unchanged from .11.
+            // Fields repeated in CircadianIntensityAndTempColorSettingsPage.RgbwAndTwSlideControls.cs, whose constructor assigns them;
+            // cut unchanged from .WwAndBaseSlideControls.cs.
             EllipseDrawingFigure ElipseRGB;
             float deviationSelector = 0;
             public bool rgbInitialized = false;

@@ -14,7 +14,7 @@ namespace Draderex
 	{
 		private partial class TWSlideControl : ICUstomControl
 		{
-			// Properties repeated, identical, in CircadianIntensityAndTempColorSettingsPage.13.xaml.cs; cut from .12.
+			// Properties repeated, identical, in CircadianIntensityAndTempColorSettingsPage.ControlTypes.cs; cut from .RgbwAndTwSlideControls.cs.
 			public virtual bool isChanged { get; set; }
 			public bool IsLampOn { get; set; }
 			public Guid Id { get; set; }
