@@ -9,7 +9,7 @@ namespace Draderex
 	public partial class DynamicSceneSettingsColorPage : ContentPage
 	{
 		// The parameterless constructor repeated by DynamicSceneSettingsColorPage.xaml.cs (which also
-		// sets up the sample); cut unchanged from DynamicSceneSettingsColorPage.8.xaml.cs.
+		// sets up the sample); cut unchanged from DynamicSceneSettingsColorPage.View.cs.
 
 		public DynamicSceneSettingsColorPage ()
 		{
