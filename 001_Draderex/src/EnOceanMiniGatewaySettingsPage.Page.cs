@@ -12,7 +12,7 @@ namespace Draderex
     /// </summary>
     public partial class EnOceanMiniGatewaySettingsPage : ContentPage
     {
-        // Elements of the code layout (EnOceanMiniGatewaySettingsPage.3)
+        // Elements of the code layout (EnOceanMiniGatewaySettingsPage.View.cs)
         CustomNavBar NavigationBar;
         Label lblTitleDelayTime;
         Label lblEnableDisable;
