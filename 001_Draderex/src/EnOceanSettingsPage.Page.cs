@@ -8,7 +8,7 @@ namespace Draderex
     /// The page's state and wiring: how a lamp master reacts to an EnOcean switch (enabled, mode
     /// 1 or 2, destination). Opened for a new switch, to edit a configuration, or to add a switch
     /// to a master that already has one; the choices are the panels of the code layout
-    /// (EnOceanSettingsPage.3), the selected one drawn "#88FFFFFF", the others "#33FFFFFF".
+    /// (EnOceanSettingsPage.View.cs), the selected one drawn "#88FFFFFF", the others "#33FFFFFF".
     /// </summary>
     public partial class EnOceanSettingsPage : ContentPage
     {
