@@ -7,7 +7,7 @@ using Xamarin.Forms;
 namespace Draderex
 {
     /// <summary>
-    /// The page's state and wiring: the elements its code layout (PowerOnTxCommandSettingsPage.3)
+    /// The page's state and wiring: the elements its code layout (PowerOnTxCommandSettingsPage.View.cs)
     /// creates, the constructors the list page calls, the answers of its pickers and the Save and
     /// Previous buttons of the navigation bar.
     /// </summary>
