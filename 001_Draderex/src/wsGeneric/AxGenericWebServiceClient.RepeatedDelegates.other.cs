@@ -1,4 +1,4 @@
-// Cut from AxGenericWebServiceClient.3.cs: these 18 delegate fields repeat AxGenericWebServiceClient.cs (the full field list), which is the copy kept in the build.
+// Cut from AxGenericWebServiceClient.NetworkConfiguration.cs: these 18 delegate fields repeat AxGenericWebServiceClient.cs (the full field list), which is the copy kept in the build.
 namespace Draderex.wsGeneric {
     public partial class AxGenericWebServiceClient : System.ServiceModel.ClientBase<IAxGenericWebService>, IAxGenericWebService {
         /// <summary>
