@@ -1,4 +1,4 @@
-// Stands in for the cloud web service: the server side of the app's contract (001_Draderex/src/wsGeneric/IAxGenericWebService.cs), only the operations WsCentral calls.
+// Stands in for the cloud web service: the server side of the app's contract (Draderex/src/wsGeneric/IAxGenericWebService.cs), only the operations WsCentral calls.
 using System;
 using System.ServiceModel;
 
