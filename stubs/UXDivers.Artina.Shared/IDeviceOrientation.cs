@@ -1,4 +1,4 @@
-// Stand-in for the Grial UI kit: IDeviceOrientation, the orientation a platform part reports (003's DeviceOrientation).
+// Stand-in for the Grial UI kit: IDeviceOrientation, the orientation a platform part reports (UXDivers.Artina.Shared.Droid's DeviceOrientation).
 using System;
 
 namespace UXDivers.Artina.Shared

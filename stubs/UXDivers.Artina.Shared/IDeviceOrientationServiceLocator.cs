@@ -1,4 +1,4 @@
-// Stand-in for the Grial UI kit: IDeviceOrientationServiceLocator, gives the platform's IDeviceOrientation (003's DeviceOrientationLocator).
+// Stand-in for the Grial UI kit: IDeviceOrientationServiceLocator, gives the platform's IDeviceOrientation (UXDivers.Artina.Shared.Droid's DeviceOrientationLocator).
 namespace UXDivers.Artina.Shared
 {
     public interface IDeviceOrientationServiceLocator

@@ -1,4 +1,4 @@
-// Stand-in for the Grial UI kit: IDeviceSize, the screen size a platform part reports (003's DeviceSize).
+// Stand-in for the Grial UI kit: IDeviceSize, the screen size a platform part reports (UXDivers.Artina.Shared.Droid's DeviceSize).
 namespace UXDivers.Artina.Shared
 {
     public interface IDeviceSize
