@@ -487,7 +487,7 @@ namespace Draderex
                     {
                         if (c is ICUstomControl)
                         {
-                            ((ICUstomControl)c).Draw(canvas);
+                            c.Draw(canvas);
                         }
                     }
                 }

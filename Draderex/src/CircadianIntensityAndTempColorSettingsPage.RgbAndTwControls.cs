@@ -215,8 +215,8 @@ namespace Draderex
                         // is 255 at radius 0 and 0 at half the rectangle width. With a 250-wide
                         // rectangle and radius 62.5, tmp2 is 127.5, which truncates to 127 and
                         // gives 128.
-                        double tmp2 = (double)255 / ((ElipseRGB.Rectangle.Width / 2) / newradius);
-                        whitechannel = (int)255 - (int)(tmp2);
+                        double tmp2 = 255 / ((ElipseRGB.Rectangle.Width / 2) / newradius);
+                        whitechannel = 255 - (int)(tmp2);
                     }
 
                     rgbInitialized = true;
@@ -354,8 +354,8 @@ namespace Draderex
                     canvasView.InvalidateSurface();
                     // This is the same mapping as the first-draw restore, so a tap and a restored
                     // position at the same radius give the same white level.
-                    double tmp2 = (double)255 / ((ElipseRGB.Rectangle.Width / 2) / currentradius);
-                    whitechannel = (int)255 - (int)(tmp2);
+                    double tmp2 = 255 / ((ElipseRGB.Rectangle.Width / 2) / currentradius);
+                    whitechannel = 255 - (int)(tmp2);
 
                     if (isdragging)
                     {
@@ -831,7 +831,7 @@ namespace Draderex
                 }
                 catch (Exception) { }
                 // This returns valuedimmer; -1 is still returned early when a channel is unknown.
-                return (float)valuedimmer;
+                return valuedimmer;
             }
 
             /// <summary>        

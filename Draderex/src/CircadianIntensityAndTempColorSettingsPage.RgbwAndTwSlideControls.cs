@@ -87,10 +87,10 @@ namespace Draderex
 				try
 				{
 					rectTWBorder = new SKRect();
-					float left = (float)(Center.X - maxradius + (float)(CircleDistance));
+					float left = (float)(Center.X - maxradius + CircleDistance);
 					float top = (float)(Center.Y - (float)(maxradius / 2));
-					float right = (float)(Center.X + maxradius - (float)(CircleDistance));
-					float bottom = (float)(Center.Y - maxradius / 2 + (float)(CntrlHeight));
+					float right = (float)(Center.X + maxradius - CircleDistance);
+					float bottom = (float)(Center.Y - maxradius / 2 + CntrlHeight);
 					rectTWBorder = new SKRect(left, top, right, bottom);
 					// The hit area grows 200 px left and right and twice the bar height up and
 					// down. A 20 px bar gets 40 px above and below.
@@ -106,10 +106,10 @@ namespace Draderex
 				try
 				{
 					rectBorder = new SKRect();
-					float left = (float)(Center.X - maxradius + (float)(CircleDistance));
+					float left = (float)(Center.X - maxradius + CircleDistance);
 					float top = (float)(Center.Y + (float)(maxradius / 2));
-					float right = (float)(Center.X + maxradius - (float)(CircleDistance));
-					float bottom = (float)(Center.Y + maxradius / 2 + (float)(CntrlHeight));
+					float right = (float)(Center.X + maxradius - CircleDistance);
+					float bottom = (float)(Center.Y + maxradius / 2 + CntrlHeight);
 					rectBorder = new SKRect(left, top, right, bottom);
 					var maxIntersect = percincreaseareaandcursor * 2;
 					rectExternal = new SKRect(left - maxIntersect, top - maxIntersect * rectBorder.Height / 100, right + maxIntersect, bottom + maxIntersect * rectBorder.Height / 100);
@@ -439,10 +439,10 @@ namespace Draderex
 				try
 				{
 					rectBorder = new SKRect();
-					var left = (float)(Center.X - maxradius + (float)(CircleDistance));
+					var left = (float)(Center.X - maxradius + CircleDistance);
 					// The bar's top is CircleDistance above Center.Y + maxradius.
-					var top = (float)(Center.Y + maxradius - (float)(CircleDistance));
-					var right = (float)(Center.X + maxradius - (float)(CircleDistance));
+					var top = (float)(Center.Y + maxradius - CircleDistance);
+					var right = (float)(Center.X + maxradius - CircleDistance);
 					var bottom = (float)(Center.Y + maxradius - (float)(CircleDistance) + CntrlHeight);
 					rectBorder = new SKRect(left, top, right, bottom);
 					var maxIntersect = percincreaseareaandcursor * 2;

@@ -140,15 +140,15 @@ namespace Draderex
 
                     if ((string)e.Data != null)
                     {
-                        if ((string)e.Data == (string)AppResources.txtConfirm)
+                        if ((string)e.Data == AppResources.txtConfirm)
                         {
                             await DALIDiscoveryDevicesOperations(CMD_DALI_CONFIGURE_ALL_DEVICES); 
                         }
-                        else if ((string)e.Data == (string)AppResources.txtCancel.ToUpper())
+                        else if ((string)e.Data == AppResources.txtCancel.ToUpper())
                         {
                             
                         }
-                        else if ((string)e.Data == (string)AppResources.txtOK)
+                        else if ((string)e.Data == AppResources.txtOK)
                         {
                             Closethis();
                         }

@@ -33,7 +33,7 @@ namespace Draderex
             try
             {
                 //play animation
-                await AnimateItem((View)this, 500);
+                await AnimateItem(this, 500);
 
                 // A non-SampleDynamicScene context throws here and no event is raised.
                 SampleDynamicScene Item = (SampleDynamicScene)this.BindingContext;

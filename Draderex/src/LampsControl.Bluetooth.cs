@@ -620,7 +620,7 @@ namespace Draderex
                     if (cntrl is WWControl)
                         await SendOnOff((WWControl)cntrl);
                     else
-                        await SendOnOff((ICUstomControl)cntrl);
+                        await SendOnOff(cntrl);
 
                     //Send commands
                     switch (cntrl.controltype)

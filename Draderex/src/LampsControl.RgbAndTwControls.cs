@@ -819,7 +819,7 @@ namespace Draderex
                 {
                 }
                 // If anything above throws, this returns the previous valuedimmer rather than -1.
-                return (float)valuedimmer;
+                return valuedimmer;
             }
             private float GetIntensityfromcoordinate(SKPoint location)
             {

@@ -595,7 +595,7 @@ namespace Draderex
                     SecurityKey[i] = (Byte)NextSecureInt(rnd, 33, 126);
                     if ((SecurityKey[i] == 60) || (SecurityKey[i] == 62) || (SecurityKey[i] == 34) || (SecurityKey[i] == 38))
                     {
-                        SecurityKey[i] = (Byte)(++SecurityKey[i]);
+                        SecurityKey[i] = ++SecurityKey[i];
                     }
                 }
 

@@ -406,7 +406,7 @@ namespace Draderex
 					{
 						if (item is ICUstomControl)
 						{
-							((ICUstomControl)item).Draw(canvas);
+							item.Draw(canvas);
 						}
 					}
 				}

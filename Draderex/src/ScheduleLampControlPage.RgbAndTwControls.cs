@@ -898,7 +898,7 @@ namespace Draderex
 
                 // The field is returned, so after an exception the caller gets the previously
                 // stored percentage.
-                return (float)valuedimmer;
+                return valuedimmer;
             }
 
             private float GetIntensityfromcoordinate(SKPoint location)

@@ -3089,7 +3089,7 @@ namespace Draderex
                 if (args._message != null)
                 {
                     Event = new App.EndOperationEventArgs(App.EnumEventType.EventMqttResponse);
-                    Event.Data = (string)args._message;
+                    Event.Data = args._message;
                     App.RaiseEvent(this, Event);
 
                 }

@@ -766,11 +766,11 @@ namespace Draderex
                     {
                         // The group name is looked up in the slot's own network, and only a
                         // non-empty name is added as a destination.
-                        if (App.Networks.GetNetworkInfo(DayWeekSlotSchedulerList[i].IdNetwork).GetGroupName((Int16)Convert.ToInt16(DayWeekSlotSchedulerList[i].Destination.Substring(1))) != "")
+                        if (App.Networks.GetNetworkInfo(DayWeekSlotSchedulerList[i].IdNetwork).GetGroupName(Convert.ToInt16(DayWeekSlotSchedulerList[i].Destination.Substring(1))) != "")
                         {
                             SlotSchedulerDestination _slotSchedulerDestination = new SlotSchedulerDestination();
                             _slotSchedulerDestination.IdNetwork = DayWeekSlotSchedulerList[i].IdNetwork;
-                            _slotSchedulerDestination.GroupName = App.Networks.GetNetworkInfo(_slotSchedulerDestination.IdNetwork).GetGroupName((Int16)Convert.ToInt16(DayWeekSlotSchedulerList[i].Destination.Substring(1)));
+                            _slotSchedulerDestination.GroupName = App.Networks.GetNetworkInfo(_slotSchedulerDestination.IdNetwork).GetGroupName(Convert.ToInt16(DayWeekSlotSchedulerList[i].Destination.Substring(1)));
                             DayWeekSlotSchedulerList[i].DestinationList.Add(_slotSchedulerDestination);
                         }
 
@@ -815,11 +815,11 @@ namespace Draderex
                                DayWeekSlotSchedulerList[i].TimeEnd == DayWeekSlotSchedulerList[j].TimeEnd &&
                                DayWeekSlotSchedulerList[i].LightValue == DayWeekSlotSchedulerList[j].LightValue)
                             {
-                                if (App.Networks.GetNetworkInfo(DayWeekSlotSchedulerList[j].IdNetwork).GetGroupName((Int16)Convert.ToInt16(DayWeekSlotSchedulerList[j].Destination.Substring(1))) != "")
+                                if (App.Networks.GetNetworkInfo(DayWeekSlotSchedulerList[j].IdNetwork).GetGroupName(Convert.ToInt16(DayWeekSlotSchedulerList[j].Destination.Substring(1))) != "")
                                 {
                                     SlotSchedulerDestination _slotSchedulerDestination = new SlotSchedulerDestination();
                                     _slotSchedulerDestination.IdNetwork = DayWeekSlotSchedulerList[j].IdNetwork;
-                                    _slotSchedulerDestination.GroupName = App.Networks.GetNetworkInfo(_slotSchedulerDestination.IdNetwork).GetGroupName((Int16)Convert.ToInt16(DayWeekSlotSchedulerList[j].Destination.Substring(1)));
+                                    _slotSchedulerDestination.GroupName = App.Networks.GetNetworkInfo(_slotSchedulerDestination.IdNetwork).GetGroupName(Convert.ToInt16(DayWeekSlotSchedulerList[j].Destination.Substring(1)));
                                     DayWeekSlotSchedulerList[i].DestinationList.Add(_slotSchedulerDestination);
                                 }
                                 else

@@ -132,19 +132,19 @@ namespace Draderex
                 for (int iDevice = 0; iDevice < App.CurrentConfiguration.GetLampsInNetwork().Count; iDevice++)
                 {
                     flagLampPresent = false;
-                    for (int iScene = 0; iScene < ((LampDetails)(App.CurrentConfiguration.GetLampsInNetwork()[iDevice])).ListLampDrivers[0].ListDriverScenes.Count; iScene++)
+                    for (int iScene = 0; iScene < App.CurrentConfiguration.GetLampsInNetwork()[iDevice].ListLampDrivers[0].ListDriverScenes.Count; iScene++)
                     {
-                        if (((LampDetails)(App.CurrentConfiguration.GetLampsInNetwork()[iDevice])).ListLampDrivers[0].ListDriverScenes[iScene].BllIdScene == SceneId)
+                        if (App.CurrentConfiguration.GetLampsInNetwork()[iDevice].ListLampDrivers[0].ListDriverScenes[iScene].BllIdScene == SceneId)
                         {
                             flagLampPresent = true;
                             if (tmpName == "")
                             {
-                                tmpName = ((LampDetails)(App.CurrentConfiguration.GetLampsInNetwork()[iDevice])).ListLampDrivers[0].ListDriverScenes[iScene].BllNameScene;
+                                tmpName = App.CurrentConfiguration.GetLampsInNetwork()[iDevice].ListLampDrivers[0].ListDriverScenes[iScene].BllNameScene;
                                 // The first lamp found sets the reference name. Later lamps are
                                 // only compared against it.
                                 break;
                             }
-                            if (tmpName != ((LampDetails)(App.CurrentConfiguration.GetLampsInNetwork()[iDevice])).ListLampDrivers[0].ListDriverScenes[iScene].BllNameScene)
+                            if (tmpName != App.CurrentConfiguration.GetLampsInNetwork()[iDevice].ListLampDrivers[0].ListDriverScenes[iScene].BllNameScene)
                             {
                                 flagNamePresent = false;
                             }
@@ -179,11 +179,11 @@ namespace Draderex
                 // none matches, or on error, the result is "".
                 for (int iDevice = 0; iDevice < App.CurrentConfiguration.GetLampsInNetwork().Count; iDevice++)
                 {
-                    for (int iScene = 0; iScene < ((LampDetails)(App.CurrentConfiguration.GetLampsInNetwork()[iDevice])).ListLampDrivers[0].ListDriverDynamicScenes.Count; iScene++)
+                    for (int iScene = 0; iScene < App.CurrentConfiguration.GetLampsInNetwork()[iDevice].ListLampDrivers[0].ListDriverDynamicScenes.Count; iScene++)
                     {
-                        if (((LampDetails)(App.CurrentConfiguration.GetLampsInNetwork()[iDevice])).ListLampDrivers[0].ListDriverDynamicScenes[iScene].BllIdScene == SceneId)
+                        if (App.CurrentConfiguration.GetLampsInNetwork()[iDevice].ListLampDrivers[0].ListDriverDynamicScenes[iScene].BllIdScene == SceneId)
                         {
-                            return ((LampDetails)(App.CurrentConfiguration.GetLampsInNetwork()[iDevice])).ListLampDrivers[0].ListDriverDynamicScenes[iScene].BllNameScene;
+                            return App.CurrentConfiguration.GetLampsInNetwork()[iDevice].ListLampDrivers[0].ListDriverDynamicScenes[iScene].BllNameScene;
                         }
 
                     }
