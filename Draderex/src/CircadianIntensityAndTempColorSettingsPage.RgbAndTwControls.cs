@@ -213,10 +213,9 @@ namespace Draderex
                     {
                         // whitechannel falls linearly with the radius that IsInEllipse returns. It
                         // is 255 at radius 0 and 0 at half the rectangle width. With a 250-wide
-                        // rectangle and radius 62.5, tmp2 is 127.5, which truncates to 127 and
+                        // rectangle and radius 62.5, the quotient is 127.5, which truncates to 127 and
                         // gives 128.
-                        double tmp2 = 255 / ((ElipseRGB.Rectangle.Width / 2) / newradius);
-                        whitechannel = 255 - (int)(tmp2);
+                        whitechannel = 255 - (int)(255 / ((ElipseRGB.Rectangle.Width / 2) / newradius));
                     }
 
                     rgbInitialized = true;
@@ -354,8 +353,7 @@ namespace Draderex
                     canvasView.InvalidateSurface();
                     // This is the same mapping as the first-draw restore, so a tap and a restored
                     // position at the same radius give the same white level.
-                    double tmp2 = 255 / ((ElipseRGB.Rectangle.Width / 2) / currentradius);
-                    whitechannel = 255 - (int)(tmp2);
+                    whitechannel = 255 - (int)(255 / ((ElipseRGB.Rectangle.Width / 2) / currentradius));
 
                     if (isdragging)
                     {

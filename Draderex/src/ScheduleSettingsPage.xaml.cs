@@ -3122,8 +3122,7 @@ namespace Draderex
         {
             try
             {
-                int temp = App.CurrentConfiguration.GetGroupIdDec(GroupName);
-                return temp.ToString("D3");
+                return App.CurrentConfiguration.GetGroupIdDec(GroupName).ToString("D3");
             }
             catch (Exception)
             {
