@@ -89,7 +89,7 @@ namespace Draderex
             set { ; }
             get
             {
-                if (this.BllSceneDestionation != 0)
+                if (this.BllSceneDestionation != (int)App.SceneDestination.None)
                     return true;
                 else
                     return false;

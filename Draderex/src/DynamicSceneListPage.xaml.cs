@@ -460,7 +460,7 @@ namespace Draderex
                     LampDriverDetails Driver = Lamp.ListLampDrivers[0];
                     if(Driver.ListDriverDynamicScenes.Count > 0)
                     {
-                        if(Driver.ListDriverDynamicScenes[0].BllSceneDestionation == (int)App.SceneDestination.Network && (Destination == 1 || Destination == 2))
+                        if(Driver.ListDriverDynamicScenes[0].BllSceneDestionation == (int)App.SceneDestination.Network && (Destination == (int)App.SceneDestination.Lamp || Destination == (int)App.SceneDestination.Group))
                         {
                             ReturnValue = false;
                             break;

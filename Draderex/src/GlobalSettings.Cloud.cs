@@ -500,7 +500,7 @@ namespace Draderex
                     return;
                 pendingRequests.Remove(e.IDRequest);
 
-                string reply = (e.state == 1 && e.Data != null) ? e.Data.ToString() : null;
+                string reply = (e.state == (int)App.WSResponse.ok && e.Data != null) ? e.Data.ToString() : null;
                 string[] parts = job.Split('|');
                 switch (parts[0])
                 {
@@ -525,7 +525,7 @@ namespace Draderex
                         break;
 
                     case "UploadNetwork":
-                        if (e.state == 1)
+                        if (e.state == (int)App.WSResponse.ok)
                         {
                             NetworkInfo network = App.Networks.GetNetworkInfo(parts[1]);
                             if (network != null)

@@ -2388,7 +2388,7 @@ namespace Draderex
                                
                                 SlotSchedulerDestination TempSlot = new SlotSchedulerDestination();
                                 // se si sta palianndo di destinazione 3 (whole network) allora non devo fare la split...
-                                if(TemporaryDynamicScene.BllSceneDestionation == 3)
+                                if(TemporaryDynamicScene.BllSceneDestionation == (int)App.SceneDestination.Network)
                                 {
                                     // A whole-network scene's destination string is used as is.
                                     TempSlot.GroupName = TemporaryDynamicScene.DestinationString;

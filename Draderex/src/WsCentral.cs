@@ -633,7 +633,7 @@ namespace Draderex
                 {
                     //qui devo controllare i vari stati di uscita
                     result.state = e.Result;
-                    if (result.state == 1)
+                    if (result.state == (int)App.WSResponse.ok)
                     {
                         result.Message = "";
                     }
@@ -644,16 +644,16 @@ namespace Draderex
                             case -1:
                                 result.Message = AppResources.txtError_012; //"errore nell'esecuzione della query";
                                 break;
-                            case 0:
+                            case (int)App.WSResponse.ko:
                                 result.Message = AppResources.txtError_010; //"non esiste l'account";
                                 break;
                             case -2:
                                 result.Message = AppResources.txtError_008; //"password servizi sbagliata";
                                 break;
-                            case -3:
+                            case (int)App.WSResponse.badPassword:
                                 result.Message = AppResources.txtError_009; //"password user sbagliata";
                                 break;
-                            case -4:
+                            case (int)App.WSResponse.not_valid:
                                 result.Message = AppResources.txtBadPassword;
                                 break;
 
