@@ -2341,7 +2341,7 @@ namespace Draderex
             // ListNwkLamps, so removing lamps from the network inside the loop does not disturb
             // the iteration.
             List<LampDetails> lamps = GetLampsInGroup(IdGroup);
-            for (int Nn1 = 0; Nn1 < lamps.Count; Nn1++)
+            for (int i = 0; i < lamps.Count; i++)
             {
                 // With RemoveAlsoLamps, every member lamp is removed from the network. Otherwise,
                 // each of its four group-id strings that names this group is reset to "0", which
@@ -2350,11 +2350,11 @@ namespace Draderex
                 {
                     // RemoveLamp takes the lamp id, so the removal goes through
                     // AppBllNetworkDetails and not through the local list.
-                    AppBllNetworkDetails.RemoveLamp(lamps[Nn1].IdLamp);
+                    AppBllNetworkDetails.RemoveLamp(lamps[i].IdLamp);
                 }
                 else
                 {
-                    foreach (var ll in lamps[Nn1].ListLampDrivers)
+                    foreach (var ll in lamps[i].ListLampDrivers)
                     {
                         // Only the first character is compared, as in GetLampsInGroup. This method
                         // has no catch, so an empty group-id string throws to the caller.

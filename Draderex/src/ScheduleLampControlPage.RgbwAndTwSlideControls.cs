@@ -674,10 +674,10 @@ namespace Draderex
                     // The percentage is rounded up: the remainder test adds 1 whenever max·100 is
                     // not a multiple of 255, so a channel maximum of 128 gives 12800/255 ≈ 50.2,
                     // floored to 50, then 51. A maximum of 255 gives exactly 100 with no bump.
-                    decimal dum = ((decimal)vdim * 100) % 255;
+                    decimal remainder = ((decimal)vdim * 100) % 255;
 
                     vdim = (float)Math.Floor((vdim * 100) / 255);
-                    if (dum > 0)
+                    if (remainder > 0)
                     {
                         vdim++;
                     }
