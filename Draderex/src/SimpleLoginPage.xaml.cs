@@ -45,11 +45,11 @@ namespace Draderex
 
             if (Device.Idiom == TargetIdiom.Tablet)
             {
-                rowFoother.Margin = new Thickness(100, 0, 100, 0);
+                rowFoother.Margin = new Thickness(200, 0, 200, 0);
             }
             else
             {
-                rowFoother.Margin = new Thickness(200, 0, 200, 0);
+                rowFoother.Margin = new Thickness(100, 0, 100, 0);
             }
             NavigationBar.IsTitleVisible = false;
             NavigationBar.IsSubtitleVisible = false;

@@ -51,6 +51,9 @@ namespace Draderex.Tests
                 var login = phone.Do("tap lblAdvanced");
                 Assert.StartsWith("== SimpleLoginPage", login);
                 Assert.Contains("Entry txtUserName [E-mail] = \n", login);
+                phone.Do("wait 1");
+                var footer = (Xamarin.Forms.View)System.Linq.Enumerable.Last(App.Current.MainPage.Navigation.ModalStack).FindByName("rowFoother");
+                Assert.True(footer.Width > 100, "the footer is " + footer.Width + " wide");
 
                 Assert.StartsWith("== SelectionAccessModePage", phone.Do("tap imgHomePage"));
             }
