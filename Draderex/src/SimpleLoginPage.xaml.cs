@@ -306,6 +306,7 @@ namespace Draderex
                 }
                 else
                 {
+                    lblLogin.IsEnabled = true;
                     if (canshowlostpwd)
                     {
                         BoxLostPwd.IsVisible = true;

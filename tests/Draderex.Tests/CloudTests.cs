@@ -80,7 +80,9 @@ namespace Draderex.Tests
                 phone.Do("wait 1");
                 var wrong = Login(phone, "j3@example.com", "nope");
                 Assert.Contains("lblMessage \"Wrong user password.\\nWrong user name or password.\"", wrong);
-                Assert.StartsWith("== SimpleLoginPage", phone.Do("tap BoxOk"));
+                var retry = phone.Do("tap BoxOk");
+                Assert.StartsWith("== SimpleLoginPage", retry);
+                Assert.Contains("Label lblLogin \"Login\"\n", retry);
 
                 Assert.Contains("The account does not exist.", Login(phone, "nobody@example.com", "pw1"));
                 phone.Do("tap BoxOk");
