@@ -43,9 +43,9 @@ namespace Draderex
             InitializeComponent();
 
             if (Device.Idiom == TargetIdiom.Tablet)
-                Alert.Margin = new Thickness(50, 0, 50, 0);
-            else
                 Alert.Margin = new Thickness(150, 0, 150, 0);
+            else
+                Alert.Margin = new Thickness(50, 0, 50, 0);
 
             if (ShowImage)
             {

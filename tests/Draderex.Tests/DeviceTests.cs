@@ -514,6 +514,8 @@ namespace Draderex.Tests
                 Until(phone, "Connection to the device failed", 60);
                 phone.Do("tap BoxOk");
                 phone.Do("tap btn_StartProxReset");
+                var alert = (Xamarin.Forms.View)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().FindByName("Alert");
+                Assert.True(alert.Width > 100, "the alert is " + alert.Width + " wide");
                 phone.Do("tap BoxOk");
                 Until(phone, "Lamp deleted.", 60);
 
