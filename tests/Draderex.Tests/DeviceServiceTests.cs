@@ -180,6 +180,8 @@ namespace Draderex.Tests
                 SimulatedNodes.Find(DA.Substring(8)).DaliDrivers.Add(added);
                 // A driver page was open in between.
                 phone.Run("tap BoxOk", "wait 1", "tap DALI Driver (Address 00)", "wait 5", "back", "wait 3");
+                // A discovery cancelled from its loading popup does not stop the configure that follows.
+                phone.Run("tap BoxDiscovery", "wait 1", "tap boxCancel", "wait 11");
                 Assert.Contains("DALI drivers found 3", phone.Run("tap btnConfigDevicesNoAddr", "wait 14"));
                 Assert.Equal(2, added.ShortAddress);
                 Assert.Contains("Label \"DALI Driver (Address 02)\"", phone.Do("tap BoxOk"));
