@@ -895,11 +895,10 @@ namespace Draderex
             try
             {
                 // Create mode registers the new cycle in the configuration before commands are
-                // built. That cycle has no IDTemplate yet, so it cannot block an ID in
-                // GetAvailableIDTemplate.
-                if (!IsEditMode)
+                // built, once: a second save of the page sends the same cycle again.
+                if (!IsEditMode && SelectedCircadian == null)
                 {
-                    CreateNewCircadian(strNewCircadianName, strNewCircadianID);
+                    SelectedCircadian = CreateNewCircadian(strNewCircadianName, strNewCircadianID);
                 }
 				string strAddress = "";
 				int Address = 0;
@@ -950,15 +949,15 @@ namespace Draderex
                    
                     Command = "!#circadia|";
 					
-                    // Edit mode reuses the cycle's existing template ID. In create mode, the loop
-                    // assigns no IDTemplate, so every day gets the same lowest free ID.
+                    // Edit mode reuses the cycle's existing template ID. In create mode, every
+                    // day gets the lowest free ID, which the new cycle took when it was created.
                     if (IsEditMode)
                     {
                         Command += SelectedCircadian.IDTemplate + "|";
                     }
                     else
                     {
-                        Command += GetAvailableIDTemplate() + "|";
+                        Command += SelectedCircadian.IDTemplate + "|";
                     }
                     
                     
@@ -1031,6 +1030,8 @@ namespace Draderex
 					ListCommands += Command;
 					ListTopics += App.Settings.strTopicMqttCircadianTx + ";";
 				}
+                if (!IsEditMode)
+                    SelectedCircadian.DateList = SelectedDatesList.Select(x => AddZero(x.Month) + "-" + AddZero(x.Day)).ToList();
 
 				// The reset command is appended last so it follows all day commands. It needs its
 				// own topic entry to keep the two lists aligned.
@@ -1555,8 +1556,8 @@ namespace Draderex
             }
         }
         /// <summary>
-        /// New cycles start enabled and are added to the current configuration. No template ID is
-        /// set here.
+        /// New cycles start enabled, take the lowest free template ID and are added to the current
+        /// configuration.
         /// </summary>
         private CircadianCycle CreateNewCircadian(String strName, String strIDCircadian)
         {
@@ -1567,6 +1568,7 @@ namespace Draderex
                 Circadian.IDCircardian = strIDCircadian;
                 Circadian.CircadianName = strName;
                 Circadian.IsEnabled = true;
+                Circadian.IDTemplate = GetAvailableIDTemplate();
                 App.CurrentConfiguration.ListCircadianCycles.Add(Circadian);
                 return Circadian;
             }

@@ -537,6 +537,36 @@ namespace Draderex.Tests
             Assert.Equal("750", App.CircadianToSave.SlotList.Single(x => x.TimeStart == "20:00").BlueChannelValue);
         }
 
+        /// <summary>
+        /// A new cycle saved, the alert closed with Back, then saved again: one cycle in the list,
+        /// holding the template id and the days it was sent with.
+        /// </summary>
+        [Fact]
+        public void A2_NewCycleSavedTwiceIsOneCycleWithItsTemplateAndDays()
+        {
+            Boot();
+            Open(typeof(CircadianConfigurationListPage));
+            Do("tap BoxRight", "txtInputEntry");
+            phone.Do("type txtInputEntry Office");
+            Do("tap BoxImgOk", "== CircadianSettingsPage");
+            Do("tap BoxView_GridWhere", "Whole network");
+            Do("tap Whole network", "lblWhere");
+            Do("tap BoxView_GridTCRange", "txtInputEntry2");
+            Do("tap BoxImgOk", "lblTCRange");
+            Do("tap BoxView_SelectDays", "btnConfirm");
+            phone.Do("pick calendar " + DateTime.Today.Year + "-03-05");
+            Do("tap btnConfirm", "== CircadianSettingsPage");
+            Do("tap BoxRight", "Save circadian cycle");
+            Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
+            Do("back", "== CircadianSettingsPage");
+            Do("tap BoxRight", "Save circadian cycle");
+            Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
+
+            var cycle = App.CurrentConfiguration.ListCircadianCycles.Single();
+            Assert.Equal("001", cycle.IDTemplate);
+            Assert.Equal(new[] { "03-05" }, cycle.DateList);
+        }
+
         static object Field(object owner, string name) =>
             owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
     }
