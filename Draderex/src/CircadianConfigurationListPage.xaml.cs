@@ -410,7 +410,7 @@ namespace Draderex
                     {
                         CircadianToDelete = (CircadianCycle)e.Data;
                         IsDeleteCircadian = true;
-                        OpenAlertChoosePopup(AppResources.txtAttention, AppResources.txtDeleteCircadianMsg, AppResources.txtConfirm.ToUpper(), AppResources.txtCancel.ToUpper());
+                        OpenAlertChoosePopup(AppResources.txtAttention, AppResources.txtDeleteCircadianMsg, AppResources.txtConfirm, AppResources.txtCancel.ToUpper());
                     }
                         
                 }

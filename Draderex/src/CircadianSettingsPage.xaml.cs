@@ -343,7 +343,7 @@ namespace Draderex
                     // because both answer through EventChoosePopup.
                     IsDeleting = true;
                     CircadianSlotToDelete = (CircadianCycleSlot)e.Data;
-                    OpenAlertChoosePopup(AppResources.txtAttention, AppResources.txtDeleteCircadianSlotMsg, AppResources.txtConfirm.ToUpper(), AppResources.txtCancel.ToUpper());
+                    OpenAlertChoosePopup(AppResources.txtAttention, AppResources.txtDeleteCircadianSlotMsg, AppResources.txtConfirm, AppResources.txtCancel.ToUpper());
                 }
                 else if(e.Type == App.EnumEventType.EventChoosePopup)
                 {
