@@ -377,9 +377,8 @@ namespace Draderex
                         var ggg = System.Convert.ToDouble(preg_data["Value"]);
 
                         Console.WriteLine("mode:" + ggg);
-                        // The remote value replaces mSlideColorPosition. invokeChangeValue later
-                        // sends this field as luminosity to the change handlers, while the save
-                        // below does not read it.
+                        // The remote value replaces mSlideColorPosition. The save below does not
+                        // read it.
                         mSlideColorPosition = (int)ggg;
 
                         PControllerGestione = true;
@@ -740,10 +739,9 @@ namespace Draderex
                 case PClass.LAMP:
                     if (PClass.LampGetChanged != null)
                     {
-                        // Temperature and luminosity here come from mSlideColorStep and
-                        // mSlideColorPosition. These are the fields last set by loadPageInfo or
-                        // invokeConfirmScene, not the canvas positions sent in param above.
-                        Device_Lamp dev = new Device_Lamp() { DeviceId = AppGest.DeviceId, ModelId = PClass.ProductWS, ProductType = PClass.ProductType, LampGetCanale = selected, LampGetProfile = PClass.LampGetProfile, LampSetTemperatura = mSlideColorStep, LampSetLuminosity = mSlideColorPosition, LampCircadianModality = PClass.SlideColorCircadianModality, ControlAuthorization = AppGest.ControlAuthorization };
+                        // Temperature and luminosity here are the canvas positions sent in param
+                        // above.
+                        Device_Lamp dev = new Device_Lamp() { DeviceId = AppGest.DeviceId, ModelId = PClass.ProductWS, ProductType = PClass.ProductType, LampGetCanale = selected, LampGetProfile = PClass.LampGetProfile, LampSetTemperatura = param.SlideColorPosition, LampSetLuminosity = param.SlideColorIntensity, LampCircadianModality = PClass.SlideColorCircadianModality, ControlAuthorization = AppGest.ControlAuthorization };
 
                         PClass.LampGetChanged(this, dev);
 
@@ -754,7 +752,7 @@ namespace Draderex
                 case PClass.TUBE:
                     if (PClass.TubeGetChanged != null)
                     {
-                        Device_Tube dev = new Device_Tube() { DeviceId = AppGest.DeviceId, ModelId = PClass.ProductWS, ProductType = PClass.ProductType, TubeGetCanale = selected, TubeGetProfile = PClass.LampGetProfile, TubeSetTemperatura = mSlideColorStep, TubeSetLuminosity = mSlideColorPosition, TubeCircadianModality = PClass.SlideColorCircadianModality, ControlAuthorization = AppGest.ControlAuthorization };
+                        Device_Tube dev = new Device_Tube() { DeviceId = AppGest.DeviceId, ModelId = PClass.ProductWS, ProductType = PClass.ProductType, TubeGetCanale = selected, TubeGetProfile = PClass.LampGetProfile, TubeSetTemperatura = param.SlideColorPosition, TubeSetLuminosity = param.SlideColorIntensity, TubeCircadianModality = PClass.SlideColorCircadianModality, ControlAuthorization = AppGest.ControlAuthorization };
 
                         PClass.TubeGetChanged(this, dev);
 
@@ -765,7 +763,7 @@ namespace Draderex
                 default:
                     if (PClass.LampGetChanged != null)
                     {
-                        Device_Lamp dev = new Device_Lamp() { DeviceId = AppGest.DeviceId, ModelId = PClass.ProductWS, ProductType = PClass.ProductType, LampGetCanale = selected, LampGetProfile = PClass.LampGetProfile, LampSetTemperatura = mSlideColorStep, LampSetLuminosity = mSlideColorPosition, LampCircadianModality = PClass.SlideColorCircadianModality, ControlAuthorization = AppGest.ControlAuthorization };
+                        Device_Lamp dev = new Device_Lamp() { DeviceId = AppGest.DeviceId, ModelId = PClass.ProductWS, ProductType = PClass.ProductType, LampGetCanale = selected, LampGetProfile = PClass.LampGetProfile, LampSetTemperatura = param.SlideColorPosition, LampSetLuminosity = param.SlideColorIntensity, LampCircadianModality = PClass.SlideColorCircadianModality, ControlAuthorization = AppGest.ControlAuthorization };
 
                         PClass.LampGetChanged(this, dev);
 
