@@ -1038,11 +1038,10 @@ namespace Draderex
 
                 //handler intensity management
                 var value = (float)Math.Round(GetIntensityfromcoordinate(LastPointTapped), 0, MidpointRounding.AwayFromZero);
-                // valuedimmer follows the cursor only while the white bar is being dragged. A tap
-                // moves the cursor and the printed percentage but leaves valuedimmer unchanged,
-                // and valuedimmer is still written to the driver below.
+                // valuedimmer follows the cursor only while the white bar is being dragged or
+                // tapped, and valuedimmer is written to the driver below.
                 var bisslidding = true;
-                if (this.cntrlDragging != CurrentControlManagement.White)
+                if (this.cntrlDragging != CurrentControlManagement.White && this.cntrTapped != CurrentControlManagement.White)
                 {
                     
                     bisslidding = false;
