@@ -66,9 +66,9 @@ namespace Draderex
 
 				var d1 = new SKPoint(XPosTwTapped, rectTWBorder.Top + rectTWBorder.Height / 2);
 				var roundval = (float) Math.Round(GetIntensityfromcoordinate(d1), 0, MidpointRounding.AwayFromZero);
-				// Only a drag on this slider overwrites valueTw; otherwise the value set from the
-				// channels is kept.
-				var bx = cntrlDragging == CurrentControlManagement.Tw;
+				// Only a drag or a tap on this slider overwrites valueTw; otherwise the value set
+				// from the channels is kept.
+				var bx = cntrlDragging == CurrentControlManagement.Tw || cntrTapped == CurrentControlManagement.Tw;
 				if (bx)
 					valueTw = roundval;
 				// The driver gets the current value and cursor point on every draw, not only on

@@ -64,9 +64,9 @@ namespace Draderex
 
                 //Calculate value of bar tw neddle
                 var tappedValue = (float)Math.Round(GetIntensityfromcoordinate(PtLocationTw), 0, MidpointRounding.AwayFromZero);
-                // valueTw follows the cursor only while the TW bar is being dragged. Otherwise it
-                // keeps the value worked out from the channels in GetValueDimmer.
-                if (cntrlDragging == CurrentControlManagement.Tw)
+                // valueTw follows the cursor only while the TW bar is being dragged or tapped.
+                // Otherwise it keeps the value worked out from the channels in GetValueDimmer.
+                if (cntrlDragging == CurrentControlManagement.Tw || cntrTapped == CurrentControlManagement.Tw)
                 {
                     valueTw = tappedValue;
                 }
