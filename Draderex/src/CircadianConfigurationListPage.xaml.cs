@@ -265,7 +265,7 @@ namespace Draderex
 
                     }
                 }
-                else if (e.Type == App.EnumEventType.EventMqttFailed)
+                else if (e.Type == App.EnumEventType.EventMqttFailed || e.Type == App.EnumEventType.EventMqttCommunicationTimeout)
                 {
                     if (IsLastConnectionError())
                     {

@@ -137,6 +137,18 @@ namespace Draderex.Tests
             Assert.Contains("Label lblCircadianStatus \"Enable circadian\"", screen);
         }
 
+        [Fact]
+        public void A7_AGatewayThatDoesNotAnswerIsAConnectionError()
+        {
+            Boot();
+            App.Settings.strTopicMqttCircadianTx = gw.CircadianTx + "unanswered/";
+            LocalCycle("G");
+            var sample = SamplesDefinition.SamplesGroupedByCategory.SelectMany(g => g).Single(s => s.PageType == typeof(CircadianConfigurationListPage));
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => App.MasterDetailPage.Detail = NavigationPageHelper.Create((Xamarin.Forms.Page)Activator.CreateInstance(sample.PageType)));
+
+            Assert.Contains("Label lblMsgError \"Cannot connect to the gateway.\"", Until(s => s.Contains("lblMsgError")));
+        }
+
         /// <summary>After a status change, a delete deletes (the status flag is cleared).</summary>
         [Fact]
         public void A5_DeleteAfterStatusChangeRemovesTheCycleFromGatewayAndList()
