@@ -481,9 +481,9 @@ namespace Draderex
             {
                 if (LoadingPopup != null)
                 {                    
-                    // PopPopupAsync removes whichever popup is on top of the popup stack, not
-                    // necessarily LoadingPopup.
-                    await Rg.Plugins.Popup.Extensions.NavigationExtension.PopPopupAsync(Navigation);
+                    // Removes LoadingPopup itself, so an alert or selection popup pushed on top of
+                    // it stays open.
+                    await Rg.Plugins.Popup.Extensions.NavigationExtension.RemovePopupPageAsync(Navigation, LoadingPopup);
                     LoadingPopup = null;                
                 }
 

@@ -237,5 +237,17 @@ namespace Draderex.Tests
             phone.Do("toggle swEnableDisable");
             Assert.Contains("Connection configuration completed.", Until("Connection configuration completed."));
         }
+
+        [Fact]
+        public void G3_SwitchingRemoteAccessOnWithTheGatewayOutOfReachTellsItAndFreesThePage()
+        {
+            Boot("g3off@example.com");
+            App.Settings.IPAddressNewGateway = "127.0.0.9";   // the phone off the gateway's LAN
+            Open(typeof(RemoteControlPage));
+            phone.Do("toggle swEnableDisable");
+            Assert.Contains("Error connecting to the gateway.", Until("Error connecting to the gateway."));
+
+            Assert.DoesNotContain("Please wait", Steps("tap BoxOk"));
+        }
     }
 }
