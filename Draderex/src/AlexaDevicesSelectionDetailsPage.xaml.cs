@@ -202,10 +202,17 @@ namespace Draderex
                 {
                     if (lstIdRequest.Keys.Contains(strEventId))
                     {
-                        if (lstIdRequest[strEventId] == "LoadAlexaConfigurationFileOnServer")
+                        if (lstIdRequest[strEventId] == "LoadAlexaConfigurationFileOnServer" && !(e.Data is bool && (bool)e.Data))
                         {
-                            // The last step of the chain: persist the network settings, then close
-                            // the loading popup, then show the completion alert.
+                            // The server refused the upload (or gave no answer).
+                            await CloseLoadingPopup();
+                            await OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorUpdatingDataOnDB);
+                        }
+                        else if (lstIdRequest[strEventId] == "LoadAlexaConfigurationFileOnServer")
+                        {
+                            // The last step of the chain, once the server confirmed the upload:
+                            // persist the network settings, then close the loading popup, then
+                            // show the completion alert.
                             await SaveAlexaNetworkConfiguration();
                             await CloseLoadingPopup();
                             await OpenAlertPopup(AppResources.txtOperationComplete, AppResources.txtAlexaConfigurationUpdated, false, true);

@@ -283,11 +283,17 @@ namespace Draderex
                 {
                     if(lstIdRequest.Keys.Contains(KeyParameter))
                     {
-                        if(lstIdRequest[KeyParameter] == "LoadAlexaConfigurationFileOnServer")
+                        if(lstIdRequest[KeyParameter] == "LoadAlexaConfigurationFileOnServer" && !(e.Data is bool && (bool)e.Data))
+                        {
+                            // The server refused the upload (or gave no answer).
+                            await CloseLoadingPopup();
+                            await OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorUpdatingDataOnDB);
+                        }
+                        else if(lstIdRequest[KeyParameter] == "LoadAlexaConfigurationFileOnServer")
                         {                            
                             // The network is marked and saved locally only after the server
-                            // confirms the upload. A failure earlier in the chain leaves
-                            // IsAlexaConfigured unchanged.
+                            // confirms the upload. A failure earlier in the chain or of the
+                            // upload leaves IsAlexaConfigured unchanged.
                             await SaveAlexaNetworkConfiguration();
                             await CloseLoadingPopup();
 
