@@ -45,7 +45,7 @@ namespace Draderex
         public string ZeroTierApiToken { get; set; } = "YOUR_API_TOKEN";
 
         // Cloud web service: address, service password and the application's own account
-        public string WsAddress { get; set; } = "http://www.srv.service.example/AppBLLPlus/ws/AxGenericWebService/AxGenericWebService.svc";
+        public string WsAddress { get; set; } = "https://www.srv.service.example/AppBLLPlus/ws/AxGenericWebService/AxGenericWebService.svc";
         public string WsPassword { get; set; } = "DraderexWsPassword";
         public string SwUserName { get; set; } = "Draderex";
         public string SwPassord { get; set; } = "DraderexSwPassword";

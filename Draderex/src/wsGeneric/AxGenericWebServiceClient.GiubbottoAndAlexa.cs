@@ -451,6 +451,7 @@ namespace Draderex.wsGeneric {
                 System.ServiceModel.BasicHttpBinding result = new System.ServiceModel.BasicHttpBinding();
                 result.MaxBufferSize = int.MaxValue;
                 result.MaxReceivedMessageSize = int.MaxValue;
+                result.Security.Mode = System.ServiceModel.BasicHttpSecurityMode.Transport;
                 return result;
             }
             throw new System.InvalidOperationException(string.Format("Could not find endpoint with name \'{0}\'.", endpointConfiguration));
@@ -458,7 +459,7 @@ namespace Draderex.wsGeneric {
         
         private static System.ServiceModel.EndpointAddress GetEndpointAddress(EndpointConfiguration endpointConfiguration) {
             if ((endpointConfiguration == EndpointConfiguration.BasicHttpBinding_IAxGenericWebService)) {
-                return new System.ServiceModel.EndpointAddress("http://www.srv.service.example/AppBLLPlus/ws/AxGenericWebService/AxGenericWebService.svc");
+                return new System.ServiceModel.EndpointAddress("https://www.srv.service.example/AppBLLPlus/ws/AxGenericWebService/AxGenericWebService.svc");
             }
             throw new System.InvalidOperationException(string.Format("Could not find endpoint with name \'{0}\'.", endpointConfiguration));
         }

@@ -262,10 +262,16 @@ namespace Draderex.wsGeneric {
         
         public AxGenericWebServiceClient(EndpointConfiguration endpointConfiguration, string remoteAddress) : 
                 base(AxGenericWebServiceClient.GetBindingForEndpoint(endpointConfiguration), new System.ServiceModel.EndpointAddress(remoteAddress)) {
+            if ((this.Endpoint.Address.Uri.Scheme == System.Uri.UriSchemeHttp)) {
+                ((System.ServiceModel.BasicHttpBinding)(this.Endpoint.Binding)).Security.Mode = System.ServiceModel.BasicHttpSecurityMode.None;
+            }
         }
         
         public AxGenericWebServiceClient(EndpointConfiguration endpointConfiguration, System.ServiceModel.EndpointAddress remoteAddress) : 
                 base(AxGenericWebServiceClient.GetBindingForEndpoint(endpointConfiguration), remoteAddress) {
+            if ((this.Endpoint.Address.Uri.Scheme == System.Uri.UriSchemeHttp)) {
+                ((System.ServiceModel.BasicHttpBinding)(this.Endpoint.Binding)).Security.Mode = System.ServiceModel.BasicHttpSecurityMode.None;
+            }
         }
         
         public AxGenericWebServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
