@@ -1383,7 +1383,7 @@ namespace Draderex
                         if (App.Bluetooth.BluetoothLE.Adapter.ConnectedDevices.Count > 1) //Check Number Of Devices Connected
                         {
                             await TryToDisconnect();
-                            await InitApplication(true);
+                            return await InitApplication(true);
                         }
                         else
                         {
