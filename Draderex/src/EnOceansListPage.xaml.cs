@@ -470,8 +470,8 @@ namespace Draderex
                                         {
                                             // Only the first and fourth brands set
                                             // IsEnOceanKeySending, which lets RetryConnection act
-                                            // after a dropped link. RetryConnection resends only
-                                            // for the first brand.
+                                            // after a dropped link. RetryConnection resends the
+                                            // key for these two brands.
                                             IsEnOceanKeySending = true;
                                             // The first brand's QR text carries the key from index
                                             // 5 on, and CheckEnOceanKeySetting compares the same
@@ -1267,7 +1267,7 @@ namespace Draderex
         }
 
         /// <summary>
-        /// Reconnects after a Yes reply. With a pending key send, it resends the first brand's key.
+        /// Reconnects after a Yes reply. With a pending key send, it resends the key of its brand.
         /// Otherwise it restarts at the scan choice. On success, the navigation bar and the
         /// empty-list message are reset.
         /// </summary>
@@ -1300,6 +1300,13 @@ namespace Draderex
                             {
                                 IsEnOceanKeySending = true;
                                 await App.Bluetooth.SendCommandEnOceanKey(GetEnOceanKeyToConvert(strEnOceanKey.Substring(5)), true);
+                                await System.Threading.Tasks.Task.Delay(500);
+                                await ManageEnableAndMode();
+                            }
+                            else if (strEnOceanBrand == AppResources.txtEnOceanBrand4)
+                            {
+                                IsEnOceanKeySending = true;
+                                await App.Bluetooth.SendCommandEnOceanKey(GetEnOceanKeyToConvert(strEnOceanKey.Substring(17, 32)), true);
                                 await System.Threading.Tasks.Task.Delay(500);
                                 await ManageEnableAndMode();
                             }

@@ -222,5 +222,22 @@ namespace Draderex.Tests
                 Assert.Null(SimulatedNodes.Find(W).EnOceanKeys[0]);
             }
         }
+
+        [Fact]
+        public void ABrandFourKeyIsSentAgainWhenTheUserRetriesAfterALostLink()
+        {
+            using (var phone = EnOceanList(W))
+            {
+                Add(phone, "Sw1", 1);
+                Typed(phone, Key2 + Hex);
+                for (int i = 0; i < 15 && !phone.Screen.Contains("Checking that the EnOcean key was sent"); i++)
+                    phone.Do("wait 1");
+                Assert.Contains("Do you want to try again?", phone.Run("away " + W, "wait 5"));
+                SimulatedNodes.Find(W).EnOceanKeys[0] = null;
+
+                Assert.Contains("Checking that the EnOcean key was sent", phone.Run("near " + W, "tap YES", "wait 5"));
+                Assert.Equal(Hex, SimulatedNodes.Find(W).EnOceanKeys[0]);
+            }
+        }
     }
 }
