@@ -694,6 +694,9 @@ namespace Draderex
                         case 2:
                             SelectedDevice.ListLampDrivers[0].BllThirdGroupId = DestinationGroup.Id.ToString();
                             break;
+                        case 3:
+                            SelectedDevice.ListLampDrivers[0].BllFourthGroupId = DestinationGroup.Id.ToString();
+                            break;
                     }
                     
 
@@ -703,8 +706,6 @@ namespace Draderex
                     // A null group means the whole network. The device gets the broadcast address
                     // "FFFF" and the stored group id becomes "0".
                     bResult = await App.Bluetooth.SetSwitchDestination(SelectedDevice.ListLampDrivers[0].BllAddress, "FFFF", ButtonIdSelected);
-                    // Only buttons 0 to 2 have a stored group id. For button 3 the destination is
-                    // still sent, but BllFourthGroupId keeps its old value.
                     switch (ButtonIdSelected)
                     {
                         case 0:
@@ -715,6 +716,9 @@ namespace Draderex
                             break;
                         case 2:
                         SelectedDevice.ListLampDrivers[0].BllThirdGroupId = "0";
+                            break;
+                        case 3:
+                        SelectedDevice.ListLampDrivers[0].BllFourthGroupId = "0";
                             break;
                     }
                     
