@@ -179,9 +179,10 @@ namespace Draderex
 
                 NavigationBar.btnRefresh_EventClick += NavigationBar_btnRefresh_EventClick;
 
-                //add connection lost event handler
+                //add connection lost event handler (InitBluetooth may have added it on the first appearance)
                 if (App.Bluetooth != null)
                 {
+                    App.Bluetooth.Adapter.DeviceConnectionLost -= OnDeviceConnectionLost;
                     App.Bluetooth.Adapter.DeviceConnectionLost += OnDeviceConnectionLost;
                 }
             }
