@@ -977,6 +977,9 @@ namespace Draderex
                         case 2:
                             LampMaster.ListLampDrivers[0].BllThirdGroupId = DestinationGroup.Id.ToString();
                             break;
+                        case 3:
+                            LampMaster.ListLampDrivers[0].BllFourthGroupId = DestinationGroup.Id.ToString();
+                            break;
                     }
                 }
                 else
@@ -998,6 +1001,9 @@ namespace Draderex
                         case 2:
                             LampMaster.ListLampDrivers[0].BllThirdGroupId = "0";
                             break;
+                        case 3:
+                            LampMaster.ListLampDrivers[0].BllFourthGroupId = "0";
+                            break;
                     }
                 }
 
@@ -1006,8 +1012,7 @@ namespace Draderex
                 await Task.Delay(400);
                 // The four stored group ids are joined with no separator between them, so the
                 // device sees one run of characters. This line must stay after the switch above so
-                // the id just assigned is part of it. The fourth id is never changed in this
-                // method and is resent as stored. The command is sent even when the destination
+                // the id just assigned is part of it. The command is sent even when the destination
                 // write failed.
                 await App.Bluetooth.SendCommand("SMS LN" + LampMaster.ListLampDrivers[0].BllAddress + "WS105" + LampMaster.ListLampDrivers[0].BllFirstGroupId + LampMaster.ListLampDrivers[0].BllSecondGroupId +  LampMaster.ListLampDrivers[0].BllThirdGroupId + LampMaster.ListLampDrivers[0].BllFourthGroupId + " ", true);
 
