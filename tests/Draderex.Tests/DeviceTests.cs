@@ -549,30 +549,5 @@ namespace Draderex.Tests
             }
         }
 
-        [Fact]
-        public void AGroupForTheFourthButtonOfASwitchIsStoredAndSent()
-        {
-            using (var phone = ScanList())
-            {
-                var node = AddSwitch(phone);
-                phone.Do("tap BoxOk");
-                // A group "Hall", an EnOcean switch paired with Door (its fourth button) and that button on the node.
-                var network = App.CurrentConfiguration;
-                network.AppBllNetworkDetails.GroupName_1 = "Hall";
-                network.AppBllNetworkDetails.ListNwkLamps[0].ListLampDrivers[0].EnOceansConfiguration =
-                    new EnOceanConfiguration(1, "True#0##Door#30S0100112233445566778899AABBCCDDEEFF#Sw1#4");
-                network.UpdateConfigurationString();
-                App.Settings.SaveCompressionConfigurationFile(network.IDNetwork, network.ConfigurationString).Wait();
-                node.Registers[860] = "00001";
-                node.Registers[861] = "00000";
-                node.Registers[862] = "NFFFF";
-                Dashboard(phone, "BLL*PB3 D0:4B:11:00:00:06", "Door");
-
-                Assert.Contains("Label lblButtonDestination_D \"Hall\"", phone.Run("tap Door", "wait 4", "tap boxEditButton_D", "wait 1",
-                    "pick listViewOptionsMenu 1", "wait 1", "pick listViewOptionsMenu 1", "wait 3"));
-                Assert.Equal("0001 ", node.Register(105));
-                Assert.Contains("<bll:bllfourthgroupid>1</bll:bllfourthgroupid>", phone.Stored());
-            }
-        }
     }
 }

@@ -188,11 +188,17 @@ namespace Draderex.Tests
             Do("tap btnConfirm", "== CircadianSettingsPage");
             Do("tap BoxRight", "Save circadian cycle");
             Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
+            // Saved again after the alert is closed with Back: still one cycle.
+            Do("back", "== CircadianSettingsPage");
+            Do("tap BoxRight", "Save circadian cycle");
+            Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
             var screen = Do("tap BoxOk", "== CircadianConfigurationListPage");
 
-            string id = App.CurrentConfiguration.ListCircadianCycles.Single(c => c.CircadianName == "Office").IDCircardian;
+            var cycle = App.CurrentConfiguration.ListCircadianCycles.Single(c => c.CircadianName == "Office");
             foreach (string day in new[] { "03-05", "03-06", "03-07" })
-                Assert.Equal("!#circadia|001|" + day + "|" + id + "|2500-6600|" + DefaultSlots, gw.Read("circadian/001/" + day + ".txt"));
+                Assert.Equal("!#circadia|001|" + day + "|" + cycle.IDCircardian + "|2500-6600|" + DefaultSlots, gw.Read("circadian/001/" + day + ".txt"));
+            Assert.Equal("001", cycle.IDTemplate);
+            Assert.Equal(new[] { "03-05", "03-06", "03-07" }, cycle.DateList);
             Assert.Contains("Label \"Office\"", screen);
         }
 
@@ -547,36 +553,6 @@ namespace Draderex.Tests
             Do("tap btnSave", "== CircadianSettingsPage");
 
             Assert.Equal("750", App.CircadianToSave.SlotList.Single(x => x.TimeStart == "20:00").BlueChannelValue);
-        }
-
-        /// <summary>
-        /// A new cycle saved, the alert closed with Back, then saved again: one cycle in the list,
-        /// holding the template id and the days it was sent with.
-        /// </summary>
-        [Fact]
-        public void A2_NewCycleSavedTwiceIsOneCycleWithItsTemplateAndDays()
-        {
-            Boot();
-            Open(typeof(CircadianConfigurationListPage));
-            Do("tap BoxRight", "txtInputEntry");
-            phone.Do("type txtInputEntry Office");
-            Do("tap BoxImgOk", "== CircadianSettingsPage");
-            Do("tap BoxView_GridWhere", "Whole network");
-            Do("tap Whole network", "lblWhere");
-            Do("tap BoxView_GridTCRange", "txtInputEntry2");
-            Do("tap BoxImgOk", "lblTCRange");
-            Do("tap BoxView_SelectDays", "btnConfirm");
-            phone.Do("pick calendar " + DateTime.Today.Year + "-03-05");
-            Do("tap btnConfirm", "== CircadianSettingsPage");
-            Do("tap BoxRight", "Save circadian cycle");
-            Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
-            Do("back", "== CircadianSettingsPage");
-            Do("tap BoxRight", "Save circadian cycle");
-            Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
-
-            var cycle = App.CurrentConfiguration.ListCircadianCycles.Single();
-            Assert.Equal("001", cycle.IDTemplate);
-            Assert.Equal(new[] { "03-05" }, cycle.DateList);
         }
 
         static object Field(object owner, string name) =>

@@ -386,6 +386,29 @@ namespace Draderex.Tests
             }
         }
 
+        /// <summary>Button D, which an EnOcean switch paired with the switch brings, takes a group as button A does.</summary>
+        [Fact]
+        public void TheSwitchPageSetsTheFourthButtonsGroup()
+        {
+            using (var phone = Lamps(("BLL PB3 D0:4B:11:00:00:06", "Wall", "SWITCH")))
+            {
+                App.CurrentConfiguration.AppBllNetworkDetails.GroupName_1 = "Living";
+                App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[0].ListLampDrivers[0].EnOceansConfiguration =
+                    new EnOceanConfiguration(1, "True#0##Wall#30S0100112233445566778899AABBCCDDEEFF#Sw1#4");
+                Save();
+                var node = SimulatedNodes.Find("BLL PB3 D0:4B:11:00:00:06");
+                node.Registers[860] = "00001";
+                node.Registers[861] = "00000";
+                node.Registers[862] = "NFFFF";
+                Open(phone, "Wall");
+                phone.Do("tap boxEditButton_D");
+                phone.Do("pick listViewOptionsMenu 1");
+                Assert.Contains("Label lblButtonDestination_D \"Living\"", phone.Run("pick listViewOptionsMenu 1", "wait 2"));
+                Assert.Equal("0001 ", node.Register(105));
+                Assert.Contains("<bll:bllfourthgroupid>1</bll:bllfourthgroupid>", phone.Stored());
+            }
+        }
+
         [Fact]
         public void AGroupTileDrivesEveryLampOfTheGroup()
         {
