@@ -168,9 +168,9 @@ namespace Draderex
         {
             try
             {
-                // PropertyChanged fires for every switch property, so this check limits the flow
-                // to the on state; switching off does nothing here.
-                if (swEnableDisable.IsToggled)
+                // PropertyChanged fires for every switch property (size, place, ...), so this check
+                // starts the flow only when IsToggled turns on; switching off does nothing here.
+                if (e.PropertyName == Switch.IsToggledProperty.PropertyName && swEnableDisable.IsToggled)
                 {
                     //Apertura popUp
                     await OpenLoadingPopup(AppResources.txtConnectingToGateway);

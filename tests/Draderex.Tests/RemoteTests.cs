@@ -232,8 +232,15 @@ namespace Draderex.Tests
             Assert.Contains("Connection configuration completed.", Until("Connection configuration completed."));
             Assert.Contains("option secret 'generate'", gw.Read("etc/config/zerotier"));
 
+            // The phone turned with the switch on lays the page out anew: that alone leaves the gateway alone.
+            Steps("tap BoxOk");
+            gw.Write("etc/config/zerotier", gw.Read("etc/config/zerotier").Replace("'generate'", "'kept'"));
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => ((Xamarin.Forms.NavigationPage)App.MasterDetailPage.Detail).CurrentPage.Layout(new Xamarin.Forms.Rectangle(0, 0, 640, 360)));
+            Assert.DoesNotContain("Connection configuration completed.", Steps("wait 3"));
+            Assert.Contains("option secret 'kept'", gw.Read("etc/config/zerotier"));
+
             // The page tells the outcome again when switched on again.
-            Steps("tap BoxOk", "toggle swEnableDisable");
+            Steps("toggle swEnableDisable");
             phone.Do("toggle swEnableDisable");
             Assert.Contains("Connection configuration completed.", Until("Connection configuration completed."));
         }
