@@ -2211,9 +2211,9 @@ namespace Draderex
                             imgWhen.IsVisible = true;
                             imgWhen.Source = "check.png";
                             imgEditWhere.IsVisible = true;
-                            // Changing the start of a dynamic-scene rule asks for a new end time,
-                            // because the scene's closing slot depends on it.
-                            if (App.NewSlotScheduler.TimeStart != CurrentSlot.TimeStart && 
+                            // A new dynamic-scene rule, or a stored one whose start changes, asks
+                            // for an end time, because the scene's closing slot depends on it.
+                            if ((CurrentSlot == null || App.NewSlotScheduler.TimeStart != CurrentSlot.TimeStart) && 
                                 App.NewSlotScheduler.Effect == AppResources.txtDynamicScene && 
                                 App.NewSlotScheduler.EffectValue != "")
                             {

@@ -324,6 +324,40 @@ namespace Draderex.Tests
         }
 
         /// <summary>
+        /// B2 with a dynamic scene: back from What, the new rule asks for its end time, and the
+        /// scene's closing slot follows the end picked.
+        /// </summary>
+        [Fact]
+        public void B2_NewDynamicSceneRuleAsksForItsEndTime()
+        {
+            Boot();
+            App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[1].ListLampDrivers[0].ListDriverDynamicScenes.Add(new DynamicScene(1, "Party#11#15#0#50#0#1#001A#Kitchen"));
+            Open(typeof(SchedulesListPage));
+            Do("tap btnAddSlot", "== ScheduleSettingsPage");
+            Do("tap BoxView_GridWhen", "entTimeStart");
+            phone.Do("type entTimeStart 18:30");
+            phone.Do("toggle swMonday");
+            Do("tap btnSave", "lblWhen");
+            Do("tap BoxView_GridWhere", "Single lamp");
+            Do("tap Single lamp", "== SlotSchedulerDestinationPage");
+            Do("tap btnAdd", "== SelectionSingleDeviceListPage");
+            Do("tap Kitchen", "imgChecked");
+            Do("tap BoxLeft", "== SlotSchedulerDestinationPage");
+            Do("tap BoxLeft", "imgEditWhat");
+            Do("tap BoxView_GridWhat", "pickEffect");
+            Do("pick pickEffect 3", "pickDynamicScene");
+            phone.Do("pick pickDynamicScene 0");
+            Do("tap btnSave", "Do you want to set an end time?");
+            Do("tap CONFIRM", "== TimePickerPopup");
+            var picker = (Xamarin.Forms.TimePicker)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last().FindByName("Timer");
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => picker.Time = new TimeSpan(19, 30, 0));
+            Do("tap BoxOk", "End time 19:30");
+            Assert.Contains("Data sent to the gateway.", Do("tap BoxRight", "== AlertPopup"));
+
+            Assert.Matches(@"^!#calendar:1#d18:30a19:30z126a000\[[-0-9a-f]{36}\]#d19:31a19:32z126a002\[[-0-9a-f]{36}\]#!\|$", gw.Read("calendar.txt"));
+        }
+
+        /// <summary>
         /// A finger pressed and released at the bottom of the lamp page's ring (half way round:
         /// 51 %), then the page's command timer runs.
         /// </summary>
