@@ -1044,6 +1044,8 @@ namespace Draderex
             }
             catch (Exception)
             {
+                await CloseLoadingPopup();
+                OpenAlertPopup(AppResources.txtAttention, AppResources.txtErrorSavingDataCheckFields, false, false);
             }
         }
         private void SetBlueChannelValue()

@@ -243,6 +243,31 @@ namespace Draderex.Tests
             Assert.Equal(Cycle.Replace("03-05", "03-07"), gw.Read("circadian/001/03-07.txt"));
         }
 
+        /// <summary>
+        /// A cycle on a lamp since removed from the network: its save closes the loading popup
+        /// and says so, and the gateway keeps the cycle until another destination is saved.
+        /// </summary>
+        [Fact]
+        public void A3_SaveOfACycleOnARemovedLampSaysSo()
+        {
+            gw.Write("circadian/001/03-05.txt", Cycle.Replace("z000", "z126"));
+            Boot();
+            App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps.RemoveAll(l => l.LampName == "Kitchen");
+            LocalCycle("G");
+            Open(typeof(CircadianConfigurationListPage));
+            Do("tap Office", "== CircadianSettingsPage");
+            Do("tap BoxRight", "Save circadian cycle");
+            Assert.Contains("Error saving the data. Check the fields.", Do("tap Save circadian cycle", "== AlertPopup"));
+            Do("tap BoxOk", "== CircadianSettingsPage");
+            Assert.Equal(Cycle.Replace("z000", "z126"), gw.Read("circadian/001/03-05.txt"));
+            // Another destination then saves.
+            Do("tap BoxView_GridWhere", "Whole network");
+            Do("tap Whole network", "lblWhere");
+            Do("tap BoxRight", "Save circadian cycle");
+            Assert.Contains("Data sent to the gateway.", Do("tap Save circadian cycle", "== AlertPopup"));
+            Assert.Equal(Cycle, gw.Read("circadian/001/03-05.txt"));
+        }
+
         [Fact]
         public void A6_RenameKeepsTheCycleUnderItsNewName()
         {
