@@ -354,9 +354,10 @@ namespace Draderex
 
         /// <summary>
         /// Same retry rule as TryToReadSwitchCommands: up to six sends, 600 ms after each failure.
-        /// The outcome is not returned, so callers cannot tell whether the command was stored.
+        /// Returns true once the device has stored the command, false when every attempt failed
+        /// or the Bluetooth call threw.
         /// </summary>
-        private async Task TryToSetSwitchCommand(string Address, int IdButton, int IdCommand, string Command_1, string Command_2)
+        private async Task<bool> TryToSetSwitchCommand(string Address, int IdButton, int IdCommand, string Command_1, string Command_2)
         {
             int COMMUNICATION_ATTEMPTS_MAX = 6;
 
@@ -384,10 +385,12 @@ namespace Draderex
                     }
                 }
                 while ((RetryCommunicationCount != COMMUNICATION_ATTEMPTS_MAX) && (bRetryCommunication != false));
+
+                return !bRetryCommunication;
             }
             catch (Exception ex)
             {
-
+                return false;
             }
         }
 

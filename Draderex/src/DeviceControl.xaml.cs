@@ -845,20 +845,26 @@ namespace Draderex
                     Command_2 = (Convert.ToInt32(returnparse[2].Substring(0, returnparse[2].Length - 1)) * 10).ToString("D5");
                 }
 
-                await TryToSetSwitchCommand(SelectedDevice.ListLampDrivers[0].BllAddress, IdButton, IdCommand, Command_1, Command_2);
+                bool bResult = await TryToSetSwitchCommand(SelectedDevice.ListLampDrivers[0].BllAddress, IdButton, IdCommand, Command_1, Command_2);
 
-                // The table popup is pushed while the waiting popup is still open. The waiting
-                // popup is then removed by reference, so the table stays on top.
-                SwitchTablePopup _MenuOptions = new SwitchTablePopup(AppResources.txtButton.ToUpper() + " "
-                                                +  ButtonSelected + ": " + AppResources.txtMultiClickDetails,
-                                                IdButton);
-                await Navigation.PushPopupAsync(_MenuOptions);
+                // Only when the device stored the command is the table popup pushed, while the
+                // waiting popup is still open. The waiting popup is then removed by reference, so
+                // the table stays on top. A failed send shows the BLE error view instead.
+                if (bResult)
+                {
+                    SwitchTablePopup _MenuOptions = new SwitchTablePopup(AppResources.txtButton.ToUpper() + " "
+                                                    +  ButtonSelected + ": " + AppResources.txtMultiClickDetails,
+                                                    IdButton);
+                    await Navigation.PushPopupAsync(_MenuOptions);
+                }
 
                 if (WaitingPage != null)
                 {
                     await Navigation.RemovePopupPageAsync(WaitingPage);
                     WaitingPage = null;
                 }
+                if (!bResult)
+                    AlertErrorBLE();
             }
             catch (Exception ex)
             {

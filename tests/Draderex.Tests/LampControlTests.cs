@@ -383,6 +383,12 @@ namespace Draderex.Tests
                 phone.Do("pick listViewOptionsMenu 1");
                 Assert.Contains("0. \"Click 1 - OFF\"", phone.Do("tap btnSave"));
                 Assert.Equal(("WF100", "0    "), (node.Register(804), node.Register(805)));
+
+                // Click 2 while the switch answers nothing: the Bluetooth error, not the table as if stored.
+                phone.Run("pick listViewSwitchTable 1", "tap btnEdit", "tap boxEditCommandType", "pick listViewOptionsMenu 1", "mute D0:4B:11:00:00:06", "tap btnSave", "wait 10");
+                Until(phone, "Label lblMsgError");
+                Assert.Contains("Label lblMsgError \"Connection to the device failed.\"", phone.Screen);
+                Assert.DoesNotContain("== SwitchTablePopup", phone.Screen);
             }
         }
 
