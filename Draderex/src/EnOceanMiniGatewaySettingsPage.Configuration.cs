@@ -88,16 +88,20 @@ namespace Draderex
                 }
 
                 // Try to set the command
-                await TryToSetSwitchCommand(LampMaster.ListLampDrivers[0].BllAddress, IdButton, IdCommand, Command_1, Command_2);
+                bool Result = await TryToSetSwitchCommand(LampMaster.ListLampDrivers[0].BllAddress, IdButton, IdCommand, Command_1, Command_2);
 
                 // Update Switch Table
-                SwitchTablePopup SwitchTablePopupPage = new SwitchTablePopup(AppResources.txtButton.ToUpper() + " " + ButtonSelected + ": " + AppResources.txtMultiClickDetails, IdButton);
-                // The table popup opens whether or not the command was accepted, since
-                // TryToSetSwitchCommand returns no result.
-                await Rg.Plugins.Popup.Extensions.NavigationExtension.PushPopupAsync(Navigation, SwitchTablePopupPage);
+                // The table popup opens only when the command was accepted; a failure shows the
+                // Bluetooth error once the wait popup is closed.
+                if (Result)
+                {
+                    SwitchTablePopup SwitchTablePopupPage = new SwitchTablePopup(AppResources.txtButton.ToUpper() + " " + ButtonSelected + ": " + AppResources.txtMultiClickDetails, IdButton);
+                    await Rg.Plugins.Popup.Extensions.NavigationExtension.PushPopupAsync(Navigation, SwitchTablePopupPage);
+                }
 
                 // Closes the wait popup
                 await CloseLoadingPopup();
+                if (!Result) { AlertErrorBLE(); }
             }
             catch (Exception ex)
             {
@@ -232,10 +236,10 @@ namespace Draderex
 
         /// <summary>
         /// Makes up to six attempts with a 600 ms pause after each failure, so at most 3.6 s of
-        /// waiting. After the sixth failure it returns without reporting, and exceptions are
-        /// swallowed.
+        /// waiting. Returns true once the command is stored, false after the sixth failure or
+        /// when the Bluetooth call throws.
         /// </summary>
-        private async Task TryToSetSwitchCommand(string Address, int IdButton, int IdCommand, string Command_1, string Command_2)
+        private async Task<bool> TryToSetSwitchCommand(string Address, int IdButton, int IdCommand, string Command_1, string Command_2)
         {
             int COMMUNICATION_ATTEMPTS_MAX = 6;
             try
@@ -256,9 +260,11 @@ namespace Draderex
                     }
                 }
                 while (RetryCommunicationCount != COMMUNICATION_ATTEMPTS_MAX && bRetryCommunication != false);
+                return !bRetryCommunication;
             }
             catch (Exception ex)
             {
+                return false;
             }
         }
 

@@ -157,6 +157,12 @@ namespace Draderex.Tests
                     "tap boxEditButton_A", "pick listViewOptionsMenu 0", "pick listViewOptionsMenu 2", "wait 3", "tap boxButtonCommand_A", "wait 3",
                     "pick listViewSwitchTable 1", "tap btnEdit", "tap boxEditCommandType", "pick listViewOptionsMenu 2", "tap boxEditCommandValue", "pick listViewOptionsMenu 4");
                 Assert.Contains("\"Click 2 - 50% (Dimmer)\"", phone.Run("tap btnSave", "wait 4"));
+                // Click 3 while the gateway is out of reach: the Bluetooth error, not the table as if stored; refresh reads the table again.
+                phone.Run("pick listViewSwitchTable 2", "tap btnEdit", "tap boxEditCommandType", "pick listViewOptionsMenu 1", "away " + MGW, "tap btnSave");
+                for (int i = 0; i < 15 && !phone.Screen.Contains("lblMsgError"); i++)
+                    phone.Do("wait 1");
+                Assert.Contains("Label lblMsgError \"Connection to the device failed.\"", phone.Screen);
+                phone.Run("near " + MGW, "tap BoxRight", "wait 6", "tap boxButtonCommand_A", "wait 3");
                 Assert.Contains("EnOcean configuration saved.", phone.Run("tap btnClose", "tap BoxRight", "wait 4"));
 
                 Assert.Equal("00001 00000 00002 WI106 00500", Registers(MGW, 640, 641, 800, 806, 807));
