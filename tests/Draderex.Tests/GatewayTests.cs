@@ -313,18 +313,15 @@ namespace Draderex.Tests
             Assert.Contains("Label \"Single lamp: Kitchen\" | Label \"EFFECT\" | Label \"20%\" | Image btnDelete (delete.png) | BoxView BoxDelete * | Image btnEnableDisable (scheduler_enable.png)", screen);
         }
 
-        /// <summary>B2 with B4: the dimmer level is picked live on the lamp (over BLE).</summary>
-        [Fact]
-        public void B2_B4_NewRuleWithALevelSetOnTheLampGoesToTheGatewayCalendar()
+        /// <summary>B2's first steps: a new rule at 18:30 on the days' switches, for the lamp Kitchen, up to its effect picker.</summary>
+        void NewRuleOnKitchenAt1830(params string[] days)
         {
-            Boot();
-            var node = Simulated("Kitchen", "BLL 2GO D0:4B:11:00:00:01", "001A", "0011");
             Open(typeof(SchedulesListPage));
             Do("tap btnAddSlot", "== ScheduleSettingsPage");
             Do("tap BoxView_GridWhen", "entTimeStart");
             phone.Do("type entTimeStart 18:30");
-            phone.Do("toggle swMonday");
-            phone.Do("toggle swWednesday");
+            foreach (string day in days)
+                phone.Do("toggle " + day);
             Do("tap btnSave", "lblWhen");
             Do("tap BoxView_GridWhere", "Single lamp");
             Do("tap Single lamp", "== SlotSchedulerDestinationPage");
@@ -333,6 +330,15 @@ namespace Draderex.Tests
             Do("tap BoxLeft", "== SlotSchedulerDestinationPage");
             Do("tap BoxLeft", "imgEditWhat");
             Do("tap BoxView_GridWhat", "pickEffect");
+        }
+
+        /// <summary>B2 with B4: the dimmer level is picked live on the lamp (over BLE).</summary>
+        [Fact]
+        public void B2_B4_NewRuleWithALevelSetOnTheLampGoesToTheGatewayCalendar()
+        {
+            Boot();
+            var node = Simulated("Kitchen", "BLL 2GO D0:4B:11:00:00:01", "001A", "0011");
+            NewRuleOnKitchenAt1830("swMonday", "swWednesday");
             Do("pick pickEffect 0", "btnLampControl");
             Do("tap btnLampControl", "== ScheduleLampControlPage");
             Until(s => node.IsConnected);
@@ -357,19 +363,7 @@ namespace Draderex.Tests
         {
             Boot();
             App.CurrentConfiguration.AppBllNetworkDetails.ListNwkLamps[1].ListLampDrivers[0].ListDriverDynamicScenes.Add(new DynamicScene(1, "Party#11#15#0#50#0#1#001A#Kitchen"));
-            Open(typeof(SchedulesListPage));
-            Do("tap btnAddSlot", "== ScheduleSettingsPage");
-            Do("tap BoxView_GridWhen", "entTimeStart");
-            phone.Do("type entTimeStart 18:30");
-            phone.Do("toggle swMonday");
-            Do("tap btnSave", "lblWhen");
-            Do("tap BoxView_GridWhere", "Single lamp");
-            Do("tap Single lamp", "== SlotSchedulerDestinationPage");
-            Do("tap btnAdd", "== SelectionSingleDeviceListPage");
-            Do("tap Kitchen", "imgChecked");
-            Do("tap BoxLeft", "== SlotSchedulerDestinationPage");
-            Do("tap BoxLeft", "imgEditWhat");
-            Do("tap BoxView_GridWhat", "pickEffect");
+            NewRuleOnKitchenAt1830("swMonday");
             Do("pick pickEffect 3", "pickDynamicScene");
             phone.Do("pick pickDynamicScene 0");
             Do("tap btnSave", "Do you want to set an end time?");
